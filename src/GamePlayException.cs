@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Exception carrying only a message, for failures in game rules.
+/// </summary>
+public class GamePlayException : Exception
+{
+    public GamePlayException(string message) : base(message)
+    {
+    }
+}

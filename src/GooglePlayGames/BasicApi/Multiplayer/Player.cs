@@ -1,0 +1,14 @@
+namespace GooglePlayGames.BasicApi.Multiplayer
+{
+    public class Player : PlayGamesUserProfile
+    {
+        /// <summary>
+        /// Internal, so only code in the same assembly can create players.
+        /// </summary>
+        internal Player(string displayName, string playerId, string avatarUrl) :
+            base(displayName, playerId, avatarUrl)
+        {
+
+        }
+    }
+}

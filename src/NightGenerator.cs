@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class NightGenerator : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+
+	public List<PizzaStream> GenerateRandomPizzaStreamsOfAvaiableRecipes(int numberOfPizzas, int maxPizzaOnAStream) {
+		int RemainingPizzas = numberOfPizzas;
+		List<PizzaStream> TempPizzaStreams = new List<PizzaStream>();
+
+		// Each stream takes at least one pizza, so numberOfPizzas iterations are always enough to
+		// use up the total.
+		for (int i = 0; i < numberOfPizzas; i++) {
+
+			// The integer overload excludes the upper bound, so a stream draws 1 to
+			// maxPizzaOnAStream - 1 pizzas before being capped at the remainder.
+			int NumberOfPizzasInThisStream = Random.Range(1, maxPizzaOnAStream);
+
+			if (RemainingPizzas == 0) {
+				break;
+			} else if (RemainingPizzas - NumberOfPizzasInThisStream < 0) {
+				NumberOfPizzasInThisStream = RemainingPizzas;
+			}
+
+			RemainingPizzas -= NumberOfPizzasInThisStream;
+
+			PizzaStream stream = new PizzaStream(NumberOfPizzasInThisStream);
+			for (int n2 = 0; n2 < NumberOfPizzasInThisStream; n2++) {
+				stream.Add(PlayerDataManager.Instance.GetRandomAvailableRecipe());
+			}
+
+			stream.Duration = stream.GetDifficulty(GameController.Instance.Configuration) * 2;
+
+			TempPizzaStreams.Add(stream);
+		}
+
+		return TempPizzaStreams;
+	}
+}
