@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using DG.Tweening.Core;
+using DG.Tweening.Plugins.Options;
 
 namespace DG.Tweening
 {
@@ -247,81 +249,6 @@ namespace DG.Tweening
         internal bool isFrom;
 
         internal abstract void SetFrom();
-    }
-
-    internal sealed class TweenerCore<T> : Tweener
-    {
-        private readonly DOGetter<T> getter;
-        private readonly DOSetter<T> setter;
-        private readonly Func<T, T, float, T> lerp;
-        private readonly Func<T, T, T> add;
-        private T startValue;
-        private T endValue;
-        private bool hasStartValue;
-        internal bool endsAtStart;       // shakes: the end value is the start value
-
-        internal TweenerCore(UnityEngine.Object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration,
-            Func<T, T, float, T> lerp, Func<T, T, T> add)
-        {
-            this.target = target;
-            this.getter = getter;
-            this.setter = setter;
-            this.endValue = endValue;
-            this.duration = duration;
-            this.lerp = lerp;
-            this.add = add;
-        }
-
-        internal override void SetFrom()
-        {
-            // From: the given value becomes the start, the current one the end; the target jumps there now.
-            isFrom = true;
-            T from = endValue;
-            endValue = getter();
-            startValue = isRelative && add != null ? add(endValue, from) : from;
-            hasStartValue = true;
-            setter(startValue);
-        }
-
-        internal override bool Startup()
-        {
-            if (TargetDestroyed()) return false;
-            try
-            {
-                if (!hasStartValue)
-                {
-                    startValue = getter();
-                    hasStartValue = true;
-                }
-                if (endsAtStart) endValue = startValue;
-                else if (isRelative && !isFrom && add != null) endValue = add(startValue, endValue);
-            }
-            catch (Exception e)
-            {
-                Debug.LogWarning("Tween startup failed, tween killed > " + e);
-                return false;
-            }
-            return true;
-        }
-
-        internal override bool Apply(int loop, float position, bool update)
-        {
-            if (TargetDestroyed()) return false;
-            float p = CyclePosition(loop, position);
-            float f = duration > 0 ? TweenMath.Evaluate(easeType, p / duration) : 1f;
-            if (loopType == LoopType.Incremental) f += loop;
-            T value = f == 1f ? endValue : f == 0f ? startValue : lerp(startValue, endValue, f);
-            try
-            {
-                setter(value);
-            }
-            catch (Exception e)
-            {
-                Debug.LogWarning("Tween target could not be set, tween killed > " + e);
-                return false;
-            }
-            return true;
-        }
     }
 
     public sealed class Sequence : Tween
@@ -684,7 +611,7 @@ namespace DG.Tweening
             float endValue, float duration, bool snapping = false)
         {
             Func<float, float, float, float> lerp = TweenMath.LerpF;
-            if (snapping) lerp = (a, b, t) => (float)Math.Round(TweenMath.LerpF(a, b, t));
+            if (snapping) lerp = (a, b, t) => Snapping.Round(TweenMath.LerpF(a, b, t));
             return DOTween.Add(new TweenerCore<float>(target, getter, setter, endValue, duration, lerp, (a, b) => a + b));
         }
 
@@ -692,7 +619,7 @@ namespace DG.Tweening
             Vector2 endValue, float duration, bool snapping)
         {
             Func<Vector2, Vector2, float, Vector2> lerp = TweenMath.Lerp2;
-            if (snapping) lerp = (a, b, t) => TweenMath.Round2(TweenMath.Lerp2(a, b, t));
+            if (snapping) lerp = (a, b, t) => Snapping.Round(TweenMath.Lerp2(a, b, t));
             return DOTween.Add(new TweenerCore<Vector2>(target, getter, setter, endValue, duration, lerp, TweenMath.Add2));
         }
 
@@ -700,7 +627,7 @@ namespace DG.Tweening
             Vector3 endValue, float duration, bool snapping)
         {
             Func<Vector3, Vector3, float, Vector3> lerp = TweenMath.Lerp3;
-            if (snapping) lerp = (a, b, t) => TweenMath.Round3(TweenMath.Lerp3(a, b, t));
+            if (snapping) lerp = (a, b, t) => Snapping.Round(TweenMath.Lerp3(a, b, t));
             return DOTween.Add(new TweenerCore<Vector3>(target, getter, setter, endValue, duration, lerp, TweenMath.Add3));
         }
 
@@ -740,7 +667,7 @@ namespace DG.Tweening
                 int i = Math.Min((int)f, count - 1);
                 Vector3 o = TweenMath.Lerp3(offsets[i], offsets[i + 1], f - i);
                 Vector3 v = TweenMath.Add3(a, o);
-                return snapping ? TweenMath.Round3(v) : v;
+                return snapping ? Snapping.Round(v) : v;
             };
             var t = new TweenerCore<Vector3>(target, getter, setter, new Vector3(0, 0, 0), duration, lerp, null);
             t.endsAtStart = true;
@@ -983,16 +910,6 @@ namespace DG.Tweening
             return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
         }
 
-        internal static Vector2 Round2(Vector2 v)
-        {
-            return new Vector2((float)Math.Round(v.x), (float)Math.Round(v.y));
-        }
-
-        internal static Vector3 Round3(Vector3 v)
-        {
-            return new Vector3((float)Math.Round(v.x), (float)Math.Round(v.y), (float)Math.Round(v.z));
-        }
-
         /// <summary>The first part of the end text replaces the start text, which shrinks as it goes.</summary>
         internal static string LerpText(string start, string end, float t)
         {
@@ -1010,6 +927,106 @@ namespace DG.Tweening
                 if (keep > 0) result += start.Substring(len, keep);
             }
             return result;
+        }
+    }
+}
+
+namespace DG.Tweening.Core
+{
+    internal sealed class TweenerCore<T> : Tweener
+    {
+        private readonly DOGetter<T> getter;
+        private readonly DOSetter<T> setter;
+        private readonly Func<T, T, float, T> lerp;
+        private readonly Func<T, T, T> add;
+        private T startValue;
+        private T endValue;
+        private bool hasStartValue;
+        internal bool endsAtStart;       // shakes: the end value is the start value
+
+        internal TweenerCore(UnityEngine.Object target, DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration,
+            Func<T, T, float, T> lerp, Func<T, T, T> add)
+        {
+            this.target = target;
+            this.getter = getter;
+            this.setter = setter;
+            this.endValue = endValue;
+            this.duration = duration;
+            this.lerp = lerp;
+            this.add = add;
+        }
+
+        internal override void SetFrom()
+        {
+            // From: the given value becomes the start, the current one the end; the target jumps there now.
+            isFrom = true;
+            T from = endValue;
+            endValue = getter();
+            startValue = isRelative && add != null ? add(endValue, from) : from;
+            hasStartValue = true;
+            setter(startValue);
+        }
+
+        internal override bool Startup()
+        {
+            if (TargetDestroyed()) return false;
+            try
+            {
+                if (!hasStartValue)
+                {
+                    startValue = getter();
+                    hasStartValue = true;
+                }
+                if (endsAtStart) endValue = startValue;
+                else if (isRelative && !isFrom && add != null) endValue = add(startValue, endValue);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Tween startup failed, tween killed > " + e);
+                return false;
+            }
+            return true;
+        }
+
+        internal override bool Apply(int loop, float position, bool update)
+        {
+            if (TargetDestroyed()) return false;
+            float p = CyclePosition(loop, position);
+            float f = duration > 0 ? TweenMath.Evaluate(easeType, p / duration) : 1f;
+            if (loopType == LoopType.Incremental) f += loop;
+            T value = f == 1f ? endValue : f == 0f ? startValue : lerp(startValue, endValue, f);
+            try
+            {
+                setter(value);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Tween target could not be set, tween killed > " + e);
+                return false;
+            }
+            return true;
+        }
+    }
+}
+
+namespace DG.Tweening.Plugins.Options
+{
+    /// <summary>The snapping option of move/size/value tweens: values rounded to whole numbers.</summary>
+    internal static class Snapping
+    {
+        internal static float Round(float v)
+        {
+            return (float)Math.Round(v);
+        }
+
+        internal static Vector2 Round(Vector2 v)
+        {
+            return new Vector2(Round(v.x), Round(v.y));
+        }
+
+        internal static Vector3 Round(Vector3 v)
+        {
+            return new Vector3(Round(v.x), Round(v.y), Round(v.z));
         }
     }
 }
