@@ -314,8 +314,8 @@ namespace UnityEngine
         {
             Vector3 p = transform.position;
             Vector3 s = transform.lossyScale;
-            return new Vector2(s.x != 0f ? (point.x - p.x) / s.x : float.PositiveInfinity,
-                               s.y != 0f ? (point.y - p.y) / s.y : float.PositiveInfinity) - offset;
+            return new Vector2((s.x != 0f ? (point.x - p.x) / s.x : float.PositiveInfinity) - offset.x,
+                               (s.y != 0f ? (point.y - p.y) / s.y : float.PositiveInfinity) - offset.y);
         }
     }
 
