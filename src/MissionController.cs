@@ -24,7 +24,7 @@ public class MissionController: MonoBehaviour {
     public void showMission(bool scale){
         // A mission is only fetched and listed when none is running; otherwise the panel shows the
         // countdown to the next one and hides the reward and header.
-        if( PlayerDataManager.Instance.StateOfMission == StateMission.NONE){
+        if( PlayerDataManager.Instance.StateOfMission == PlayerDataManager.MissionState.OnMission){
             noMission.SetActive(false);
             
             //Fetch a mission
@@ -71,7 +71,7 @@ public class MissionController: MonoBehaviour {
     }
 
     void GetMission(){
-        if (PlayerDataManager.Instance.StateOfMission == StateMission.NONE)
+        if (PlayerDataManager.Instance.StateOfMission == PlayerDataManager.MissionState.OnMission)
         {
             showMission(true);
             CancelInvoke("GetMission");

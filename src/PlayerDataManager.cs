@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Extension;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;

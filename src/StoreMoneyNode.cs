@@ -26,7 +26,7 @@ public class StoreMoneyNode : MonoBehaviour {
         // A price of 0 or below shows the free label and tint whatever the type.
         if (this.id.Price > 0)
         {
-            if (id.Type == ItemStore.TypeOf.Consumable)
+            if (id.Type == ItemStore.TypeOf.Coin)
                 this.price.text = LanguageManager.Get("MENUCOIN_COST", this.id.Price);
             else
                 this.price.text = LanguageManager.Get("MENUVIDEO_COST");
@@ -74,7 +74,7 @@ public class StoreMoneyNode : MonoBehaviour {
 
     public void DoClick()
     {
-        if (id.Type == ItemStore.TypeOf.Consumable)
+        if (id.Type == ItemStore.TypeOf.Coin)
         {
             store.purchaser.BuyConsumable(this.id);
 

@@ -1,11 +1,11 @@
 using UnityEngine;
 
-public class UIUtils : MonoBehaviour {
+public static class UIUtils {
 	
 	/// <summary>
 	/// Fills the parent completely, with no margins, unit scale and zero depth.
 	/// </summary>
-	public static void AutoStretch (RectTransform rect)
+	public static void AutoStretch (this RectTransform rect)
 	{
 		rect.anchorMin = Vector2.zero;
 		rect.anchorMax = Vector2.one;

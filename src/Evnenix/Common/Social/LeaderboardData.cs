@@ -30,6 +30,17 @@ namespace Evnenix.Common.Social
         /// <param name="name">Name.</param>
         /// <param name="score">Score.</param>
         /// <param name="position">Position.</param>
+        /// <param name="isLocalPlayer">True for the local player's row.</param>
+        public LeaderboardData(string name, long score, int position, bool isLocalPlayer) : this(name, score, position, isLocalPlayer ? State.Player : State.OtherPlayer)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="LeaderboardData"/> class.
+        /// </summary>
+        /// <param name="name">Name.</param>
+        /// <param name="score">Score.</param>
+        /// <param name="position">Position.</param>
         /// <param name="playerState">Player state.</param>
         private LeaderboardData(string name, long score, int position, State playerState)
         {
