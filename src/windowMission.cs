@@ -101,6 +101,9 @@ public class windowMission : MonoBehaviour {
     }
 
 	void DestroyAlert () {
+        if (PlayerDataManager.Instance.StateOfMission == PlayerDataManager.MissionState.PlayingCutscene)
+            InterfaceControllerManager.Instance.loadScene(PlayerDataManager.Instance.Mission.Cutscene);
+
         if (currentTarget)
             currentTarget.SendMessage (currentCallBack);
 
