@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Job 1, the launch: boot camera, GameController from its prefab, the language table by system
+/// language, the save or a new player, StartMenu the first time and MainMenu after the story was
+/// started. Plus the data the launch reads and the save-version migration.
+/// </summary>
+public class LaunchTests : IDisposable
+{
+    readonly GameHost host = new GameHost();
+    StartMenuController startMenu;
+
+    public void Dispose() { host.Dispose(); }
+
+    /// <summary>The StartMenu scene's objects with their inspector fields, as the scene holds them.</summary>
+    void BuildScenes(string scene)
+    {
+        if (scene != "StartMenu") return;
+
+        GameObject canvas = new GameObject("Canvas");
+        canvas.AddComponent<RectTransform>();
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<GraphicRaycaster>();
+
+        GameObject root = new GameObject("StartMenuController");
+        root.SetActive(false);
+        StartMenuController menu = root.AddComponent<StartMenuController>();
+        menu.canvas = canvas;
+        menu.logo = Child(canvas, "Logo");
+        menu.menu = Child(canvas, "Menu");
+        menu.hero = Child(canvas, "Hero");
+        menu.btnRushLock = Child(canvas, "RushLock");
+        menu.bottom = Child(canvas, "Bottom").AddComponent<CanvasGroup>();
+        menu.evnenix = Child(canvas, "Signature").AddComponent<Image>();
+        GameObject rush = Child(canvas, "BtnRush");
+        rush.AddComponent<CanvasGroup>();
+        menu.btnRush = rush.AddComponent<Button>();
+        menu.ConfirmSound = root.AddComponent<SoundEffect>();
+        root.SetActive(true);
+        startMenu = menu;
+    }
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    [Fact]
+    public void FirstLaunch_LoadsEnglishAndANewPlayer_AndReachesStartMenu()
+    {
+        string scene = host.Launch(SystemLanguage.English, BuildScenes);
+
+        Assert.Equal("StartMenu", scene);
+        Assert.Equal("en-US", GlobalConfiguration.Instance.Language);
+        Assert.Equal("Play", LanguageManager.Get("MENU_PLAY"));
+        Assert.False(PlayerPrefs.HasKey(GlobalConfiguration.LocalSaveDateKey));
+
+        GameConfiguration conf = GameController.Instance.Configuration;
+        PlayerDataManager player = PlayerDataManager.Instance;
+        Assert.Equal(conf.InitialMoney, player.Money);
+        Assert.Equal(1, player.Nivel);
+        Assert.Equal(0, player.missionID);
+        Assert.Equal(conf.Missions[0].ID, player.Mission.ID);
+        Assert.Same(conf.Missions[0].RequiredLevels[0], player.Level);
+        Assert.Equal(new List<string> { "Molho", "Queijo", "Tomate" }, player.AvailableIngredientsName);
+        Assert.Equal(new List<string> { "Tomate" }, player.AvailableRecipes.ConvertAll(r => r.ID));
+        Assert.Equal(conf.InitialPowerUpsIds, player.AvailablePowerUps.ConvertAll(p => p.ID));
+
+        // The controller and its mixer outlive the scene switch; the start menu runs with them.
+        Assert.True(GameController.Instance.gameObject);
+        Assert.True(GameController.Instance.Mixer);
+        Assert.NotNull(startMenu);
+        FrameLoop.Run(2f);
+        Assert.Equal(0.5f, startMenu.btnRush.GetComponent<CanvasGroup>().alpha);
+        Assert.False(startMenu.btnRush.GetComponent<CanvasGroup>().interactable);
+        Assert.Empty(LanguageManager.NotFoundedKeys);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    [Fact]
+    public void AfterTheStoryWasStarted_ALaunchLoadsTheSavedPlayer_AndReachesMainMenu()
+    {
+        Assert.Equal("StartMenu", host.Launch(SystemLanguage.English, BuildScenes));
+        PlayerDataManager.Instance.EarnMoney(250);
+
+        // The player presses Start: the opening cutscene loads behind the Transition fade.
+        startMenu.startGame();
+        bool loaded = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "newcutscene1" && !InterfaceControllerManager.Instance.isLoading, 10f);
+        Assert.True(loaded, "cutscene not loaded" + GameHost.Errors());
+        Assert.Equal(1, PlayerDataManager.Instance.StartGameCount);
+
+        // The main menu saves when it opens; then the player quits.
+        GameController.Instance.Save();
+        host.Quit();
+
+        string scene = host.Launch(SystemLanguage.English, BuildScenes);
+
+        Assert.Equal("MainMenu", scene);
+        Assert.True(PlayerPrefs.HasKey(GlobalConfiguration.LocalSaveDateKey));
+        PlayerDataManager player = PlayerDataManager.Instance;
+        Assert.Equal(GameController.Instance.Configuration.InitialMoney + 250, player.Money);
+        // The saved count plus the launcher's count for going straight to the story.
+        Assert.Equal(2, player.StartGameCount);
+        Assert.Null(player.UpdateMessage);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    [Fact]
+    public void PortugueseSystemLanguage_LoadsPtBr()
+    {
+        host.Launch(SystemLanguage.Portuguese);
+
+        Assert.Equal("pt-br", GlobalConfiguration.Instance.Language);
+        Assert.Equal("pt-BR", LanguageManager.Culture.Name);
+        Assert.Equal("Jogar", LanguageManager.Get("MENU_PLAY"));
+        PowerUp slow = GameController.Instance.Configuration.PowerUps.Find(p => p.PowerType == PowerUp.PowerTypeCategory.TimeDelay);
+        Assert.Equal("O relógio da noite anda a 0,5x por 10 segundos.", slow.GetAbout());
+    }
+
+    [Fact]
+    public void OtherSystemLanguage_FallsBackToEnglish()
+    {
+        host.Launch(SystemLanguage.German);
+
+        Assert.Equal("en-US", GlobalConfiguration.Instance.Language);
+        Assert.Equal("Play", LanguageManager.Get("MENU_PLAY"));
+    }
+
+    [Theory]
+    [InlineData(SystemLanguage.English)]
+    [InlineData(SystemLanguage.Portuguese)]
+    public void EveryTextTheDataNeeds_IsInTheTable_AndTakesItsArguments(SystemLanguage language)
+    {
+        host.Launch(language);
+        GameConfiguration conf = GameController.Instance.Configuration;
+
+        var keys = new List<string>();
+        foreach (Ingredient i in conf.Pizzas.Ingredients) keys.Add("INGREDIENT_" + i.Name);
+        foreach (Recipe r in conf.Pizzas.Recipes) keys.Add("RECIPE_" + r.ID);
+        foreach (Improvement i in conf.Improvements) { keys.Add("IMPROVEMENT_" + i.ID); keys.Add("IMPROVEMENT_ABOUT_" + i.ID); }
+        foreach (PowerUp p in conf.PowerUps) { keys.Add("POWERUP_" + p.ID); keys.Add("POWERUP_ABOUT_" + p.PowerType); }
+        foreach (Mission m in conf.Missions) keys.Add("MISSION_" + m.ID);
+        for (int i = 0; i <= conf.TotalLevelLoadingTexts; i++) keys.Add("LOADING_" + i);
+        for (int i = 0; i < 3; i++) { keys.Add("NOTIFICATION_1DAY_" + i); keys.Add("NOTIFICATION_2DAY_" + i); keys.Add("NOTIFICATION_WEEK_" + i); }
+        foreach (string key in keys) Assert.True(LanguageManager.Get(key) != key, "missing text " + key);
+
+        // Each label formats with the arguments its caller passes (a missing one would throw).
+        foreach (PowerUp p in conf.PowerUps) Assert.False(string.IsNullOrEmpty(p.GetAbout()));
+        foreach (Mission m in conf.Missions)
+            foreach (Objective o in m.Objectives)
+            {
+                Assert.False(string.IsNullOrEmpty(o.GetLabelText(false)), o.ToString());
+                Assert.False(string.IsNullOrEmpty(o.GetLabelText(true)), o.ToString());
+            }
+        Assert.Empty(LanguageManager.NotFoundedKeys);
+    }
+
+    [Fact]
+    public void TheLaunchData_IsConsistent()
+    {
+        host.Launch();
+        GameConfiguration conf = GameController.Instance.Configuration;
+
+        // Names the code asks for by name.
+        foreach (string name in new[] { conf.SauceIngredientName, conf.CheeseIngredientName, conf.TomatoIngredientName, conf.ChocolateIngredientName, "Bacon", "Manjericao" })
+            Assert.NotNull(conf.Pizzas.FindIngredient(name));
+        Assert.NotNull(conf.Pizzas.FindRecipe("Tomate"));
+        Assert.NotNull(conf.Pizzas.FindRecipe("Bacon"));
+        foreach (string id in new[] { conf.FirstOvenToBuy, "lvl1_display_1", "DefaultOvenLVL2" })
+            Assert.NotNull(conf.Improvements.Find(i => i.ID == id));
+        Assert.Equal(Improvement.TypeOf.Oven, conf.Improvements[conf.DefaultOvenImprovementIndex].Type);
+
+        // Every oven improvement has a prefab the oven controller can read.
+        foreach (Improvement imp in conf.Improvements.FindAll(i => i.Type == Improvement.TypeOf.Oven))
+        {
+            Assert.NotNull(imp.Prefab.GetComponent<OvenConfiguration>());
+            Assert.NotNull(imp.Prefab.GetComponent<OvenAnimator>().light);
+        }
+
+        // Recipes use known ingredients; every mission has a level to play and its floor.
+        foreach (Recipe r in conf.Pizzas.Recipes)
+            foreach (string n in r.IngredientsName) Assert.NotNull(conf.Pizzas.FindIngredient(n));
+        foreach (Mission m in conf.Missions)
+        {
+            Assert.True(m.RequiredLevels.Count + m.RandomizedLevels.Count > 0, m.ID);
+            Assert.NotNull(m.PizzariaExpansion);
+            foreach (Level l in m.RequiredLevels) Assert.True(l.TotalDuration > 0, l.name);
+        }
+        foreach (string id in conf.BestBuyOvenImprovements) Assert.Equal(Improvement.TypeOf.Oven, conf.Improvements.Find(i => i.ID == id).Type);
+
+        // The first night generates orders from the new player's recipes.
+        Level first = PlayerDataManager.Instance.Level;
+        first.Initialize(conf, PlayerDataManager.Instance.AvailableRecipes);
+        Assert.Equal(first.StreamConfiguration.Count, first.pizzaStreams.Count);
+        Assert.All(first.pizzaStreams, s => Assert.NotEmpty(s.Recipes));
+    }
+
+    /// <summary>
+    /// A save from before the version key (version 1) that owns a listed improvement gets its coins
+    /// once, with the update message; the next save carries the version, so it is not paid again.
+    /// </summary>
+    [Fact]
+    public void SaveVersionMigration_PaysOwnedImprovementsOnce()
+    {
+        host.Launch();
+        GameConfiguration conf = GameController.Instance.Configuration;
+        PlayerDataManager.Instance.EarnMoney(3000);
+        Improvement balcony = conf.Improvements.Find(i => i.ID == "lvl2_balcony");
+        Assert.True(GameController.Instance.unlockImprovement(balcony));
+        int money = PlayerDataManager.Instance.Money;
+        GameController.Instance.Save();
+
+        // The same save as an older version wrote it: without its version key.
+        Dictionary<string, string> data = new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary();
+        Assert.True(data.Remove(GlobalConfiguration.SavePrefix + "_SAVEDATA_VERSION"));
+        PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
+        host.Quit();
+
+        host.Launch();
+        PlayerDataManager player = PlayerDataManager.Instance;
+        Assert.Contains("lvl2_balcony", player.AvailableImprovements);
+        Assert.Equal(money + 3000, player.Money);
+        Assert.Equal(LanguageManager.Get("UPDATE_MESSAGE_1", 3000), player.UpdateMessage);
+        GameController.Instance.Save();
+        host.Quit();
+
+        host.Launch();
+        Assert.Equal(money + 3000, PlayerDataManager.Instance.Money);
+        Assert.Null(PlayerDataManager.Instance.UpdateMessage);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+}
