@@ -157,13 +157,14 @@ namespace UnityEngine
             return null;
         }
 
+        // The object itself is always searched; its children only while active in the hierarchy.
         public T GetComponentInChildren<T>()
         {
-            if (!activeInHierarchy) return default(T);
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform ch in m_transform.m_children)
             {
+                if (!ch.m_gameObject.activeInHierarchy) continue;
                 T found = ch.m_gameObject.GetComponentInChildren<T>();
                 if (found != null) return found;
             }
