@@ -80,6 +80,104 @@ namespace Game.Tests
             Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu, 10f));
             Assert.Empty(FrameLoop.Exceptions);
         }
+
+        [Fact]
+        public void MissingIngredient_WrongPizza_OrderStays_ComboLost()
+        {
+            NightScene.StartNight();
+            QueueController queue = Game.pizzaStreamController.queue;
+            NightScene.Drop("Molho");
+            NightScene.Drop("Queijo");
+
+            Assert.Equal(OvenController.PizzaCheck.WrongPizza, NightScene.PushToOven());
+
+            Assert.Equal("Tomate", queue.CurrentRecipe.ID);
+            Assert.Equal(0, queue.PizzaOutCount);
+            Assert.Empty(Game.ovenController.pizza.ListOfIngredients);
+            Assert.True(Game.ovenController.IsEmpty());
+            Assert.All(Game.recipeController.Slots, s => Assert.False(s.GetComponent<SlotRecipeController>().isChecked));
+            Assert.Equal(0, Game.scoreMoney);
+
+            // The wrong-pizza animation ends; the same order is then built right.
+            Game.ovenController.pizza.callBackAnimateWrongPizza();
+            NightScene.Build(queue.CurrentRecipe);
+            Assert.Equal(OvenController.PizzaCheck.ValidPizza, NightScene.PushToOven());
+            FrameLoop.Run(3.5f);
+            Assert.Equal(4, Game.scoreMoney);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void ExtraIngredient_IsCharged_OnTheOrdersProfit()
+        {
+            GameConfiguration config = GameController.Instance.Configuration;
+            Player.EnableIngredients(config.Pizzas.FindIngredient("Manjericao"), config);
+            NightScene.StartNight();
+
+            NightScene.Build(Game.pizzaStreamController.queue.CurrentRecipe);
+            NightScene.Drop("Manjericao");
+            Assert.Equal("2", Game.recipeController.PizzaProfit.text);
+            Assert.Equal("-2", Game.recipeController.MoneyLossText.text);
+
+            Assert.Equal(OvenController.PizzaCheck.ValidPizza, NightScene.PushToOven());
+            FrameLoop.Run(3.5f);
+            Assert.Equal(2, Game.scoreMoney);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void DoubleMoneyInUse_PaysDouble_UntilItEnds_UsedOneSpentUnusedKept()
+        {
+            GameConfiguration config = GameController.Instance.Configuration;
+            PowerUp doubleMoney = config.PowerUps.First(p => p.ID == "DoubleMoney");
+            PowerUp slowTime = config.PowerUps.First(p => p.ID == "SlowTime");
+            GameController.Instance.winPowerUp(doubleMoney);
+            NightScene.StartNight(doubleMoney, slowTime);
+            PowerUpSlot slot = Game.powerUpController.Slots[0];
+            Assert.Equal(1f, slot.GetComponent<CanvasGroup>().alpha);
+            Assert.Same(doubleMoney.SpritePowerUp, slot.ImageBackground.sprite);
+
+            slot.ActivatePowerUp();
+            Assert.Equal(2, Game.FactorMoney);
+            QueueController queue = Game.pizzaStreamController.queue;
+            NightScene.Build(queue.CurrentRecipe);
+            NightScene.PushToOven();
+            FrameLoop.Run(3.5f);
+            Assert.Equal(8, Game.scoreMoney);
+            Assert.Equal("4", Game.levelPerformance.MoneyBonus.text);
+
+            // After its 15 s the power-up ends and its slot empties; pizzas pay the plain price.
+            FrameLoop.Run(12f);
+            Assert.Equal(1, Game.FactorMoney);
+            Assert.True(slot.IsEmpty);
+            NightScene.PlayNight();
+
+            Assert.Equal(8 + 4 + 4, Player.MoneyMission);
+            Assert.Equal(1, Player.AvailablePowerUpsIds.Count(id => id == "SlowTime"));
+            Assert.DoesNotContain("DoubleMoney", Player.AvailablePowerUpsIds);
+            Assert.Equal(1, Player.PowerUpUsages["DoubleMoney"]);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void XPOverTheLevelsNeed_EndNightScreen_LevelsUpAndGivesACookingPoint()
+        {
+            Player._SetXP(90);
+            NightScene.StartNight();
+            NightScene.PlayNight();
+
+            EndNightScreenController screen = NightScene.EndNight;
+            Assert.Equal(2, Player.Nivel);
+            Assert.Equal(1, Player.CoockingPoints);
+            Assert.Equal(120, Player.XP);
+            Assert.Equal("Level 2", screen.LevelBar.lblNivel.text);
+            Assert.Equal(120f, screen.LevelBar.progressToNextLevel.value);
+            Assert.Equal(300f, screen.LevelBar.progressToNextLevel.maxValue);
+            notificationAlert alert = Assert.Single(screen.canvas.GetComponentsInChildren<notificationAlert>());
+            Assert.Equal("You won 1 cooking point!", alert.label.text);
+            Assert.True(screen.btn.GetComponent<Button>().interactable);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
     }
 
     /// <summary>
@@ -109,6 +207,32 @@ namespace Game.Tests
             Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && GamePlayController.Instance.IsRunning
                 && !InterfaceControllerManager.Instance.isLoading, 30f), GameHost.Errors());
             FrameLoop.Run(0.5f);
+        }
+
+        /// <summary>The power-up window's confirm: the night loads with these power-ups, then frames until it runs.</summary>
+        public static void StartNight(params PowerUp[] powerUps)
+        {
+            PlayerDataManager.Instance.SetLevel(GameController.Instance.Configuration);
+            LogoAnimation logo = Logo();
+            FrameLoop.Run(0.5f);
+            InterfaceControllerManager.Instance.loadlevel(InterfaceControllerManager.scene_GamePlay, logo, powerUps.ToList());
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && GamePlayController.Instance.IsRunning
+                && !InterfaceControllerManager.Instance.isLoading, 30f), GameHost.Errors());
+            FrameLoop.Run(0.5f);
+        }
+
+        /// <summary>Every order built, baked and sold; then frames until the end-night screen has shown the result.</summary>
+        public static void PlayNight()
+        {
+            QueueController queue = GamePlayController.Instance.pizzaStreamController.queue;
+            while (GamePlayController.Instance.IsRunning && queue.CurrentRecipe != null)
+            {
+                Build(queue.CurrentRecipe);
+                Assert.Equal(OvenController.PizzaCheck.ValidPizza, PushToOven());
+                FrameLoop.Run(3.5f);
+            }
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), GameHost.Errors());
+            FrameLoop.Run(6f);
         }
 
         // ---- the player's hands ----------------------------------------------------------------
