@@ -123,7 +123,7 @@ public class LaunchTests : IDisposable
         Assert.Equal("pt-BR", LanguageManager.Culture.Name);
         Assert.Equal("Jogar", LanguageManager.Get("MENU_PLAY"));
         PowerUp slow = GameController.Instance.Configuration.PowerUps.Find(p => p.PowerType == PowerUp.PowerTypeCategory.TimeDelay);
-        Assert.Equal("O relógio da noite anda a 0,5x por 10 segundos.", slow.GetAbout());
+        Assert.Equal("O relógio da noite anda 1,5x mais devagar por 10 segundos.", slow.GetAbout());
     }
 
     [Fact]

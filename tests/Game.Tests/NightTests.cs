@@ -178,6 +178,164 @@ namespace Game.Tests
             Assert.True(screen.btn.GetComponent<Button>().interactable);
             Assert.Empty(FrameLoop.Exceptions);
         }
+
+        [Fact]
+        public void TimedNight_FinishedEarly_TimeLeftPaysBonusXP()
+        {
+            Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            Assert.Equal(45f, Game.currentLevel.TotalDuration);
+
+            QueueController queue = Game.pizzaStreamController.queue;
+            int delivered = 0;
+            while (Game.IsRunning && queue.CurrentRecipe != null) { NightScene.Serve(queue.CurrentRecipe); delivered++; }
+            float left = 1 - Game.nightTimer.SpriteOverlay.fillAmount;
+            int bonus = (int)(left * GameController.Instance.Configuration.BonusTimeMaxValue);
+            Assert.True(bonus > 0, "time left " + left);
+            Assert.Equal(10 * delivered, Game.scoreXP);
+
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), GameHost.Errors());
+            Assert.Equal(10 * delivered + bonus, Player.XP);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void TimedNight_24SecondsLeft_HurryUp_UntilTheNightEnds()
+        {
+            Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            HurryUpController hurry = Game.nightTimer.HurryUpEffect;
+            FrameLoop.Run(19f);
+            Assert.False(hurry.GetComponent<Image>().enabled);
+
+            FrameLoop.Run(3f);
+            Assert.True(hurry.GetComponent<Image>().enabled);
+            Assert.Equal("HurryUp", hurry.GetComponent<Animator>().lastPlayedState);
+            Assert.Contains(GameController.Instance.Mixer.GetComponentsInChildren<AudioSource>(), a => a.clip == hurry.HurryUpMusic && a.isPlaying);
+
+            QueueController queue = Game.pizzaStreamController.queue;
+            while (Game.IsRunning && queue.CurrentRecipe != null) NightScene.Serve(queue.CurrentRecipe);
+            Assert.False(hurry.GetComponent<Image>().enabled);
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), GameHost.Errors());
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void Cockroach_TappedByThePlayer_Dies_ScoresAndIsCounted()
+        {
+            UnityEngine.Random.InitState(6);
+            Player.PlayerSawCockRoach();
+            for (int i = 0; i < 3; i++) Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            CockRoachController roaches = Game.cockroachController;
+            Assert.Null(roaches.CockRoach);
+
+            // Orders are served while the cockroach walks in; the player taps it at once.
+            QueueController queue = Game.pizzaStreamController.queue;
+            int delivered = 0, xpBefore = 0;
+            GameObject seen = null;
+            bool killed = false;
+            while (Game.IsRunning && queue.CurrentRecipe != null)
+            {
+                NightScene.Serve(queue.CurrentRecipe, () => seen == null && roaches.CockRoach != null);
+                if (seen == null && roaches.CockRoach != null)
+                {
+                    seen = roaches.CockRoach;
+                    Assert.True(seen.activeInHierarchy);
+                    Assert.Same(roaches.transform, seen.transform.parent);
+                    FrameLoop.RunUntil(() => Game.ovenController.IsEmpty(), 5f);
+                    xpBefore = Game.scoreXP;
+                    seen.GetComponent<CockRoach>().KillCockRoach();
+                    Assert.Equal(xpBefore + 100, Game.scoreXP);
+                    FrameLoop.Run(0.5f);
+                    Assert.True(seen == null);
+                    Assert.Null(roaches.CockRoach);
+                    killed = true;
+                }
+                delivered++;
+            }
+            Assert.True(killed);
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), GameHost.Errors());
+            Assert.Equal(1, Player.CockRoach);
+            Assert.True(Player.XP >= 100 + 10 * delivered);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        /// <summary>Each power-up, tapped in its slot during the first order of a night, does what its description says.</summary>
+        [Theory]
+        [InlineData("SlowTime")]
+        [InlineData("DoubleXP")]
+        [InlineData("ClearQueue")]
+        [InlineData("FrozenPizza")]
+        [InlineData("HotBonus")]
+        [InlineData("LightRecipe")]
+        [InlineData("InstantBurn")]
+        public void PowerUpInUse_DoesWhatItSays(string id)
+        {
+            GameConfiguration config = GameController.Instance.Configuration;
+            PowerUp power = config.PowerUps.First(p => p.ID == id);
+            GameController.Instance.winPowerUp(power);
+            if (id == "SlowTime") Player.ContinueToNextLevel(); // a night with the clock shown
+            NightScene.StartNight(power);
+            QueueController queue = Game.pizzaStreamController.queue;
+            PizzaController pizza = Game.ovenController.pizza;
+            PowerUpSlot slot = Game.powerUpController.Slots[0];
+            if (id == "ClearQueue") NightScene.Serve(queue.CurrentRecipe); // the second stream's two orders come in
+
+            float fillBefore = Game.nightTimer.SpriteOverlay.fillAmount;
+            slot.ActivatePowerUp();
+            FrameLoop.Step();
+
+            switch (id)
+            {
+                case "SlowTime":
+                    // The night clock runs 1.5x slower: 5 s use 5 / (1.5 x 45) of it.
+                    Assert.Same(Game.nightTimer.FroozenBase, Game.nightTimer.GetComponent<Image>().sprite);
+                    FrameLoop.Run(5f);
+                    Assert.Equal(5f / 67.5f, Game.nightTimer.SpriteOverlay.fillAmount - fillBefore, 2);
+                    break;
+                case "DoubleXP":
+                    Assert.Equal("2X", Game.bonusBar.BonusValueText.text);
+                    NightScene.Serve(queue.CurrentRecipe);
+                    Assert.Equal(20, Game.scoreXP);
+                    break;
+                case "ClearQueue":
+                    // One of the two waiting orders burns; one more pizza ends the night.
+                    QueueMarker burnt = Assert.Single(queue.Slots, m => m.GetComponent<Animator>().lastPlayedState == "AnimaCleanOrders");
+                    burnt.CallBackBurn();
+                    NightScene.Serve(queue.CurrentRecipe);
+                    Assert.Null(queue.CurrentRecipe);
+                    Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f));
+                    Assert.Equal(2, Player.BakedPizzas);
+                    break;
+                case "FrozenPizza":
+                    FrameLoop.Run(1f);
+                    Assert.Equal(new[] { "Molho", "Queijo", "Tomate" }, pizza.ListOfIngredients.Select(i => i.Name).ToArray());
+                    Assert.True(slot.IsEmpty);
+                    Assert.Equal(OvenController.PizzaCheck.ValidPizza, NightScene.PushToOven());
+                    break;
+                case "HotBonus":
+                    Assert.Equal("5X", Game.bonusBar.BonusValueText.text);
+                    NightScene.Serve(queue.CurrentRecipe);
+                    Assert.Equal(50, Game.scoreXP);
+                    break;
+                case "LightRecipe":
+                    IngredientController closet = Game.ingredientController;
+                    Material light = closet.Sauce.GetComponent<Image>().material;
+                    Assert.NotEqual("Default UI Material", light.name);
+                    NightScene.Drop("Molho");
+                    Assert.Equal("Default UI Material", closet.Sauce.GetComponent<Image>().material.name);
+                    Assert.Same(light, closet.Cheese.GetComponent<Image>().material);
+                    break;
+                case "InstantBurn":
+                    NightScene.Build(queue.CurrentRecipe);
+                    Assert.Equal(OvenController.PizzaCheck.ValidPizza, NightScene.PushToOven());
+                    Assert.Equal(4, Game.scoreMoney);
+                    Assert.True(Game.ovenController.timers.All(t => !t.IsBusy));
+                    break;
+            }
+            Assert.Empty(FrameLoop.Exceptions);
+        }
     }
 
     /// <summary>
@@ -226,13 +384,18 @@ namespace Game.Tests
         {
             QueueController queue = GamePlayController.Instance.pizzaStreamController.queue;
             while (GamePlayController.Instance.IsRunning && queue.CurrentRecipe != null)
-            {
-                Build(queue.CurrentRecipe);
-                Assert.Equal(OvenController.PizzaCheck.ValidPizza, PushToOven());
-                FrameLoop.Run(3.5f);
-            }
+                Serve(queue.CurrentRecipe);
             Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), GameHost.Errors());
             FrameLoop.Run(6f);
+        }
+
+        /// <summary>One order built, pushed into the oven and baked (frames until the oven is empty).</summary>
+        public static void Serve(Recipe recipe, Func<bool> stopEarly = null)
+        {
+            OvenController oven = GamePlayController.Instance.ovenController;
+            Build(recipe);
+            Assert.Equal(OvenController.PizzaCheck.ValidPizza, PushToOven());
+            FrameLoop.RunUntil(() => oven == null || oven.IsEmpty() || stopEarly != null && stopEarly(), 5f);
         }
 
         // ---- the player's hands ----------------------------------------------------------------
@@ -401,6 +564,10 @@ namespace Game.Tests
             // Night timer with its bonus-time bar.
             NightTimer timer = Add<NightTimer>(canvas, "NightTimer", typeof(Image));
             timer.SpriteOverlay = Img(timer.gameObject, "Progress");
+            timer.FroozenBase = new Sprite();
+            timer.FroozenProgress = new Sprite();
+            timer.NormalBase = new Sprite();
+            timer.NormalProgress = new Sprite();
             timer.HurryUpEffect = hurry;
             NightTimerBonusAnimation timeBonus = Add<NightTimerBonusAnimation>(canvas, "TimeBonus", typeof(CanvasGroup), typeof(AudioSource), typeof(Animator));
             timeBonus.Timer = timer.SpriteOverlay;
