@@ -77,7 +77,15 @@ namespace Game.Tests
             Assert.Equal(3, Player.BakedPizzas);
 
             screen.goToNextNight();
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu, 10f));
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu
+                && !InterfaceControllerManager.Instance.isLoading, 10f));
+
+            // The next night is the mission's second level, with its clock running.
+            NightScene.StartNightFromMenu();
+            Assert.Same(Player.Mission.RequiredLevels[1], Game.currentLevel);
+            Assert.True(Game.nightTimer.IsPlaying);
+            Assert.Equal("Tomate", Game.pizzaStreamController.queue.CurrentRecipe.ID);
+            Assert.Equal(0, Game.scoreMoney);
             Assert.Empty(FrameLoop.Exceptions);
         }
 
@@ -336,6 +344,24 @@ namespace Game.Tests
             }
             Assert.Empty(FrameLoop.Exceptions);
         }
+
+        [Fact]
+        public void FromTheFourthNight_EndNightScreen_ShowsTheMissionPanel()
+        {
+            Player.ContinueToNextLevel();
+            Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            NightScene.PlayNight();
+
+            EndNightScreenController screen = NightScene.EndNight;
+            Assert.Equal(3, Player.levelID);
+            Assert.True(screen.missions.activeSelf);
+            MissionController panel = screen.missions.GetComponent<MissionController>();
+            Assert.Equal("500", panel.Money.text);
+            ObjetiveDisplay[] objectives = screen.missions.GetComponentsInChildren<ObjetiveDisplay>();
+            Assert.Equal(Player.Mission.Objectives.Select(o => o.GetLabelText(false)), objectives.Select(o => o.label.text));
+            Assert.Empty(FrameLoop.Exceptions);
+        }
     }
 
     /// <summary>
@@ -351,6 +377,8 @@ namespace Game.Tests
         {
             if (scene == InterfaceControllerManager.scene_GamePlay) BuildNight();
             else if (scene == InterfaceControllerManager.scene_EndNight) BuildEndNight();
+            // The main menu's own objects are job 4's; its controller's Awake sets the scene up.
+            else if (scene == InterfaceControllerManager.scene_MainMenu) GameController.SetUp(UI("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster)));
         }
 
         /// <summary>The main menu's start button (levels 0 and 1 skip the power-up window), then frames until the night runs.</summary>
