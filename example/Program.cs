@@ -40,6 +40,9 @@ public static class Program
             return 1;
         }
 
+        // Each scene's controller reaches the game through GameController (SetUp in its Awake);
+        // the scene is empty here, so the example does that reach once to read what was loaded.
+        GameController game = GameController.Instance;
         PlayerDataManager player = PlayerDataManager.Instance;
         Console.WriteLine("Scene loaded: " + SceneManager.GetActiveScene().name);
         Console.WriteLine("Language: " + GlobalConfiguration.Instance.Language);
@@ -47,7 +50,7 @@ public static class Program
         Console.WriteLine("Money: " + player.Money);
         Console.WriteLine("Level: " + player.Nivel);
         Console.WriteLine("Mission " + (player.missionID + 1) + ": " + LanguageManager.Get("MISSION_" + player.Mission.ID));
-        Console.WriteLine("Play time from earlier runs and this one: " + GameController.Instance.GetGameplayTime().ToString("0.00") + " s");
+        Console.WriteLine("Play time from earlier runs and this one: " + game.GetGameplayTime().ToString("0.00") + " s");
 
         Application.Quit();
         return 0;

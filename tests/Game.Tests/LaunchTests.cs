@@ -117,7 +117,7 @@ public class LaunchTests : IDisposable
     [Fact]
     public void PortugueseSystemLanguage_LoadsPtBr()
     {
-        host.Launch(SystemLanguage.Portuguese);
+        host.Launch(SystemLanguage.Portuguese, BuildScenes);
 
         Assert.Equal("pt-br", GlobalConfiguration.Instance.Language);
         Assert.Equal("pt-BR", LanguageManager.Culture.Name);
@@ -129,7 +129,7 @@ public class LaunchTests : IDisposable
     [Fact]
     public void OtherSystemLanguage_FallsBackToEnglish()
     {
-        host.Launch(SystemLanguage.German);
+        host.Launch(SystemLanguage.German, BuildScenes);
 
         Assert.Equal("en-US", GlobalConfiguration.Instance.Language);
         Assert.Equal("Play", LanguageManager.Get("MENU_PLAY"));
@@ -140,7 +140,7 @@ public class LaunchTests : IDisposable
     [InlineData(SystemLanguage.Portuguese)]
     public void EveryTextTheDataNeeds_IsInTheTable_AndTakesItsArguments(SystemLanguage language)
     {
-        host.Launch(language);
+        host.Launch(language, BuildScenes);
         GameConfiguration conf = GameController.Instance.Configuration;
 
         var keys = new List<string>();
@@ -167,7 +167,7 @@ public class LaunchTests : IDisposable
     [Fact]
     public void TheLaunchData_IsConsistent()
     {
-        host.Launch();
+        host.Launch(SystemLanguage.English, BuildScenes);
         GameConfiguration conf = GameController.Instance.Configuration;
 
         // Names the code asks for by name.
@@ -211,7 +211,7 @@ public class LaunchTests : IDisposable
     [Fact]
     public void SaveVersionMigration_PaysOwnedImprovementsOnce()
     {
-        host.Launch();
+        host.Launch(SystemLanguage.English, BuildScenes);
         GameConfiguration conf = GameController.Instance.Configuration;
         PlayerDataManager.Instance.EarnMoney(3000);
         Improvement balcony = conf.Improvements.Find(i => i.ID == "lvl2_balcony");
@@ -225,7 +225,7 @@ public class LaunchTests : IDisposable
         PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
         host.Quit();
 
-        host.Launch();
+        host.Launch(SystemLanguage.English, BuildScenes);
         PlayerDataManager player = PlayerDataManager.Instance;
         Assert.Contains("lvl2_balcony", player.AvailableImprovements);
         Assert.Equal(money + 3000, player.Money);
@@ -233,7 +233,7 @@ public class LaunchTests : IDisposable
         GameController.Instance.Save();
         host.Quit();
 
-        host.Launch();
+        host.Launch(SystemLanguage.English, BuildScenes);
         Assert.Equal(money + 3000, PlayerDataManager.Instance.Money);
         Assert.Null(PlayerDataManager.Instance.UpdateMessage);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
