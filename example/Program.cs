@@ -11,6 +11,15 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        // The device's language, as the system reports it (an argument such as Portuguese).
+        SystemLanguage language;
+        if (args.Length > 0 && Enum.TryParse(args[0], true, out language))
+            Application.systemLanguage = language;
+
+        // What the earlier runs left: the play time the game writes to PlayerPrefs when it quits.
+        bool earlierRun = PlayerPrefs.HasKey("LAST_TIME_FROM_PLAYER");
+        float earlierPlayTime = PlayerPrefs.GetFloat("LAST_TIME_FROM_PLAYER");
+
         // The boot scene's camera, with its inspector values set before Awake as Unity does.
         GameObject camera = new GameObject("Main Camera");
         camera.SetActive(false);
@@ -46,11 +55,12 @@ public static class Program
         PlayerDataManager player = PlayerDataManager.Instance;
         Console.WriteLine("Scene loaded: " + SceneManager.GetActiveScene().name);
         Console.WriteLine("Language: " + GlobalConfiguration.Instance.Language);
-        Console.WriteLine("Saved player found: " + (PlayerPrefs.HasKey(GlobalConfiguration.LocalSaveDateKey) ? "yes" : "no, a new player"));
+        Console.WriteLine("PlayerPrefs of an earlier run: " + (earlierRun ? "found, play time so far " + earlierPlayTime.ToString("0.00") + " s" : "none, the first run"));
+        Console.WriteLine("Player: " + (PlayerPrefs.HasKey(GlobalConfiguration.LocalSaveDateKey) ? "loaded from the save" : "new (the game saves the player from the main menu on)"));
         Console.WriteLine("Money: " + player.Money);
         Console.WriteLine("Level: " + player.Nivel);
         Console.WriteLine("Mission " + (player.missionID + 1) + ": " + LanguageManager.Get("MISSION_" + player.Mission.ID));
-        Console.WriteLine("Play time from earlier runs and this one: " + game.GetGameplayTime().ToString("0.00") + " s");
+        Console.WriteLine("Play time with this run: " + game.GetGameplayTime().ToString("0.00") + " s");
 
         Application.Quit();
         return 0;
