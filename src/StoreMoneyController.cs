@@ -21,6 +21,7 @@ public class StoreMoneyController : MonoBehaviour {
     void Awake () {
         GameController.SetUp(this.canvas);
         this.purchaser = GetComponent<Purchaser>();
+        this.buildNodes();
     }
 
     // Update is called once per frame
@@ -33,7 +34,6 @@ public class StoreMoneyController : MonoBehaviour {
     // Use this for initialization
     void Start () {
         this.UpdateMoneyValue();
-        this.buildNodes();
 
     }
 
