@@ -315,7 +315,7 @@ namespace Evnenix.Common.Social
 			IsBusy = true;
 			
 			ServerResult = null;
-			PlayGamesPlatform.Instance.LoadScores("CgkIvdSq4t8LEAIQAQ", LeaderboardStart.TopScores, 3, LeaderboardCollection.Public, 
+			PlayGamesPlatform.Instance.LoadScores(leaderboardID, LeaderboardStart.TopScores, 3, LeaderboardCollection.Public, 
 			                                      LeaderboardTimeSpan.AllTime,
 				(LeaderboardScoreData data) => {
 					if (data.Valid)
