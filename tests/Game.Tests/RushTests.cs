@@ -64,27 +64,139 @@ public class RushTests : IDisposable
         // The level's new ingredient is shown, then the first order arrives.
         RushScene.UnlockIngredients(rush);
         Assert.Contains("Bacon", rush.AvailableIngredientsName);
-        Assert.True(FrameLoop.RunUntil(() => RushScene.Queue.CurrentRecipe != null, 10f), "no order" + Errors());
+        RushScene.WaitForOrder();
 
+        // One pizza made and baked, with the clock run down a while: its points, and its
+        // ingredients' seconds on the clock.
+        FrameLoop.Run(10f);
+        RushScene.WaitForOrder();
         Recipe order = RushScene.Queue.CurrentRecipe;
         int bonus = game.bonusBar.Value;
         RushScene.MakePizza(order);
         RushScene.SwipeIntoOven();
-        Assert.True(FrameLoop.RunUntil(() => game.scoreXP > 0, 10f), "no score" + Errors());
+        float clock = 0;
+        Assert.True(FrameLoop.RunUntil(() => { if (game.scoreXP > 0) return true; clock = game.nightTimer.SpriteOverlay.fillAmount; return false; }, 10f), "no score" + Errors());
+        FrameLoop.Step(0.02f);
         int score = game.scoreXP;
         Assert.True(score >= order.ScoreXp * bonus, score + " < " + order.ScoreXp * bonus);
+        float added = order.IngredientsName.Count * rush.RushConfiguration.AmountTimePizzaPerIngredient / rush.RushConfiguration.InitialTimeDuration;
+        Assert.InRange(game.nightTimer.SpriteOverlay.fillAmount, clock + added - 0.003f, clock + added + 0.001f);
 
         // The night clock runs out: game over, then the lobby with the score.
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOverRush
-            && !InterfaceControllerManager.Instance.isLoading, 200f), "no game over" + Errors());
-        FrameLoop.Run(5f);
+        RushScene.WaitForGameOver();
         lobby = RushScene.Lobby;
         Assert.Equal(score.ToString(), lobby.lbl_Score.text);
         Assert.Equal(LanguageManager.Get("MENU_PLAY_AGAIN"), lobby.lbl_Play.text);
         Assert.Equal(score, PlayerDataManager.Instance.BestScore);
         Assert.Equal(score, PlayGamesPlatform.Scores[Board]["local-player"]);
-        RankingNode first = Assert.Single(lobby.RankingContent.GetComponentsInChildren<RankingNode>().Where(n => n.score.text == score.ToString()));
+        RankingNode first = Assert.Single(lobby.RankingContent.GetComponentsInChildren<RankingNode>());
         Assert.Equal("1. Player", first.nameText.text);
+        Assert.Equal(score.ToString(), first.score.text);
+        Assert.True(Errors() == "", Errors());
+    }
+
+    /// <summary>Every order of the first level served: the second level brings its ingredients, recipes and pace.</summary>
+    [Fact]
+    public void FirstLevelServed_SecondLevelUnlocksItsIngredientsAndRecipes()
+    {
+        PizzaRushController rush = RushScene.StartRush();
+        LevelRush second = rush.RushConfiguration.Levels[1];
+
+        for (int served = 0; rush._currentLevel == 0; served++)
+        {
+            Assert.True(served < rush.RushConfiguration.Levels[0].TotalRecipes, "still on the first level after " + served + " orders");
+            RushScene.WaitForOrder();
+            RushScene.MakePizza(RushScene.Queue.CurrentRecipe);
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance.ovenController.IsEmpty(), 10f), "oven busy" + Errors());
+            RushScene.SwipeIntoOven();
+        }
+
+        Assert.Equal(LanguageManager.Get("GAMEPLAY_LEVELRUSHUP", 2), rush.LevelUpText.text);
+        Assert.Equal(LanguageManager.Get("GAME_LEVELNUM_PREFIXRESUME", 2), GamePlayController.Instance.NivelText.text);
+        Assert.Equal(second.SpeedFactor, GamePlayController.Instance.nightTimer.SpeedFactor);
+        Assert.All(second.UnlockIngredients, i => Assert.Contains(i, rush.AvailableIngredientsName));
+        Assert.Equal(new[] { "Tomate", "Bacon", "Marguerita", "Calabresa" }, rush.AvailableRecipes.Select(r => r.ID).ToArray());
+
+        // The unlock box shows the three new ingredients, then the level's orders come.
+        Assert.True(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 5f), "no unlock box" + Errors());
+        PizzaConfiguration pizzas = GameController.Instance.Configuration.Pizzas;
+        Assert.True(FrameLoop.RunUntil(() => second.UnlockIngredients.All(i => rush.IngredientsUnlock.GetComponentsInChildren<Image>().Any(im => im.sprite == pizzas.FindIngredient(i).MenuIcon)), 5f),
+            "the new ingredients are not shown");
+        Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays" + Errors());
+        RushScene.WaitForOrder();
+        Assert.True(GamePlayController.Instance.IsRunning);
+        Assert.True(Errors() == "", Errors());
+    }
+
+    /// <summary>A full bonus bar in a rush drops a gift: the rush waits until it is taken, then the power-up fills a free slot.</summary>
+    [Fact]
+    public void FullBonusBar_GiftPausesTheRush_TakenPowerUpFillsAFreeSlot()
+    {
+        PizzaRushController rush = RushScene.StartRush();
+        GamePlayController game = GamePlayController.Instance;
+        PowerUpSlot free = game.powerUpController.Slots[rush.InitialPowerUps.Count];
+        Assert.True(free.IsEmpty);
+
+        // Ingredients dropped in the order's sequence, faster than the bar drains, up to its top.
+        for (int i = 0; i < 100 && rush.GetComponentInChildren<Gift>() == null; i++)
+            game.bonusBar.CountCombo();
+
+        Gift gift = rush.GetComponentInChildren<Gift>();
+        Assert.NotNull(gift);
+        Assert.False(game.IsRunning);
+        FrameLoop.Run(1.5f);
+        Assert.False(game.IsRunning);
+
+        gift.GetItens();
+        FrameLoop.Run(3f);
+
+        Assert.True(gift == null);
+        Assert.True(game.IsRunning);
+        Assert.False(free.IsEmpty);
+        Assert.Equal(rush.InitialPowerUps.Count + 1, game.levelPowers.Count);
+        Assert.Contains(game.levelPowers.Last(), rush.AvailablePowerUps);
+        Assert.True(Errors() == "", Errors());
+    }
+
+    /// <summary>Sign-in refused: the lobby offers the login button and loads no leaderboard.</summary>
+    [Fact]
+    public void SignInRefused_LobbyOffersLogin_AndNoLeaderboard()
+    {
+        PlayGamesPlatform.SignInAllowed = false;
+        RushScene.StartMenu.startPizzaRush();
+        RushScene.WaitFor(InterfaceControllerManager.scene_GameOverRush);
+        FrameLoop.Run(3f);
+
+        GameOverRushController lobby = RushScene.Lobby;
+        Assert.True(lobby.LoginButton.gameObject.activeSelf);
+        Assert.True(lobby.Loader.activeSelf);
+        Assert.Empty(lobby.RankingContent.GetComponentsInChildren<RankingNode>());
+        Assert.True(Errors() == "", Errors());
+    }
+
+    /// <summary>
+    /// A round under the best score: the best stays (screen, save, leaderboard); leaving after a round
+    /// plays the full ad, and a finished one is counted.
+    /// </summary>
+    [Fact]
+    public void RoundBelowTheBestScore_BestKept_AdOnLeavingCounted()
+    {
+        PlayerDataManager.Instance.BestScore = 500;
+        PlayGamesPlatform.Scores[Board] = new Dictionary<string, long> { { "local-player", 500 } };
+        RushScene.StartRush();
+        RushScene.WaitForGameOver();
+
+        GameOverRushController lobby = RushScene.Lobby;
+        Assert.Equal("0", lobby.lbl_Score.text);
+        Assert.False(lobby.blk_recordBig.gameObject.activeSelf);
+        Assert.Equal(500, PlayerDataManager.Instance.BestScore);
+        Assert.Equal(500, PlayGamesPlatform.Scores[Board]["local-player"]);
+        Assert.Equal("500", Assert.Single(lobby.RankingContent.GetComponentsInChildren<RankingNode>()).score.text);
+
+        lobby.Cancel();
+        RushScene.WaitFor("StartMenu");
+        Assert.Equal(new[] { "video" }, Advertisement.Shown.ToArray());
+        Assert.Equal(1, PlayerDataManager.Instance.RushFullAdsWatched);
         Assert.True(Errors() == "", Errors());
     }
 
@@ -121,11 +233,38 @@ public class RushTests : IDisposable
                 scene + " not loaded; active: " + SceneManager.GetActiveScene().name + Errors());
         }
 
+        /// <summary>From the start menu through the lobby into a running rush, its first ingredients unlocked.</summary>
+        public static PizzaRushController StartRush()
+        {
+            StartMenu.startPizzaRush();
+            WaitFor(InterfaceControllerManager.scene_GameOverRush);
+            FrameLoop.Run(1f);
+            Lobby.PlayAgain();
+            WaitFor(InterfaceControllerManager.scene_GamePlay);
+            PizzaRushController rush = GamePlayController.Instance.RushController;
+            UnlockIngredients(rush);
+            WaitForOrder();
+            return rush;
+        }
+
+        public static void WaitForOrder()
+        {
+            Assert.True(FrameLoop.RunUntil(() => Queue.CurrentRecipe != null && !Pizza.IsBusy, 10f), "no order" + Errors());
+        }
+
+        /// <summary>The night clock runs out: the game over, then the lobby with the round's score.</summary>
+        public static void WaitForGameOver()
+        {
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOverRush
+                && !InterfaceControllerManager.Instance.isLoading, 300f), "no game over" + Errors());
+            FrameLoop.Run(5f);
+        }
+
         /// <summary>The stage-up banner, then the unlock box's animation, until the orders run.</summary>
         public static void UnlockIngredients(PizzaRushController rush)
         {
             Assert.True(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 5f), "no unlock box" + Errors());
-            Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays " + rush.IngredientsUnlock.transform.childCount + " " + rush.IngredientsUnlock.GetComponent<CanvasGroup>().alpha + " " + ((RectTransform)rush.IngredientsUnlock.transform).anchoredPosition + Errors());
+            Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays" + Errors());
         }
 
         /// <summary>Each ingredient of the order: a tap on its closet slot, then a flick toward the pizza.</summary>
@@ -436,6 +575,7 @@ public class RushTests : IDisposable
         static GameObject RushPrefab()
         {
             GameObject go = UI("PizzaRushController", Holder());
+            ((RectTransform)go.transform).sizeDelta = new Vector2(1080, 1920);
             PizzaRushController rush = go.AddComponent<PizzaRushController>();
             rush.RushConfiguration = Resources.Load<PizzaRushConfiguration>("PizzaRushConfiguration");
             rush.ForceTutorial = false;
