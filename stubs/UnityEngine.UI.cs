@@ -137,6 +137,8 @@ namespace UnityEngine.UI
     using UnityEngine.EventSystems;
     using UnityEngine.Events;
 
+    // As Unity: a Graphic needs a RectTransform, so adding one turns the object's Transform into it.
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         static Material s_DefaultGraphicMaterial;

@@ -1,0 +1,282 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Job 9, the ingredients shop (scene UseSkillPointsMenu, GetItensController): unlock an
+/// ingredient with cooking points, its recipes become available, recipe cards; buy power-ups
+/// with coins.
+/// </summary>
+public class IngredientsShopTests : IDisposable
+{
+    readonly GameHost host = new GameHost();
+    GetItensController shop;
+
+    public void Dispose() { host.Dispose(); }
+
+    /// <summary>Launch, then the main menu's shop button; returns when the shop is on screen.</summary>
+    void OpenShop()
+    {
+        host.Launch(SystemLanguage.English, Build);
+        EnterShop();
+    }
+
+    void EnterShop()
+    {
+        ShopScene.Menu().buyStore();
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_UseMoneyMenu
+            && !InterfaceControllerManager.Instance.isLoading, 10f), "shop not loaded" + GameHost.Errors());
+        FrameLoop.Run(1f);
+    }
+
+    void Build(string scene)
+    {
+        if (scene == InterfaceControllerManager.scene_UseMoneyMenu) shop = ShopScene.BuildShop();
+        else ShopScene.MenuCanvas();
+    }
+
+    IngredientsNode Node(string name)
+    {
+        return shop.IngredientsScrollPlane.GetComponentsInChildren<IngredientsNode>().Single(n => n.id.Name == name);
+    }
+
+    static T Window<T>() where T : Component
+    {
+        return InterfaceControllerManager.Instance.currentCanvas.GetComponentsInChildren<T>().SingleOrDefault();
+    }
+
+    [Fact]
+    public void UnlockAnIngredient_SpendsCookingPoints_AndItsRecipesAreOwnedAndSaved()
+    {
+        host.Launch(SystemLanguage.English, Build);
+        PlayerDataManager.Instance.EarnCoockingPoints(1);
+        EnterShop();
+
+        GameConfiguration conf = GameController.Instance.Configuration;
+        Assert.Equal(conf.Pizzas.Ingredients.Count, shop.IngredientsScrollPlane.transform.childCount);
+        Assert.Equal(conf.PowerUps.Count, shop.PowerUpsScrollPlane.transform.childCount);
+        Assert.Equal(conf.Pizzas.Recipes.Count, shop.RecipesCoverFlowPlane.transform.childCount);
+        Assert.Equal("1", shop.lblCookingPoints.text);
+        Assert.Equal("1,000", shop.lblMoney.text);
+        IngredientsNode bacon = Node("Bacon");
+        Assert.Equal("Bacon", bacon.title.text);
+        Assert.False(bacon.isAvaiable);
+        Assert.False(bacon.locked.activeSelf);
+        Assert.Equal("1", bacon.price.text);
+        Assert.True(Node("Tomate").isAvaiable);
+
+        // The card opens with the recipes that use it; buying closes it and reloads the shop.
+        bacon.DoClick();
+        FrameLoop.Run(1f);
+        popupIngredient popup = Window<popupIngredient>();
+        Assert.Equal(new[] { "Bacon", "Portuguesa" }, popup.contentRecipes.GetComponentsInChildren<RecipeNode>().Select(r => r.id.ID).ToArray());
+        Assert.Equal(LanguageManager.Get("POPUP_INGREDIENT_DESC_CANBUY"), popup.Desc.text);
+        popup.confirmForm();
+        // The reloaded shop shows the queued "new recipe" notification.
+        Assert.True(FrameLoop.RunUntil(() => Window<notificationAlert>() != null, 10f), "shop not reloaded" + GameHost.Errors());
+        Assert.Equal(LanguageManager.Get("NOTIFICATION_UNLOCKRECIPES"), Window<notificationAlert>().label.text);
+        Assert.True(FrameLoop.RunUntil(() => !InterfaceControllerManager.Instance.isLoading, 10f));
+        FrameLoop.Run(1f);
+
+        PlayerDataManager player = PlayerDataManager.Instance;
+        Assert.Equal(0, player.CoockingPoints);
+        Assert.Equal("0", shop.lblCookingPoints.text);
+        Assert.Contains("Bacon", player.AvailableIngredientsName);
+        Assert.Contains(player.AvailableRecipes, r => r.ID == "Bacon");
+        Assert.True(Node("Bacon").isAvaiable);
+        Assert.False(Node("Bacon").price.gameObject.activeSelf);
+        RecipeNode card = shop.RecipesCoverFlowPlane.GetComponentsInChildren<RecipeNode>(true).Single(r => r.id.ID == "Bacon");
+        Assert.False(card.locked.activeSelf);
+
+        // The main menu saves when the player gets back to it; the next launch has it all.
+        GameController.Instance.Save();
+        host.Quit();
+        host.Launch(SystemLanguage.English, Build);
+        player = PlayerDataManager.Instance;
+        Assert.Equal(0, player.CoockingPoints);
+        Assert.Contains("Bacon", player.AvailableIngredientsName);
+        Assert.Contains(player.AvailableRecipes, r => r.ID == "Bacon");
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    [Fact]
+    public void BuyAPowerUpWithCoins_CoinsSpent_AndItIsOwned()
+    {
+        OpenShop();
+        PowerUp doubleMoney = GameController.Instance.Configuration.PowerUps.Find(p => p.ID == "DoubleMoney");
+        PowerUpNode node = shop.PowerUpsScrollPlane.GetComponentsInChildren<PowerUpNode>().Single(n => n.id == doubleMoney);
+        Assert.False(node.amountDisplay.activeSelf);
+        Assert.Equal("400", node.price.text);
+
+        node.DoClick();
+        FrameLoop.Run(1f);
+        popupPowerUp popup = Window<popupPowerUp>();
+        Assert.Equal(LanguageManager.Get("POWERUP_DoubleMoney"), popup.Name.text);
+        popup.confirmForm();
+        // A second tap during the flash buys nothing; after it, it buys again.
+        popup.confirmForm();
+        FrameLoop.Run(1f);
+        popup.confirmForm();
+        FrameLoop.Run(1f);
+
+        PlayerDataManager player = PlayerDataManager.Instance;
+        Assert.Equal(1000 - 2 * 400, player.Money);
+        Assert.Equal(2, player.AvailablePowerUpsIds.Count(id => id == "DoubleMoney"));
+        Assert.True(node.amountDisplay.activeSelf);
+        Assert.Equal("2", node.amount.text);
+        Assert.Equal(LanguageManager.Get("POPUP_POWERUP_DESC", 2), popup.Desc.text);
+        Assert.Equal("200", shop.lblMoney.text);
+
+        // Not enough coins: the no-money alert, nothing spent, the popup closes.
+        popup.confirmForm();
+        FrameLoop.Run(2f);
+        Assert.Equal(200, player.Money);
+        Assert.Equal(2, player.AvailablePowerUpsIds.Count(id => id == "DoubleMoney"));
+        Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEYPOWERUP"), Window<windowAlert>().label.text);
+        Assert.Null(Window<popupPowerUp>());
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>
+    /// Without the level the popup stays open behind a level alert; with the level but without the
+    /// points the unlock fails with its alert. Nothing is spent or owned either way.
+    /// </summary>
+    [Theory]
+    [InlineData("Cebola", 5, "ERROR_LEVEL")]
+    [InlineData("Bacon", 0, "ERROR_NOTENOUGHTCOOCKINGPOINTS")]
+    public void UnlockRefused_NothingSpentNorOwned(string ingredient, int points, string alertKey)
+    {
+        host.Launch(SystemLanguage.English, Build);
+        PlayerDataManager.Instance.EarnCoockingPoints(points);
+        EnterShop();
+        IngredientsNode node = Node(ingredient);
+
+        node.DoClick();
+        FrameLoop.Run(1f);
+        Window<popupIngredient>().confirmForm();
+        FrameLoop.Run(2f);
+
+        Ingredient ing = node.id;
+        Assert.Equal(LanguageManager.Get(alertKey, ing.RequestNivel), Window<windowAlert>().label.text);
+        Assert.Equal(points, PlayerDataManager.Instance.CoockingPoints);
+        Assert.DoesNotContain(ingredient, PlayerDataManager.Instance.AvailableIngredientsName);
+        Assert.Same(node, Node(ingredient));
+        Assert.Equal(alertKey == "ERROR_LEVEL", Window<popupIngredient>() != null);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+}
+
+/// <summary>
+/// The UseSkillPointsMenu scene's objects as the scene holds them, and a menu canvas for the scenes
+/// the shop is entered from.
+/// </summary>
+static class ShopScene
+{
+    /// <summary>What a menu scene's controller does in Awake: its canvas set up with the game.</summary>
+    public static GameObject MenuCanvas()
+    {
+        GameObject canvas = Canvas();
+        GameController.SetUp(canvas);
+        return canvas;
+    }
+
+    /// <summary>The main menu's controller, only for its buttons (its scene setup does not run).</summary>
+    public static MainMenuController Menu()
+    {
+        GameObject go = new GameObject("MainMenu");
+        go.SetActive(false);
+        return go.AddComponent<MainMenuController>();
+    }
+
+    public static GameObject Canvas()
+    {
+        GameObject canvas = UI("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
+        canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
+        return canvas;
+    }
+
+    public static GetItensController BuildShop()
+    {
+        GameObject canvas = Canvas();
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+
+        GameObject root = new GameObject("GetItensController");
+        root.SetActive(false);
+        GetItensController shop = root.AddComponent<GetItensController>();
+        shop.canvas = canvas;
+        shop.lblCookingPoints = UI("CookingPoints", canvas, typeof(Text)).GetComponent<Text>();
+        shop.lblMoney = UI("Money", canvas, typeof(Text)).GetComponent<Text>();
+        shop.lblLevel = UI("Level", canvas, typeof(Text)).GetComponent<Text>();
+        shop.GetMoreCoins = UI("GetMoreCoins", canvas, typeof(Image), typeof(Button)).GetComponent<Button>();
+
+        GameObject ingredients = UI("Ingredients", canvas, typeof(ScrollRect));
+        ingredients.GetComponent<RectTransform>().sizeDelta = new Vector2(1168, 400);
+        shop.IngredientsScrollPlane = UI("Content", ingredients);
+        ingredients.GetComponent<ScrollRect>().content = shop.IngredientsScrollPlane.GetComponent<RectTransform>();
+        shop.IngredientsScrollContainer = ingredients.AddComponent<ScrollRectCenter>();
+        shop.PowerUpsScrollPlane = UI("Content", UI("PowerUps", canvas));
+
+        GameObject recipes = UI("Recipes", canvas, typeof(ScrollRect));
+        recipes.GetComponent<RectTransform>().sizeDelta = new Vector2(1200, 500);
+        shop.RecipesCoverFlowPlane = UI("Content", recipes);
+        recipes.GetComponent<ScrollRect>().content = shop.RecipesCoverFlowPlane.GetComponent<RectTransform>();
+        shop.recipesCarousel = recipes.AddComponent<ScrollRectCarousel>();
+        shop.recipesCarousel.Radius = 1000;
+
+        shop.preFabIngredients = IngredientNode(prefabs);
+        shop.preFabIngredientsTutorial = IngredientNode(prefabs);
+        shop.preFabPowerUps = PowerUpNode(prefabs);
+        shop.preFabRecipes = Resources.Load("Alerts/RecipeNode") as GameObject;
+        shop.Overlay = Overlay(prefabs);
+
+        root.SetActive(true);
+        return shop;
+    }
+
+    static GameObject IngredientNode(GameObject parent)
+    {
+        GameObject go = UI("IngredientNode", parent, typeof(Image), typeof(Button), typeof(CanvasGroup));
+        IngredientsNode node = go.AddComponent<IngredientsNode>();
+        node.title = UI("Title", go, typeof(Text)).GetComponent<Text>();
+        node.price = UI("Price", go, typeof(Text)).GetComponent<Text>();
+        node.icon = UI("Icon", go, typeof(Image)).GetComponent<Image>();
+        node.locked = UI("Locked", go, typeof(Image));
+        node.level = UI("Level", node.locked, typeof(Text)).GetComponent<Text>();
+        return go;
+    }
+
+    static GameObject PowerUpNode(GameObject parent)
+    {
+        GameObject go = UI("PowerUpNode", parent, typeof(Image), typeof(Button));
+        PowerUpNode node = go.AddComponent<PowerUpNode>();
+        node.title = UI("Title", go, typeof(Text)).GetComponent<Text>();
+        node.icon = UI("Icon", go, typeof(Image)).GetComponent<Image>();
+        node.amountDisplay = UI("AmountDisplay", go, typeof(Image));
+        node.amount = UI("Amount", node.amountDisplay, typeof(Text)).GetComponent<Text>();
+        node.price = UI("Price", go, typeof(Text)).GetComponent<Text>();
+        node.amountFactor = UI("Factor", go, typeof(Text)).GetComponent<Text>();
+        return go;
+    }
+
+    static GameObject Overlay(GameObject parent)
+    {
+        GameObject go = UI("Overlay", parent, typeof(Image), typeof(CanvasGroup));
+        OverlayTutorial overlay = go.AddComponent<OverlayTutorial>();
+        overlay.textMessage = UI("Message", go, typeof(Text)).GetComponent<Text>();
+        overlay.referenceToObject = UI("Reference", go);
+        return go;
+    }
+
+    public static GameObject UI(string name, GameObject parent, params Type[] components)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        foreach (Type t in components) go.AddComponent(t);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+}
