@@ -90,6 +90,7 @@ public class IngredientsShopTests : IDisposable
         Assert.False(Node("Bacon").price.gameObject.activeSelf);
         RecipeNode card = shop.RecipesCoverFlowPlane.GetComponentsInChildren<RecipeNode>(true).Single(r => r.id.ID == "Bacon");
         Assert.False(card.locked.activeSelf);
+        Assert.Empty(LanguageManager.NotFoundedKeys);
 
         // The main menu saves when the player gets back to it; the next launch has it all.
         GameController.Instance.Save();
