@@ -1,0 +1,303 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// A fresh launch for the alert and promo tests: the engine loop, a private PlayerPrefs folder,
+/// the game's statics, and a menu scene's canvas with GameController set up on it.
+/// </summary>
+internal static class AlertScene
+{
+    public static GameObject Canvas;
+
+    public static GameObject Launch()
+    {
+        FrameLoop.Reset("MainMenu");
+        FrameLoop.Exceptions.Clear();
+        SceneManager.sceneBuilder = null;
+        string dir = Path.Combine(Path.GetTempPath(), "pizza-g2-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Environment.SetEnvironmentVariable("PIZZA_PREFS_DIR", dir);
+        Advertisement.Reset();
+        Advertisement.Initialize("test");
+        UnityEngine.Random.InitState(7);
+
+        SetStatic(typeof(GameController), "isBuilt", false);
+        SetStatic(typeof(GameController), "instance", null);
+        SetStatic(typeof(InterfaceControllerManager), "instance", null);
+        SetStatic(typeof(NotificationController), "instance", null);
+        SetStatic(typeof(PlayerDataManager), "instance", null);
+        SetStatic(typeof(GlobalConfiguration), "instance", null);
+        SaveManager.Clear();
+
+        Canvas = MakeCanvas();
+        GameController.SetUp(Canvas);
+        FrameLoop.Step();
+        return Canvas;
+    }
+
+    public static GameObject MakeCanvas()
+    {
+        GameObject canvas = new GameObject("Canvas");
+        RectTransform rect = canvas.AddComponent<RectTransform>();
+        rect.sizeDelta = new Vector2(1080, 1920);
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<GraphicRaycaster>();
+        return canvas;
+    }
+
+    public static T[] Open<T>(GameObject canvas = null) where T : Component
+    {
+        return (canvas ?? Canvas).GetComponentsInChildren<T>();
+    }
+
+    public static void SetStatic(Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
+    }
+
+    public static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+}
+
+/// <summary>Stands for an opener that wants to hear when a window closes.</summary>
+public class CloseListener : MonoBehaviour
+{
+    public int closed;
+    void OnClosePopUpOptions() { closed++; }
+}
+
+public class AlertTests
+{
+    static GameConfiguration Config { get { return GameController.Instance.Configuration; } }
+
+    /// <summary>Meets the first mission's objectives (mission money, level 2, Bacon bought).</summary>
+    static void CompleteFirstMission(PlayerDataManager pdm)
+    {
+        pdm.EarnMoney(300, true);
+        pdm._SetNivel(2);
+        pdm.EnableIngredients(Config.Pizzas.Ingredients.First(i => i.Name == "Bacon"), Config);
+    }
+
+    [Fact]
+    public void CompletedMissionOpensItsWindowAndClosingItPlaysTheCutsceneThenTheNextMission()
+    {
+        AlertScene.Launch();
+        PlayerDataManager pdm = PlayerDataManager.Instance;
+        Mission first = Config.Missions[0];
+        int moneyBefore = pdm.Money;
+        CompleteFirstMission(pdm);
+
+        // What the main menu does on arrival.
+        Assert.True(pdm.CheckCompletedMission(Config));
+        // Notifications queued before it (new recipes from Bacon) show first, one after another.
+        NotificationController.Instance.RequestAllQueueNotification();
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowMission>().Length == 1, 15f));
+
+        windowMission window = Assert.Single(AlertScene.Open<windowMission>());
+        Assert.Equal(first.Money.ToString(), window.price.GetComponent<Text>().text);
+        Assert.Equal(first.Objectives.Count, window.window.GetComponentsInChildren<ObjetiveDisplay>().Length);
+        Assert.Equal(moneyBefore + 300 + first.Money, pdm.Money);
+        Assert.Equal(PlayerDataManager.MissionState.PlayingCutscene, pdm.StateOfMission);
+
+        // A later visit neither completes the mission again nor pays again.
+        Assert.False(pdm.CheckCompletedMission(Config));
+        Assert.Equal(moneyBefore + 300 + first.Money, pdm.Money);
+
+        // The cutscene scene, as the host builds it.
+        CutSceneController cutscene = null;
+        SceneManager.sceneBuilder = name =>
+        {
+            if (name != first.Cutscene) return;
+            GameObject go = new GameObject("CutScene");
+            go.SetActive(false);
+            cutscene = go.AddComponent<CutSceneController>();
+            cutscene.Canvas = AlertScene.MakeCanvas();
+            go.SetActive(true);
+        };
+
+        window.confirmForm();
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == first.Cutscene, 10f));
+        Assert.NotNull(cutscene);
+        Assert.True(FrameLoop.RunUntil(() => !InterfaceControllerManager.Instance.isLoading, 10f));
+
+        // The cutscene's play button: the next mission is requested and the player is told so.
+        cutscene.PlayLevel();
+        windowAlert alert = Assert.Single(AlertScene.Open<windowAlert>(cutscene.Canvas));
+        Assert.Equal(LanguageManager.Get("ALERT_NEXTMISSION"), alert.label.text);
+        Assert.Equal(1, pdm.missionID);
+        Assert.Equal(PlayerDataManager.MissionState.WaitingForTimer, pdm.StateOfMission);
+
+        alert.confirmForm();
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu, 10f));
+        Assert.Empty(FrameLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TwoQueuedNotificationsShowOneAfterTheOther()
+    {
+        GameObject canvas = AlertScene.Launch();
+        NotificationController.Instance.AddNotification("FIRST", "first message", Notification.TypeOf.alert);
+        NotificationController.Instance.AddNotification("SECOND", "second message", Notification.TypeOf.alert);
+
+        NotificationController.Instance.RequestAllQueueNotification();
+        notificationAlert shown = Assert.Single(AlertScene.Open<notificationAlert>());
+        Assert.Equal("first message", shown.label.text);
+        Assert.Single(PlayerDataManager.Instance.Notifications);
+
+        FrameLoop.Run(1.5f);
+        Assert.Equal("first message", Assert.Single(AlertScene.Open<notificationAlert>()).label.text);
+
+        // The first one fades out after about 3 s, and the second one takes its place.
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<notificationAlert>().Any(n => n.label.text == "second message"), 5f));
+        Assert.Single(AlertScene.Open<notificationAlert>());
+        Assert.Empty(PlayerDataManager.Instance.Notifications);
+
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<notificationAlert>().Length == 0, 5f));
+        Assert.Equal(0, canvas.transform.childCount);
+        Assert.Empty(FrameLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LatestNotificationShowsAloneAndLeavesTheRestQueued()
+    {
+        AlertScene.Launch();
+        NotificationController.Instance.AddNotification("OLD", "old message", Notification.TypeOf.alert);
+        NotificationController.Instance.AddNotification("NEW", "new message", Notification.TypeOf.alert, true);
+
+        Assert.Equal("new message", Assert.Single(AlertScene.Open<notificationAlert>()).label.text);
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<notificationAlert>().Length == 0, 5f));
+        FrameLoop.Run(1f);
+
+        Assert.Empty(AlertScene.Open<notificationAlert>());
+        Assert.Equal("OLD", Assert.Single(PlayerDataManager.Instance.Notifications).ID);
+    }
+
+    [Fact]
+    public void UnknownMissionInTheQueueIsSkippedAndTheQueueGoesOn()
+    {
+        AlertScene.Launch();
+        NotificationController.Instance.AddNotification("NOTIFICATION_UNLOCKMISSION_GONE", "NO_SUCH_MISSION", Notification.TypeOf.missionCompleted);
+        NotificationController.Instance.AddNotification("NEXT", "next message", Notification.TypeOf.alert);
+
+        NotificationController.Instance.RequestAllQueueNotification();
+        FrameLoop.Step();
+
+        Assert.Empty(AlertScene.Open<windowMission>());
+        Assert.Equal("next message", Assert.Single(AlertScene.Open<notificationAlert>()).label.text);
+        Assert.Equal(InterfaceControllerManager.scene_MainMenu, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void NotificationsQueuedBehindTheMissionWaitForTheNextScene()
+    {
+        AlertScene.Launch();
+        PlayerDataManager pdm = PlayerDataManager.Instance;
+        CompleteFirstMission(pdm);
+        Assert.True(pdm.CheckCompletedMission(Config));
+        NotificationController.Instance.AddNotification("LATER", "later message", Notification.TypeOf.alert);
+
+        NotificationController.Instance.RequestAllQueueNotification();
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowMission>().Length == 1, 15f));
+        Assert.Single(AlertScene.Open<windowMission>()).confirmForm();
+        Assert.True(FrameLoop.RunUntil(() => InterfaceControllerManager.Instance.isLoading, 5f));
+        FrameLoop.Run(0.5f);
+
+        Assert.Empty(AlertScene.Open<notificationAlert>());
+        Assert.Equal("LATER", Assert.Single(pdm.Notifications).ID);
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == Config.Missions[0].Cutscene, 10f));
+    }
+
+    [Fact]
+    public void BuyingWithoutCoinsShowsTheNoMoneyAlert()
+    {
+        AlertScene.Launch();
+        PlayerDataManager pdm = PlayerDataManager.Instance;
+        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0);
+        pdm.SpendMoney(pdm.Money);
+
+        Assert.False(GameController.Instance.unlockImprovement(improvement));
+
+        windowAlert alert = Assert.Single(AlertScene.Open<windowAlert>());
+        Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEY"), alert.label.text);
+        Assert.Equal(LanguageManager.Get("GUEST_CONFIRMATION"), alert.button.text);
+        Assert.Equal(0, pdm.Money);
+        Assert.False(improvement.IsActive);
+
+        // The OK button closes it: it slides out, fades and is gone after about 0.8 s.
+        FrameLoop.Run(1f);
+        alert.confirmForm();
+        FrameLoop.Run(0.5f);
+        Assert.Single(AlertScene.Open<windowAlert>());
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlert>().Length == 0, 2f));
+        Assert.Empty(FrameLoop.Exceptions);
+    }
+
+    [Fact]
+    public void YesNoPromptAnswersItsOpenerAfterClosing()
+    {
+        AlertScene.Launch();
+        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
+        InterfaceControllerManager.Instance.alertController.initImprovementPopUp(improvement, null, null);
+        popupImprovement popup = Assert.Single(AlertScene.Open<popupImprovement>());
+        Assert.Equal(LanguageManager.Get("IMPROVEMENT_" + improvement.ID), popup.Name.text);
+
+        // Buy asks for confirmation; "yes" reaches the popup's callBackAlert, which closes it.
+        popup.confirmForm();
+        windowAlertGuest prompt = Assert.Single(AlertScene.Open<windowAlertGuest>());
+        Assert.Equal(LanguageManager.Get("GUEST_BILLINGCONFIRM"), prompt.label.text);
+        prompt.confirmForm();
+
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlertGuest>().Length == 0 && AlertScene.Open<popupImprovement>().Length == 0, 3f));
+        Assert.Empty(FrameLoop.Exceptions);
+    }
+
+    [Fact]
+    public void OptionsPopupTurnsMusicAndEffectsOffSavesThemAndCallsBackOnClose()
+    {
+        AlertScene.Launch();
+        GameObject opener = new GameObject("GamePlay");
+        CloseListener listener = opener.AddComponent<CloseListener>();
+        PlayerDataManager pdm = PlayerDataManager.Instance;
+        Assert.True(pdm.Music);
+
+        GameObject popupObject = InterfaceControllerManager.Instance.alertController.initOptionPopup(opener, "OnClosePopUpOptions");
+        popupOptions popup = popupObject.GetComponent<popupOptions>();
+        Assert.Same(AlertScene.Canvas.transform, popupObject.transform.parent);
+        Assert.False(popup.MusicOff.activeSelf);
+
+        popup.ToggleMusic();
+        popup.ToggleSoundFx();
+
+        float volume;
+        Assert.True(GameController.Instance.Mixer.MasterMixer.GetFloat("MusicVol", out volume));
+        Assert.Equal(-80f, volume);
+        Assert.True(GameController.Instance.Mixer.MasterMixer.GetFloat("SoundFXVol", out volume));
+        Assert.Equal(-80f, volume);
+        Assert.True(popup.MusicOff.activeSelf);
+        Assert.True(popup.SoundFxOff.activeSelf);
+
+        // The choice is in the save: a fresh load reads music off.
+        SaveManager.Clear();
+        SaveManager.InitializeFromPlayerPrefs(GlobalConfiguration.SavePrefix);
+        Assert.False(SaveManager.GetBool(GlobalConfiguration.SavePrefix + "_MUSIC"));
+
+        popup.ToggleMusic();
+        Assert.True(pdm.Music);
+        Assert.True(GameController.Instance.Mixer.MasterMixer.GetFloat("MusicVol", out volume));
+        Assert.Equal(0f, volume);
+
+        popup.confirmForm();
+        Assert.True(FrameLoop.RunUntil(() => listener.closed == 1, 2f));
+        FrameLoop.Step();
+        Assert.Empty(AlertScene.Open<popupOptions>());
+    }
+}
