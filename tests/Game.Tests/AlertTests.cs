@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
@@ -9,32 +7,21 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// A fresh launch for the alert and promo tests: the engine loop, a private PlayerPrefs folder,
-/// the game's statics, and a menu scene's canvas with GameController set up on it.
+/// The scene of the alert and promo tests: a menu scene's canvas with GameController set up on
+/// it, after a fresh start (GameHost: the engine loop, a private PlayerPrefs folder, the game's
+/// statics), with ads ready.
 /// </summary>
 internal static class AlertScene
 {
     public static GameObject Canvas;
 
+    /// <summary>Runs after the GameHost of the test has started a new process.</summary>
     public static GameObject Launch()
     {
-        FrameLoop.Reset("MainMenu");
         FrameLoop.Exceptions.Clear();
-        SceneManager.sceneBuilder = null;
-        string dir = Path.Combine(Path.GetTempPath(), "pizza-g2-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PIZZA_PREFS_DIR", dir);
         Advertisement.Reset();
         Advertisement.Initialize("test");
         UnityEngine.Random.InitState(7);
-
-        SetStatic(typeof(GameController), "isBuilt", false);
-        SetStatic(typeof(GameController), "instance", null);
-        SetStatic(typeof(InterfaceControllerManager), "instance", null);
-        SetStatic(typeof(NotificationController), "instance", null);
-        SetStatic(typeof(PlayerDataManager), "instance", null);
-        SetStatic(typeof(GlobalConfiguration), "instance", null);
-        SaveManager.Clear();
 
         Canvas = MakeCanvas();
         GameController.SetUp(Canvas);
@@ -56,16 +43,6 @@ internal static class AlertScene
     {
         return (canvas ?? Canvas).GetComponentsInChildren<T>();
     }
-
-    public static void SetStatic(Type type, string field, object value)
-    {
-        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
-    }
-
-    public static T Get<T>(object target, string field)
-    {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
 }
 
 /// <summary>Stands for an opener that wants to hear when a window closes.</summary>
@@ -75,8 +52,12 @@ public class CloseListener : MonoBehaviour
     void OnClosePopUpOptions() { closed++; }
 }
 
-public class AlertTests
+public class AlertTests : IDisposable
 {
+    readonly GameHost host = new GameHost();
+
+    public void Dispose() { host.Dispose(); }
+
     static GameConfiguration Config { get { return GameController.Instance.Configuration; } }
 
     /// <summary>Meets the first mission's objectives (mission money, level 2, Bacon bought).</summary>
@@ -193,7 +174,7 @@ public class AlertTests
 
         Assert.Empty(AlertScene.Open<windowMission>());
         Assert.Equal("next message", Assert.Single(AlertScene.Open<notificationAlert>()).label.text);
-        Assert.Equal(InterfaceControllerManager.scene_MainMenu, SceneManager.GetActiveScene().name);
+        Assert.False(InterfaceControllerManager.Instance.isLoading);
     }
 
     [Fact]

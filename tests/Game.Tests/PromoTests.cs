@@ -1,10 +1,15 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-public class PromoTests
+public class PromoTests : IDisposable
 {
+    readonly GameHost host = new GameHost();
+
+    public void Dispose() { host.Dispose(); }
+
     static GameConfiguration Config { get { return GameController.Instance.Configuration; } }
 
     static windowPromo OpenPromo(windowPromo.WindowPromoType type)
