@@ -198,20 +198,38 @@ public class AlertTests : IDisposable
     }
 
     [Fact]
-    public void BuyingWithoutCoinsShowsTheNoMoneyAlert()
+    public void BuyingAnImprovementWithoutCoinsShowsTheNoMoneyAlert()
     {
         AlertScene.Launch();
         PlayerDataManager pdm = PlayerDataManager.Instance;
-        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0);
+        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
         pdm.SpendMoney(pdm.Money);
 
-        Assert.False(GameController.Instance.unlockImprovement(improvement));
+        // The improvements shop row the player taps.
+        GameObject row = new GameObject("ImprovementNode");
+        ImprovementNode node = row.AddComponent<ImprovementNode>();
+        node.id = improvement;
+        node.DoClick();
 
-        windowAlert alert = Assert.Single(AlertScene.Open<windowAlert>());
+        popupImprovement popup = Assert.Single(AlertScene.Open<popupImprovement>());
+        Assert.Equal(LanguageManager.Get("IMPROVEMENT_" + improvement.ID), popup.Name.text);
+
+        // Buy asks for confirmation first; the "yes" goes back through the popup to the row.
+        popup.confirmForm();
+        windowAlertGuest prompt = Assert.Single(AlertScene.Open<windowAlertGuest>());
+        Assert.Equal(LanguageManager.Get("GUEST_BILLINGCONFIRM"), prompt.label.text);
+        Assert.Equal(LanguageManager.Get("GUEST_BUY"), prompt.buttonYES.text);
+        prompt.confirmForm();
+
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlert>().Length == 1, 3f));
+        windowAlert alert = AlertScene.Open<windowAlert>()[0];
         Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEY"), alert.label.text);
         Assert.Equal(LanguageManager.Get("GUEST_CONFIRMATION"), alert.button.text);
+        Assert.Empty(AlertScene.Open<popupImprovement>());
+        Assert.Empty(AlertScene.Open<windowAlertGuest>());
         Assert.Equal(0, pdm.Money);
         Assert.False(improvement.IsActive);
+        Assert.DoesNotContain(improvement.ID, pdm.AvailableImprovements);
 
         // The OK button closes it: it slides out, fades and is gone after about 0.8 s.
         FrameLoop.Run(1f);
@@ -223,21 +241,25 @@ public class AlertTests : IDisposable
     }
 
     [Fact]
-    public void YesNoPromptAnswersItsOpenerAfterClosing()
+    public void CancellingTheBuyPromptBuysNothingAndShowsNoAlert()
     {
         AlertScene.Launch();
-        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
-        InterfaceControllerManager.Instance.alertController.initImprovementPopUp(improvement, null, null);
-        popupImprovement popup = Assert.Single(AlertScene.Open<popupImprovement>());
-        Assert.Equal(LanguageManager.Get("IMPROVEMENT_" + improvement.ID), popup.Name.text);
+        PlayerDataManager pdm = PlayerDataManager.Instance;
+        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.Price <= pdm.Money && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
+        int money = pdm.Money;
 
-        // Buy asks for confirmation; "yes" reaches the popup's callBackAlert, which closes it.
-        popup.confirmForm();
-        windowAlertGuest prompt = Assert.Single(AlertScene.Open<windowAlertGuest>());
-        Assert.Equal(LanguageManager.Get("GUEST_BILLINGCONFIRM"), prompt.label.text);
-        prompt.confirmForm();
+        GameObject row = new GameObject("ImprovementNode");
+        ImprovementNode node = row.AddComponent<ImprovementNode>();
+        node.id = improvement;
+        node.DoClick();
+        Assert.Single(AlertScene.Open<popupImprovement>()).confirmForm();
+        Assert.Single(AlertScene.Open<windowAlertGuest>()).rejectForm();
 
-        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlertGuest>().Length == 0 && AlertScene.Open<popupImprovement>().Length == 0, 3f));
+        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<popupImprovement>().Length == 0, 3f));
+        FrameLoop.Run(0.5f);
+        Assert.Equal(money, pdm.Money);
+        Assert.False(improvement.IsActive);
+        Assert.Empty(AlertScene.Open<windowAlert>());
         Assert.Empty(FrameLoop.Exceptions);
     }
 
