@@ -142,6 +142,35 @@ public class IngredientsShopTests : IDisposable
     }
 
     /// <summary>
+    /// A recipe card opens the recipe's popup: its ingredients, and those the player still needs
+    /// (the part is hidden when none is missing); the lock shows only on a recipe not owned.
+    /// </summary>
+    [Theory]
+    [InlineData("Portuguesa", "Sauce, Cheese, Bacon, Onion, Olives", "Bacon, Onion, Olives")]
+    [InlineData("Tomate", "Sauce, Cheese, Tomato", "")]
+    public void RecipeCard_ShowsItsIngredients_AndTheMissingOnes(string recipe, string ingredients, string missing)
+    {
+        OpenShop();
+        RecipeNode card = shop.RecipesCoverFlowPlane.GetComponentsInChildren<RecipeNode>(true).Single(r => r.id.ID == recipe);
+        Assert.Equal(missing != "", card.locked.activeSelf);
+
+        card.DoClick();
+        FrameLoop.Run(1f);
+
+        popupRecipe popup = Window<popupRecipe>();
+        Assert.Equal(LanguageManager.Get("RECIPE_" + recipe), popup.Name.text);
+        Assert.Equal(ingredients, popup.Ingredients.text);
+        Assert.Equal(missing, popup.MissIngredients.text);
+        Assert.Equal(missing != "", popup.YouNeed.activeSelf);
+        Assert.Equal(missing != "", popup.loocked.activeSelf);
+        Assert.Equal(card.id.IngredientsName.Count, popup.Icon.transform.GetChild(0).childCount);
+        popup.confirmForm();
+        FrameLoop.Run(1f);
+        Assert.Null(Window<popupRecipe>());
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>
     /// Without the level the popup stays open behind a level alert; with the level but without the
     /// points the unlock fails with its alert. Nothing is spent or owned either way.
     /// </summary>
