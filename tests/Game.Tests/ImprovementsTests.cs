@@ -191,24 +191,27 @@ public class ImprovementsTests : IDisposable
     }
 
     /// <summary>
-    /// A floor the player has not reached is refused with its alert before any confirmation; too
-    /// few coins are refused after it. Nothing is spent or owned either way.
+    /// A floor the player has not reached is refused with its alert, before any confirmation:
+    /// nothing spent or owned. (Too few coins: AlertTests.)
     /// </summary>
-    [Theory]
-    [InlineData("lvl2_display_1", "NOTIFICATION_STAGEREQUEST")]
-    [InlineData("TurboOven", "ERROR_NOTENOUGHTMONEY")]
-    public void PurchaseRefused_NothingSpentNorOwned(string id, string alertKey)
+    [Fact]
+    public void FloorNotReached_PurchaseRefused()
     {
         Launch();
         EnterShop();
-        if (Find(id).Type == Improvement.TypeOf.Oven) shop.OpenOvensAba();
 
-        Buy(Node(id));
+        Node("lvl2_display_1").DoClick();
+        FrameLoop.Run(1f);
+        Assert.True(Window<popupImprovement>().locked.activeSelf);
+        Window<popupImprovement>().confirmForm();
+        FrameLoop.Run(1f);
 
-        Assert.Equal(string.Format(LanguageManager.Get(alertKey), Find(id).StageRequired), Window<windowAlert>().label.text);
+        Assert.Equal(string.Format(LanguageManager.Get("NOTIFICATION_STAGEREQUEST"), 1), Window<windowAlert>().label.text);
+        Assert.Null(Window<windowAlertGuest>());
+        Assert.NotNull(Window<popupImprovement>());
         Assert.Equal(1000, PlayerDataManager.Instance.Money);
-        Assert.DoesNotContain(id, PlayerDataManager.Instance.AvailableImprovements);
-        Assert.Contains(id, Shown());
+        Assert.DoesNotContain("lvl2_display_1", PlayerDataManager.Instance.AvailableImprovements);
+        Assert.Contains("lvl2_display_1", Shown());
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
