@@ -137,6 +137,7 @@ namespace UnityEngine.UI
     using UnityEngine.EventSystems;
     using UnityEngine.Events;
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         static Material s_DefaultGraphicMaterial;
