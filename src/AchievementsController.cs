@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Evnenix.Common.Social;
 using UnityEngine;
 
 /// <summary>
@@ -32,7 +33,7 @@ public class AchievementsController
     public const string WatchedVideosId = "YOUR_ACHIEVEMENT_ID_WATCHED_VIDEOS";
 
     // Marks: an achievement unlocks when its count reaches its mark.
-    public const int PizzasInNightMark = 10;
+    public const int PizzasInNightMark = 3;
     public const int SequenceRecipesMark = 10;
     public const int RushLevelMark = 5;
     public const int RushPowerUpsMark = 3;
@@ -69,11 +70,12 @@ public class AchievementsController
 
     /// <summary>
     /// Reports only while the user is signed in, as SocialManager does with scores; otherwise the
-    /// id stays pending for the next start.
+    /// id stays pending for the next start. SocialManager.Instance also signs the user in on its
+    /// first use.
     /// </summary>
     void Report(string id)
     {
-        if (!Social.Active.localUser.authenticated)
+        if (!SocialManager.Instance.IsUserAuthenticated())
             return;
         Social.ReportProgress(id, 100, (bool success) => {
             if (success)
