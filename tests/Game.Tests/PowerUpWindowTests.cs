@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -10,17 +8,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-    [CollectionDefinition("PowerUpWindow", DisableParallelization = true)]
-    public class PowerUpWindowCollection { }
-
     /// <summary>
     /// Job 5: choosing power-ups before a night (windowPowerUp, a scene object of the main menu,
     /// built here as the scene would hold it) and starting the night with them.
     /// </summary>
-    [Collection("PowerUpWindow")]
     public class PowerUpWindowTests : IDisposable
     {
-        readonly string prefsDir;
+        readonly GameHost host = new GameHost();
         readonly GameObject canvas;
         readonly windowPowerUp window;
         readonly DropItem[] slots;
@@ -29,10 +23,6 @@ namespace Game.Tests
 
         public PowerUpWindowTests()
         {
-            prefsDir = Path.Combine(Path.GetTempPath(), "pizza-g3-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(prefsDir);
-            Environment.SetEnvironmentVariable("PIZZA_PREFS_DIR", prefsDir);
-            ResetGameStatics();
             FrameLoop.Reset(InterfaceControllerManager.scene_MainMenu);
 
             canvas = UI("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
@@ -73,10 +63,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            FrameLoop.Reset();
-            ResetGameStatics();
-            Environment.SetEnvironmentVariable("PIZZA_PREFS_DIR", null);
-            try { Directory.Delete(prefsDir, true); } catch (IOException) { }
+            host.Dispose();
         }
 
         [Fact]
@@ -277,24 +264,6 @@ namespace Game.Tests
             foreach (Type t in components) go.AddComponent(t);
             if (parent != null) go.transform.SetParent(parent.transform, false);
             return go;
-        }
-
-        /// <summary>The game's singletons outlive a frame-loop reset; a test starts a new launch.</summary>
-        static void ResetGameStatics()
-        {
-            SetStatic(typeof(GameController), "isBuilt", false);
-            SetStatic(typeof(GameController), "instance", null);
-            SetStatic(typeof(PlayerDataManager), "instance", null);
-            SetStatic(typeof(InterfaceControllerManager), "instance", null);
-            SetStatic(typeof(NotificationController), "instance", null);
-            SetStatic(typeof(GlobalConfiguration), "instance", null);
-            SetStatic(typeof(GlobalConfiguration), "initialized", false);
-            SetStatic(typeof(LanguageManager), "instance", null);
-        }
-
-        static void SetStatic(Type type, string field, object value)
-        {
-            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
         }
     }
 }
