@@ -42,6 +42,8 @@ public class windowPowerUp : MonoBehaviour {
         foreach (DropItem slot in slots)
             slot.Start();
 
+        // AvailablePowerUps is otherwise filled only when a new player is reset, so it is refreshed
+        // from the owned ids: bought or won kinds appear and spent-out kinds drop.
         PlayerDataManager pdm = PlayerDataManager.Instance;
         pdm.loadPowerUps(GameController.Instance.Configuration);
         foreach (PowerUp powerUp in pdm.AvailablePowerUps)
