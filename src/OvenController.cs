@@ -46,6 +46,7 @@ public class OvenController : MonoBehaviour {
     void Start() {
         BakedPizzas = 0;
         SequenceRecipes = 0;
+        HasNoErrors = true;
         ResetPizzaAchievements();
 
         // Oven prefab choice: a random rush oven, else the first owned oven improvement, else the

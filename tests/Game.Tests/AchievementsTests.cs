@@ -63,7 +63,8 @@ public class AchievementsTests : IDisposable
 
         Assert.Equal(3, oven.BakedPizzas);
         Assert.Equal(3, player.BakedPizzas);
-        Assert.Equal(new List<string> { AchievementsController.PizzasInNightId }, player.Achievements);
+        // Three right pizzas and no wrong one: the night's count and the no-errors night.
+        Assert.Equal(new List<string> { AchievementsController.PizzasInNightId, AchievementsController.NoErrorsId }, player.Achievements);
         Assert.Empty(player.NotSentAchievements);
         Assert.Equal(100.0, PlayGamesPlatform.Achievements[AchievementsController.PizzasInNightId]);
         Assert.Equal(1, platform.Reports(AchievementsController.PizzasInNightId));
@@ -72,7 +73,7 @@ public class AchievementsTests : IDisposable
         GameController.Instance.Achievements.CheckRecipesAchievements(oven);
         GameController.Instance.Achievements.CheckGamePlayAchievements();
         Assert.Equal(1, platform.Reports(AchievementsController.PizzasInNightId));
-        Assert.Single(player.Achievements);
+        Assert.Equal(2, player.Achievements.Count);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
