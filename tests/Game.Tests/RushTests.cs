@@ -158,18 +158,27 @@ public class RushTests : IDisposable
         Assert.True(Errors() == "", Errors());
     }
 
-    /// <summary>Sign-in refused: the lobby offers the login button and loads no leaderboard.</summary>
-    [Fact]
-    public void SignInRefused_LobbyOffersLogin_AndNoLeaderboard()
+    /// <summary>
+    /// The lobby without a leaderboard: offline it shows the moon and no loader; with the sign-in
+    /// refused it offers the login button and keeps the loader.
+    /// </summary>
+    [Theory]
+    [InlineData(false, true, true, false, false)]
+    [InlineData(true, false, false, true, true)]
+    public void LobbyWithoutLeaderboard(bool online, bool signIn, bool moon, bool login, bool loader)
     {
-        PlayGamesPlatform.SignInAllowed = false;
+        PlayerDataManager.Instance.BestScore = 42;
+        if (!online) Application.internetReachability = NetworkReachability.NotReachable;
+        PlayGamesPlatform.SignInAllowed = signIn;
         RushScene.StartMenu.startPizzaRush();
         RushScene.WaitFor(InterfaceControllerManager.scene_GameOverRush);
         FrameLoop.Run(3f);
 
         GameOverRushController lobby = RushScene.Lobby;
-        Assert.True(lobby.LoginButton.gameObject.activeSelf);
-        Assert.True(lobby.Loader.activeSelf);
+        Assert.Equal("42", lobby.lbl_Score.text);
+        Assert.Equal(moon, lobby.Moon.activeSelf);
+        Assert.Equal(login, lobby.LoginButton.gameObject.activeSelf);
+        Assert.Equal(loader, lobby.Loader.activeSelf);
         Assert.Empty(lobby.RankingContent.GetComponentsInChildren<RankingNode>());
         Assert.True(Errors() == "", Errors());
     }
