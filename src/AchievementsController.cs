@@ -54,6 +54,19 @@ public class AchievementsController
     /// </summary>
     public AchievementsController()
     {
+        if (PlayerDataManager.Instance.NotSentAchievements.Count == 0)
+            return;
+        // The sign-in (started by SocialManager's first use) answers later: pending ones go out
+        // once it succeeds.
+        SocialManager.Instance.OnAuthenticate += (bool success) => {
+            if (success)
+                ReportPending();
+        };
+        ReportPending();
+    }
+
+    void ReportPending()
+    {
         // A copy, since a successful report takes the id off the pending list.
         foreach (string id in new List<string>(PlayerDataManager.Instance.NotSentAchievements))
             Report(id);

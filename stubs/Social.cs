@@ -2,7 +2,8 @@
 // One local user (id "local-player", name "Player") signs in when Authenticate is called. Reported scores are kept per
 // leaderboard id, the best per user; LoadScores returns them ranked (rank 1 = highest value; ties by user id), with
 // the local user's own as PlayerScore; time span and collection are not told apart. Achievements keep the highest
-// progress reported per id. Report* while not signed in calls back false and keeps nothing. Callbacks run at once.
+// progress reported per id. Report* while not signed in calls back false and keeps nothing. Sign-in answers on the
+// next frame; the other callbacks run at once.
 // Social.Active is null until PlayGamesPlatform.Activate() (the game activates it before any use).
 // Host side (static, like a server that outlives a launch):
 //   PlayGamesPlatform.SignInAllowed (default true)      false: Authenticate calls back false
@@ -128,9 +129,13 @@ namespace GooglePlayGames
 
         public void Authenticate(Action<bool> callback)
         {
-            authenticated = PlayGamesPlatform.SignInAllowed;
-            Debug.Log("PlayGames: sign-in " + (authenticated ? "succeeded" : "failed"));
-            if (callback != null) callback(authenticated);
+            // The answer arrives on the next frame, as a device's sign-in answers later.
+            Engine.nextFrame.Add(() =>
+            {
+                authenticated = PlayGamesPlatform.SignInAllowed;
+                Debug.Log("PlayGames: sign-in " + (authenticated ? "succeeded" : "failed"));
+                if (callback != null) callback(authenticated);
+            });
         }
     }
 

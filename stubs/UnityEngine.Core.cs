@@ -427,6 +427,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime * Time.timeScale;
             Engine.time += Time.deltaTime;
             SceneManager.SwitchIfPending();
+            Engine.RunNextFrame();
             Engine.RunStarts();
             Engine.RunUpdates();
             Engine.RunInvokes();
@@ -468,6 +469,7 @@ namespace UnityEngine
             Engine.behaviours.Clear();
             Engine.invokes.Clear();
             Engine.coroutines.Clear();
+            Engine.nextFrame.Clear();
             Engine.pendingDestroys.Clear();
             Engine.delayedDestroys.Clear();
             Engine.time = 0;
@@ -495,6 +497,18 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
+        // Answers of outside services (a sign-in) that arrive on the next frame.
+        internal static readonly List<Action> nextFrame = new List<Action>();
+
+        internal static void RunNextFrame()
+        {
+            List<Action> due = new List<Action>(nextFrame);
+            nextFrame.Clear();
+            foreach (Action a in due)
+            {
+                try { a(); } catch (Exception e) { LogException(e); }
+            }
+        }
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroys = new List<Object>();
         internal static readonly List<KeyValuePair<Object, double>> delayedDestroys = new List<KeyValuePair<Object, double>>();

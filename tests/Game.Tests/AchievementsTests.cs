@@ -38,7 +38,7 @@ public class AchievementsTests : IDisposable
         PlayerDataManager player = PlayerDataManager.Instance;
 
         // SocialManager signs the player in on first use, as on the main menu's start.
-        Assert.True(SocialManager.Instance.IsUserAuthenticated());
+        Assert.True(FrameLoop.RunUntil(() => SocialManager.Instance.IsUserAuthenticated(), 1f));
         CountingPlatform platform = new CountingPlatform(Social.Active);
         Social.Active = platform;
 
@@ -335,6 +335,7 @@ public class AchievementsTests : IDisposable
         host.Launch();
         Assert.True(GameController.Instance);
         player = PlayerDataManager.Instance;
+        FrameLoop.Step();
         Assert.Equal(100.0, PlayGamesPlatform.Achievements[AchievementsController.ImprovementsId]);
         Assert.Empty(player.NotSentAchievements);
         Assert.Equal(new List<string> { AchievementsController.ImprovementsId }, player.Achievements);
