@@ -167,22 +167,31 @@ namespace Game.Tests
             Assert.Empty(FrameLoop.Exceptions);
         }
 
-        [Fact]
-        public void XPOverTheLevelsNeed_EndNightScreen_LevelsUpAndGivesACookingPoint()
+        /// <summary>
+        /// A level up pays the level's cooking point; once the player holds enough points for every
+        /// locked ingredient, it pays coins instead.
+        /// </summary>
+        [Theory]
+        [InlineData(0, 1, 0, "You won 1 cooking point!")]
+        [InlineData(15, 15, 1000, "You won 1000 coins!")]
+        public void XPOverTheLevelsNeed_EndNightScreen_LevelsUpAndPaysTheReward(int pointsBefore, int pointsAfter, int coins, string message)
         {
             Player._SetXP(90);
+            Player.EarnCoockingPoints(pointsBefore);
+            int money = Player.Money;
             NightScene.StartNight();
             NightScene.PlayNight();
 
             EndNightScreenController screen = NightScene.EndNight;
             Assert.Equal(2, Player.Nivel);
-            Assert.Equal(1, Player.CoockingPoints);
+            Assert.Equal(pointsAfter, Player.CoockingPoints);
+            Assert.Equal(money + 12 + coins, Player.Money);
             Assert.Equal(120, Player.XP);
             Assert.Equal("Level 2", screen.LevelBar.lblNivel.text);
             Assert.Equal(120f, screen.LevelBar.progressToNextLevel.value);
             Assert.Equal(300f, screen.LevelBar.progressToNextLevel.maxValue);
             notificationAlert alert = Assert.Single(screen.canvas.GetComponentsInChildren<notificationAlert>());
-            Assert.Equal("You won 1 cooking point!", alert.label.text);
+            Assert.Equal(message, alert.label.text);
             Assert.True(screen.btn.GetComponent<Button>().interactable);
             Assert.Empty(FrameLoop.Exceptions);
         }
@@ -360,6 +369,34 @@ namespace Game.Tests
             Assert.Equal("500", panel.Money.text);
             ObjetiveDisplay[] objectives = screen.missions.GetComponentsInChildren<ObjetiveDisplay>();
             Assert.Equal(Player.Mission.Objectives.Select(o => o.GetLabelText(false)), objectives.Select(o => o.label.text));
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void CockroachOnTheCounter_StealsTheDroppedIngredient_AndRunsOff()
+        {
+            UnityEngine.Random.InitState(6);
+            Player.PlayerSawCockRoach();
+            for (int i = 0; i < 3; i++) Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            CockRoachController roaches = Game.cockroachController;
+            Assert.True(FrameLoop.RunUntil(() => roaches.CockRoach != null, 25f));
+            CockRoach roach = roaches.CockRoach.GetComponent<CockRoach>();
+
+            // Its first walk over the counter steals nothing; from its next walk on it does.
+            Assert.True(FrameLoop.RunUntil(() => roach.WalkSoundEffect.isPlaying, 5f));
+            NightScene.Drop("Molho");
+
+            Assert.Empty(Game.ovenController.pizza.ListOfIngredients);
+            Assert.True(roach.icon.activeSelf);
+            Assert.Same(GameController.Instance.Configuration.Pizzas.FindIngredient("Molho").MenuIcon, roach.icon.GetComponent<Image>().sprite);
+            Assert.True(roach.RunSoundEffect.isPlaying);
+            FrameLoop.Run(2.5f);
+            Assert.False(roach.icon.activeSelf);
+
+            // Once it has left, the ingredient lands on the pizza.
+            NightScene.Drop("Molho");
+            Assert.Equal("Molho", Assert.Single(Game.ovenController.pizza.ListOfIngredients).Name);
             Assert.Empty(FrameLoop.Exceptions);
         }
     }
