@@ -399,6 +399,36 @@ namespace Game.Tests
             Assert.Equal("Molho", Assert.Single(Game.ovenController.pizza.ListOfIngredients).Name);
             Assert.Empty(FrameLoop.Exceptions);
         }
+
+        [Fact]
+        public void SevenOrdersWaiting_QueueHurriesUp_MarkersBlink_UntilFewerWait()
+        {
+            UnityEngine.Random.InitState(3);
+            Player.PlayerSawCockRoach();
+            for (int i = 0; i < 4; i++) Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            QueueController queue = Game.pizzaStreamController.queue;
+            int waiting = 0;
+            queue.OnEnqueueOrder += n => waiting = n;
+
+            Assert.True(FrameLoop.RunUntil(() => waiting >= queue.HurryUpNumber, 40f), "orders " + waiting);
+            FrameLoop.Run(0.25f);
+            Assert.True(Game.IsRunning);
+            QueueMarker[] used = queue.Slots.Where(m => m.GetComponent<CanvasGroup>().alpha == 1).ToArray();
+            Assert.Equal(waiting, used.Length);
+            Assert.All(used, m => Assert.NotEqual(m.DefaultColor, m.GetComponent<Image>().color));
+            Assert.True(queue.HurryUp.GetComponent<Image>().enabled);
+
+            // Served down to six waiting orders, the blinking stops.
+            for (int served = waiting; served >= queue.HurryUpNumber; served--)
+            {
+                Assert.All(queue.Slots.Where(m => m.GetComponent<CanvasGroup>().alpha == 1), m => Assert.NotEqual(m.DefaultColor, m.GetComponent<Image>().color));
+                if (Game.cockroachController.CockRoach != null) Game.cockroachController.CockRoach.GetComponent<CockRoach>().KillCockRoach();
+                NightScene.Serve(queue.CurrentRecipe);
+            }
+            Assert.All(queue.Slots, m => Assert.Equal(m.DefaultColor, m.GetComponent<Image>().color));
+            Assert.Empty(FrameLoop.Exceptions);
+        }
     }
 
     /// <summary>
