@@ -86,6 +86,23 @@ namespace Game.Tests
             Assert.True(Game.nightTimer.IsPlaying);
             Assert.Equal("Tomate", Game.pizzaStreamController.queue.CurrentRecipe.ID);
             Assert.Equal(0, Game.scoreMoney);
+            Assert.Equal(money + 12, Player.Money);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void LeavingTheNight_FromTheOptions_BackToTheMenu_NothingPaid()
+        {
+            int money = Player.Money;
+            NightScene.StartNight();
+            NightScene.Serve(Game.pizzaStreamController.queue.CurrentRecipe);
+
+            Game.ExitGame();
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu
+                && !InterfaceControllerManager.Instance.isLoading, 10f));
+            Assert.Equal(money, Player.Money);
+            Assert.Equal(0, Player.XP);
+            Assert.Equal(0, Player.levelID);
             Assert.Empty(FrameLoop.Exceptions);
         }
 
@@ -96,8 +113,10 @@ namespace Game.Tests
             QueueController queue = Game.pizzaStreamController.queue;
             NightScene.Drop("Molho");
             NightScene.Drop("Queijo");
+            Assert.False(Game.bonusBar.BonusMissSounds.Source.isPlaying);
 
             Assert.Equal(OvenController.PizzaCheck.WrongPizza, NightScene.PushToOven());
+            Assert.True(Game.bonusBar.BonusMissSounds.Source.isPlaying);
 
             Assert.Equal("Tomate", queue.CurrentRecipe.ID);
             Assert.Equal(0, queue.PizzaOutCount);
