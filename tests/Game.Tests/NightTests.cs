@@ -448,6 +448,35 @@ namespace Game.Tests
             Assert.All(queue.Slots, m => Assert.Equal(m.DefaultColor, m.GetComponent<Image>().color));
             Assert.Empty(FrameLoop.Exceptions);
         }
+
+        [Fact]
+        public void AppToTheBackground_NightPausesUnderTheOptions_UntilTheyClose()
+        {
+            Player.ContinueToNextLevel();
+            NightScene.StartNight();
+            QueueController queue = Game.pizzaStreamController.queue;
+            NightScene.Build(queue.CurrentRecipe);
+            NightScene.PushToOven();
+            float clock = Game.nightTimer.SpriteOverlay.fillAmount;
+
+            FrameLoop.Pause(true);
+            FrameLoop.Pause(false);
+            popupOptions options = Assert.Single(Game.canvas.GetComponentsInChildren<popupOptions>());
+            Assert.NotNull(options.GetComponentInChildren<HelpScreenController>());
+            Assert.False(Game.IsRunning);
+            FrameLoop.Run(5f);
+            Assert.Equal(clock, Game.nightTimer.SpriteOverlay.fillAmount);
+            Assert.Equal(0, Game.scoreMoney);
+
+            // OK closes the options; the night goes on and the pizza finishes baking.
+            options.confirmForm();
+            FrameLoop.Run(3.5f);
+            Assert.True(Game.IsRunning);
+            Assert.True(Game.nightTimer.SpriteOverlay.fillAmount > clock);
+            Assert.Equal(4, Game.scoreMoney);
+            Assert.True(options == null);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
     }
 
     /// <summary>
@@ -626,6 +655,8 @@ namespace Game.Tests
             game.Gift = new List<PowerUp>();
             game.WinSound = new AudioClip();
             game.LooseSound = new AudioClip();
+            game.HelpScreenPrefab = UI("HelpScreen", prefabs);
+            game.HelpScreenPrefab.AddComponent<HelpScreenController>().Fades = new HelpScreenController.CanvasGroupFadeIn[0];
 
             // Feedback messages (index 4: the oven is full).
             FeedBackMessageController feedback = Add<FeedBackMessageController>(canvas, "FeedBack", typeof(CanvasGroup));
