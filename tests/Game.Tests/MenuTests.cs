@@ -162,6 +162,194 @@ public class MenuTests : IDisposable
         Assert.Equal(0, PlayerDataManager.Instance.missionID);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
+
+    /// <summary>The first mission's objectives, met as play meets them.</summary>
+    static void MeetFirstMission()
+    {
+        GameConfiguration conf = GameController.Instance.Configuration;
+        PlayerDataManager.Instance.EarnMoney(300, true);
+        PlayerDataManager.Instance._SetNivel(2);
+        PlayerDataManager.Instance.EnableIngredients(conf.Pizzas.FindIngredient("Bacon"), conf);
+    }
+
+    [Fact]
+    public void MissionCutscene_EndsTheMission_AndStartsTheTimerForTheNext()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        GameConfiguration conf = GameController.Instance.Configuration;
+        PlayerDataManager player = PlayerDataManager.Instance;
+        MeetFirstMission();
+        Assert.True(player.CheckCompletedMission(conf));
+        Assert.Equal(PlayerDataManager.MissionState.PlayingCutscene, player.StateOfMission);
+
+        // The mission window, closing, loads the mission's cutscene.
+        InterfaceControllerManager.Instance.loadScene(player.Mission.Cutscene);
+        Assert.True(LoadedScene("CutsceneMission1"), Scene + GameHost.Errors());
+        Assert.True(FrameLoop.RunUntil(() => player.missionID == 1, 20f), GameHost.Errors());
+
+        // The next mission waits for its timer; the alert tells so, and its button goes to the menu.
+        Assert.Equal(PlayerDataManager.MissionState.WaitingForTimer, player.StateOfMission);
+        Assert.Equal(conf.Missions[0].ID, player.Mission.ID);
+        FrameLoop.Run(1f);
+        windowAlert alert = Assert.Single(InterfaceControllerManager.Instance.currentCanvas.GetComponentsInChildren<windowAlert>());
+        Assert.Equal(LanguageManager.Get("ALERT_NEXTMISSION"), alert.label.text);
+        Assert.Empty(LanguageManager.NotFoundedKeys);
+        alert.confirmForm();
+        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        Assert.InRange(player.Timer.GetRemainTimeMission(), conf.Missions[1].TimeToUnlock - 5, conf.Missions[1].TimeToUnlock);
+
+        FrameLoop.Run(conf.Missions[1].TimeToUnlock);
+        Assert.Equal(PlayerDataManager.MissionState.OnMission, player.StateOfMission);
+        Assert.Equal(conf.Missions[1].ID, player.Mission.ID);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    // ---- job 4: main menu -------------------------------------------------------------------
+
+    /// <summary>The story started before: Start goes straight to the main menu.</summary>
+    void ToMainMenu()
+    {
+        PlayerPrefs.SetInt("HasSeenCutscene", 1);
+        scenes.StartMenu.startGame();
+        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+    }
+
+    [Fact]
+    public void MainMenu_ShowsThePlayer_AndStartsTheFirstNight()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        PlayerDataManager player = PlayerDataManager.Instance;
+        player._SetXP(40);
+        ToMainMenu();
+        MainMenuController menu = scenes.MainMenu;
+
+        Assert.Equal(player.Money.ToString(), menu.Money.GetComponent<Text>().text);
+        Assert.Equal("Night 1", menu.lblNight.text);
+        Assert.Equal("Level 1", menu.lblNivel.text);
+        Assert.Equal("60 XP to the next level", menu.lblNextLevel.text);
+        Assert.Equal("0", menu.lblCookingPoints.text);
+        Assert.Equal(0f, menu.progressToNextLevel.minValue);
+        Assert.Equal(100f, menu.progressToNextLevel.maxValue);
+        Assert.Equal(40f, menu.progressToNextLevel.value);
+        Assert.False(menu.MoreCoins.activeSelf);
+        // The menu saved on opening.
+        Assert.True(PlayerPrefs.HasKey(GlobalConfiguration.LocalSaveDateKey));
+
+        // The first nights skip the power-up window: the night loads behind the logo.
+        menu.startNight();
+        Assert.False(menu.powerUpWindow.gameObject.activeSelf);
+        Assert.True(LoadedScene(InterfaceControllerManager.scene_GamePlay), Scene + GameHost.Errors());
+        Assert.Same(player.Mission.RequiredLevels[0], player.Level);
+        Assert.Empty(LanguageManager.NotFoundedKeys);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>
+    /// On opening, the menu raises the level for the XP earned (one level per threshold passed,
+    /// with its cooking points) and shows the bar between the current and the next threshold.
+    /// </summary>
+    [Theory]
+    [InlineData(150, 2, 1, "Level 2", "150 XP to the next level", 100, 300)]
+    [InlineData(400, 3, 2, "Level 3", "250 XP to the next level", 300, 650)]
+    [InlineData(5000, 6, 9, "Level MAX", null, 0, 100)]
+    public void MainMenu_LevelUpCheck_RaisesTheLevel_AndTheLabelsFollow(int xp, int nivel, int cookingPoints, string nivelLabel, string nextLabel, int min, int max)
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        PlayerDataManager player = PlayerDataManager.Instance;
+        player._SetXP(xp);
+        ToMainMenu();
+        MainMenuController menu = scenes.MainMenu;
+
+        Assert.Equal(nivel, player.Nivel);
+        Assert.Equal(cookingPoints, player.CoockingPoints);
+        Assert.Equal(cookingPoints.ToString(), menu.lblCookingPoints.text);
+        Assert.Equal(nivelLabel, menu.lblNivel.text);
+        Assert.Equal(nextLabel != null, menu.lblNextLevel.gameObject.activeSelf);
+        if (nextLabel != null) Assert.Equal(nextLabel, menu.lblNextLevel.text);
+        Assert.Equal(min, menu.progressToNextLevel.minValue);
+        Assert.Equal(max, menu.progressToNextLevel.maxValue);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>
+    /// A mission met during the nights is completed when the menu opens: its money is paid, the
+    /// queued notices show one after another, the mission window last, and closing it plays the
+    /// mission's cutscene.
+    /// </summary>
+    [Fact]
+    public void MainMenu_CompletedMission_QueuedNoticesThenTheMissionWindow_ThenItsCutscene()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        PlayerDataManager player = PlayerDataManager.Instance;
+        MeetFirstMission();
+        int money = player.Money;
+        ToMainMenu();
+
+        Assert.Equal(money + GameController.Instance.Configuration.Missions[0].Money, player.Money);
+        // The new recipe's notice first (the objectives' notices give way to the mission's).
+        Assert.Equal(new[] { LanguageManager.Get("NOTIFICATION_UNLOCKRECIPES") }, Notices());
+        Assert.Single(player.Notifications);
+        Assert.Equal(Notification.TypeOf.missionCompleted, player.Notifications[0].type);
+
+        Assert.True(FrameLoop.RunUntil(() => player.Notifications.Count == 0, 10f), GameHost.Errors());
+        FrameLoop.Run(2f);
+        windowMission mission = Assert.Single(InterfaceControllerManager.Instance.currentCanvas.GetComponentsInChildren<windowMission>());
+        Assert.Equal(GameController.Instance.Configuration.Missions[0].Money.ToString(), mission.price.GetComponent<Text>().text);
+
+        mission.confirmForm();
+        Assert.True(LoadedScene("CutsceneMission1"), Scene + GameHost.Errors());
+        Assert.Empty(LanguageManager.NotFoundedKeys);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>From the third night the start button opens the power-up picker instead of the night.</summary>
+    [Fact]
+    public void MainMenu_FromTheThirdNight_StartOpensThePowerUpPicker()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        PlayerDataManager player = PlayerDataManager.Instance;
+        player.ContinueToNextLevel();
+        player.ContinueToNextLevel();
+        ToMainMenu();
+
+        scenes.MainMenu.startNight();
+        FrameLoop.Run(1f);
+        Assert.True(scenes.MainMenu.powerUpWindow.gameObject.activeSelf);
+        Assert.Equal(player.AvailablePowerUps.Count, scenes.MainMenu.powerUpWindow.container.GetComponentsInChildren<PowerUpNodeSelect>().Length);
+        Assert.Same(player.Mission.RequiredLevels[2], player.Level);
+        Assert.Equal("MainMenu", Scene);
+        Assert.False(InterfaceControllerManager.Instance.isLoading);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    [Theory]
+    [InlineData("buyStore", "UseSkillPointsMenu")]
+    [InlineData("buyImproviments", "ImprovementsMenu")]
+    [InlineData("buyMoney", "StoreMoneyMenu")]
+    [InlineData("goBack", "StartMenu")]
+    public void MainMenu_Buttons_GoToTheShops(string button, string scene)
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        ToMainMenu();
+
+        typeof(MainMenuController).GetMethod(button).Invoke(scenes.MainMenu, null);
+        Assert.True(LoadedScene(scene), Scene + GameHost.Errors());
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    [Fact]
+    public void MainMenu_CoinStore_NeedsTheNetwork()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        ToMainMenu();
+
+        Application.internetReachability = NetworkReachability.NotReachable;
+        scenes.MainMenu.buyMoney();
+        FrameLoop.Run(0.6f);
+        Assert.Equal(new[] { LanguageManager.Get("INTERNET_NOT_AVAILABLE") }, Notices());
+        Assert.Equal("MainMenu", Scene);
+        Assert.False(InterfaceControllerManager.Instance.isLoading);
+    }
 }
 
 /// <summary>
@@ -180,6 +368,7 @@ public class MenuScenes
         if (scene == "StartMenu") BuildStartMenu();
         else if (scene == "newcutscene1") BuildCutscene(true);
         else if (scene.StartsWith("CutsceneMission")) BuildCutscene(false);
+        else if (scene == "MainMenu") BuildMainMenu();
     }
 
     static GameObject Canvas()
@@ -195,6 +384,153 @@ public class MenuScenes
         foreach (Type t in components) go.AddComponent(t);
         if (parent != null) go.transform.SetParent(parent.transform, false);
         return go;
+    }
+
+    static Text Label(string name, GameObject parent) { return UI(name, parent, typeof(Text)).GetComponent<Text>(); }
+
+    static Counter NewCounter(string name, GameObject parent)
+    {
+        GameObject go = UI(name, parent, typeof(Text), typeof(AudioSource));
+        go.SetActive(false);
+        Counter c = go.AddComponent<Counter>();
+        c.Mask = "{0}";
+        go.SetActive(true);
+        return c;
+    }
+
+    static ShowableRectTransform Showable(string name, GameObject parent, params Type[] components)
+    {
+        GameObject go = UI(name, parent, components);
+        ShowableRectTransform s = go.AddComponent<ShowableRectTransform>();
+        s.Duration = 0.5f;
+        s.MoveOutOnHide = true;
+        s.ToBeDisabledObjects = new GameObject[0];
+        return s;
+    }
+
+    /// <summary>A button with its icon and its pulsing badge (child 1), as the menu animates it.</summary>
+    static GameObject MenuButton(string name, GameObject parent)
+    {
+        GameObject go = UI(name, parent, typeof(Button), typeof(CanvasGroup), typeof(Image));
+        UI("Icon", go, typeof(Image));
+        UI("Badge", go, typeof(Image));
+        return go;
+    }
+
+    /// <summary>A tutorial overlay prefab: its fade and its message.</summary>
+    static GameObject Overlay(string name)
+    {
+        GameObject go = UI(name, null, typeof(CanvasGroup), typeof(OverlayTutorial));
+        GameObject text = UI("Message", go, typeof(Text), typeof(TextMultilanguage));
+        go.GetComponent<OverlayTutorial>().textMessage = text.GetComponent<Text>();
+        // The prefab is a live object here: its text gets a key of its own.
+        text.GetComponent<TextMultilanguage>().key = "TUTORIAL_TIP";
+        return go;
+    }
+
+    public static LogoAnimation Logo()
+    {
+        GameObject go = new GameObject("Logo");
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        LogoAnimation logo = go.AddComponent<LogoAnimation>();
+        logo.logo = UI("logo", go, typeof(Image));
+        logo.label = Label("label", go);
+        logo.LoadingCanvas = UI("loading", go, typeof(Canvas)).GetComponent<Canvas>();
+        logo.LoadingBar = UI("bar", logo.LoadingCanvas.gameObject, typeof(Scrollbar)).GetComponent<Scrollbar>();
+        logo.particle = UI("particle", go, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        logo.LoadingTimeLimits = new FloatRange { Min = 2f, Max = 4f };
+        go.SetActive(true);
+        return logo;
+    }
+
+    static windowPowerUp PowerUpWindow(GameObject canvas, LogoAnimation logo)
+    {
+        GameObject root = UI("windowPowerUp", canvas, typeof(Image));
+        root.SetActive(false);
+        windowPowerUp w = root.AddComponent<windowPowerUp>();
+        w.window = UI("window", root);
+        w.container = UI("container", w.window);
+        w.details = UI("details", w.window);
+        w.detailsTitle = Label("title", w.details);
+        w.detailsAbout = Label("about", w.details);
+        w.detailsIcon = UI("icon", w.details, typeof(Image)).GetComponent<Image>();
+        w.slots = new DropItem[0];
+        w.logo = logo;
+
+        GameObject node = UI("PowerUpNodeSelect", null, typeof(CanvasGroup));
+        PowerUpNodeSelect n = node.AddComponent<PowerUpNodeSelect>();
+        n.title = UI("title", node, typeof(Text));
+        n.icon = UI("icon", node, typeof(Image));
+        n.amountContainer = UI("amountContainer", node);
+        n.amount = UI("amount", n.amountContainer, typeof(Text));
+        n.amountFactor = Label("factor", node);
+        w.prefabNode = node;
+        return w;
+    }
+
+    /// <summary>
+    /// The main menu: counters and labels, the animated panels (their Start runs before the
+    /// menu's), the pizzeria (no floor slots: the floors are the pizzeria's own area), the
+    /// power-up window, the tutorial overlays, and the menu controller last.
+    /// </summary>
+    void BuildMainMenu()
+    {
+        GameObject canvas = Canvas();
+        GameObject top = UI("Top", canvas);
+        GameObject center = UI("Center", canvas, typeof(CanvasGroup));
+        LogoAnimation logo = Logo();
+
+        GameObject pizzariaGo = UI("Pizzaria", canvas);
+        pizzariaGo.SetActive(false);
+        PizzariaController pizzaria = pizzariaGo.AddComponent<PizzariaController>();
+        pizzaria.slots = new List<SlotController>();
+        pizzaria.MoneyBag = UI("MoneyBag", pizzariaGo, typeof(Image), typeof(Button), typeof(UnityEngine.EventSystems.EventTrigger));
+        pizzaria.MoneyTarget = UI("MoneyTarget", canvas);
+        pizzaria.RoofTransform = UI("Roof", pizzariaGo).transform;
+        pizzaria.Timer = UI("ProfitTimer", pizzariaGo, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+        pizzaria.IsMainMenu = true;
+        pizzariaGo.SetActive(true);
+
+        GameObject social = UI("BtnSocial", top, typeof(Image), typeof(Button));
+        GameObject newFloor = UI("NewFloor", canvas, typeof(Text));
+
+        GameObject root = new GameObject("MainMenuController");
+        root.SetActive(false);
+        MainMenuController menu = root.AddComponent<MainMenuController>();
+        menu.canvas = canvas;
+        menu.center = center;
+        menu.Money = NewCounter("Money", top);
+        menu.MoneyCenter = NewCounter("MoneyCenter", center);
+        menu.lblNivel = Label("Nivel", center);
+        menu.lblCookingPoints = Label("CookingPoints", top);
+        menu.lblNight = Label("Night", center);
+        menu.lblNextLevel = Label("NextLevel", center);
+        menu.progressToNextLevel = UI("Progress", center, typeof(Slider)).GetComponent<Slider>();
+        menu.progressDisplay = Showable("ProgressDisplay", center);
+        menu.btnZoom = Showable("BtnZoom", canvas, typeof(CanvasGroup), typeof(Image), typeof(Button));
+        menu.TopInterface = Showable("TopInterface", top);
+        menu.btnExit = Showable("BtnExit", top, typeof(Button));
+        menu.btnGetResources = MenuButton("BtnGetResources", center);
+        menu.GetResourcesButton = menu.btnGetResources;
+        menu.btnBuyItem = MenuButton("BtnBuyItem", center);
+        menu.btnSlide = UI("BtnSlide", canvas, typeof(Button));
+        menu.btnStartContainer = UI("BtnStart", center, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+        menu.MoreCoins = MenuButton("MoreCoins", top);
+        menu.TopHorizontalLayoutTransform = UI("TopRow", top).GetComponent<RectTransform>();
+        menu.StoreHorizontalLayoutTransform = UI("StoreRow", center).GetComponent<RectTransform>();
+        menu.OverlayLeft = Overlay("OverlayLeft");
+        menu.OverlayRight = Overlay("OverlayRight");
+        menu.OverlayUnlockPizzaRush = UI("OverlayUnlockPizzaRush", null, typeof(CanvasGroup));
+        menu.Logo = logo;
+        menu.Pizzaria = pizzaria;
+        menu.PostSocialText = Label("PostSocial", social);
+        menu.powerUpWindow = PowerUpWindow(canvas, logo);
+        menu.Fireworks = UI("Fireworks", canvas, typeof(ParticleSystem));
+        menu.NewFloor = newFloor;
+        menu.YeahAudioSource = root.AddComponent<AudioSource>();
+        root.SetActive(true);
+        MainMenu = menu;
     }
 
     void BuildStartMenu()
@@ -226,7 +562,7 @@ public class MenuScenes
         GameObject stage = UI("Stage", stageRoot);
         Button skip = UI("Skip", stageRoot, typeof(Button), typeof(CanvasGroup)).GetComponent<Button>();
         List<Baloon> balloons = new List<Baloon>();
-        foreach (string key in new[] { "ALERT_NEXTMISSION", "PIZZARUSH_LOCKED" })
+        foreach (string key in new[] { "NOTIFICATION_NEWMISSION", "PIZZARUSH_LOCKED" })
         {
             GameObject go = UI("Baloon", stage);
             Text label = UI("Label", go, typeof(Text)).GetComponent<Text>();
