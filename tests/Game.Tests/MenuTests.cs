@@ -163,6 +163,39 @@ public class MenuTests : IDisposable
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
+    /// <summary>
+    /// A tap on the skip button fills the balloon that is still typing; the next tap moves on to
+    /// the next balloon, once: the filled balloon's own timer does not move on a second time.
+    /// </summary>
+    [Fact]
+    public void Cutscene_SkipTapFillsTheBalloon_ThenMovesOnOnce()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        scenes.StartMenu.startGame();
+        Assert.True(LoadedScene("newcutscene1"), Scene + GameHost.Errors());
+        TalkStageController talk = scenes.Cutscene.TalkingStage;
+        Baloon first = scenes.Balloons[0], second = scenes.Balloons[1];
+        Assert.True(FrameLoop.RunUntil(() => first.startedTalking, 10f), GameHost.Errors());
+        FrameLoop.Step();
+
+        talk.SkipTalk();
+        Assert.True(first.isCompleted);
+        Assert.Equal(LanguageManager.Get(first.text), first.label.text);
+        Assert.False(second.gameObject.activeSelf);
+
+        talk.SkipTalk();
+        Assert.False(first.gameObject.activeSelf);
+        Assert.True(second.gameObject.activeSelf);
+        Assert.False(second.isCompleted);
+
+        // The second balloon types to its end and the scene ends in the main menu.
+        FrameLoop.Run(first.delay + 0.2f);
+        Assert.True(second.gameObject.activeSelf);
+        Assert.Equal("newcutscene1", Scene);
+        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
     /// <summary>The first mission's objectives, met as play meets them.</summary>
     static void MeetFirstMission()
     {
