@@ -42,6 +42,7 @@ public class CutSceneController : MonoBehaviour {
         // The state is set before the next mission is fetched.
         PlayerDataManager.Instance.StateOfMission = PlayerDataManager.MissionState.WaitingForTimer;
         PlayerDataManager.Instance.GetNextMission(GameController.Instance.Configuration);
+        InterfaceControllerManager.Instance.stageUp = true;
     }
 
     

@@ -229,6 +229,16 @@ public class MenuTests : IDisposable
         Assert.Empty(LanguageManager.NotFoundedKeys);
         alert.confirmForm();
         Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+
+        // The menu opens on the new floor: it scrolls up to it and celebrates it, once.
+        MainMenuController menu = scenes.MainMenu;
+        Assert.False(InterfaceControllerManager.Instance.stageUp);
+        Assert.True(menu.Fireworks.activeSelf);
+        FrameLoop.Run(2f);
+        Assert.Equal(-600f, menu.Pizzaria.transform.localPosition.y, 1);
+        Assert.True(menu.NewFloor.activeSelf);
+        FrameLoop.Run(1.5f);
+        Assert.True(menu.YeahAudioSource.isPlaying);
         Assert.InRange(player.Timer.GetRemainTimeMission(), conf.Missions[1].TimeToUnlock - 5, conf.Missions[1].TimeToUnlock);
 
         FrameLoop.Run(conf.Missions[1].TimeToUnlock);
@@ -352,6 +362,32 @@ public class MenuTests : IDisposable
         Assert.Same(player.Mission.RequiredLevels[2], player.Level);
         Assert.Equal("MainMenu", Scene);
         Assert.False(InterfaceControllerManager.Instance.isLoading);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>
+    /// Not signed in, the social button asks to log in with a shine on its own copy of the
+    /// material (the sprite's part of its atlas); a press signs in and greets the player.
+    /// </summary>
+    [Fact]
+    public void MainMenu_SocialButton_LogIn_ThenGreetsThePlayer()
+    {
+        GooglePlayGames.PlayGamesPlatform.Reset();
+        GooglePlayGames.PlayGamesPlatform.SignInAllowed = false;
+        host.Launch(SystemLanguage.English, scenes.Build);
+        ToMainMenu();
+        Text post = scenes.MainMenu.PostSocialText;
+        Image button = post.transform.parent.GetComponent<Image>();
+
+        Assert.Equal(LanguageManager.Get("LOGIN"), post.text);
+        Material shine = button.material;
+        Assert.NotSame(GameController.Instance.GameResources.SpriteLightMaterial, shine);
+        Assert.Equal(new Vector4(0.25f, 0f, 0.5f, 0.125f), shine.GetVector("_Rect"));
+
+        GooglePlayGames.PlayGamesPlatform.SignInAllowed = true;
+        scenes.MainMenu.HandlePostClick();
+        Assert.Equal("Hello, Player!", post.text);
+        Assert.NotSame(shine, button.material);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
@@ -504,7 +540,7 @@ public class MenuScenes
 
     /// <summary>
     /// The main menu: counters and labels, the animated panels (their Start runs before the
-    /// menu's), the pizzeria (no floor slots: the floors are the pizzeria's own area), the
+    /// menu's), the pizzeria with a floor slot per mission, the
     /// power-up window, the tutorial overlays, and the menu controller last.
     /// </summary>
     void BuildMainMenu()
@@ -518,6 +554,12 @@ public class MenuScenes
         pizzariaGo.SetActive(false);
         PizzariaController pizzaria = pizzariaGo.AddComponent<PizzariaController>();
         pizzaria.slots = new List<SlotController>();
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject slot = UI("Slot" + i, pizzariaGo);
+            slot.GetComponent<RectTransform>().sizeDelta = new Vector2(1080, 600);
+            pizzaria.slots.Add(slot.AddComponent<SlotController>());
+        }
         pizzaria.MoneyBag = UI("MoneyBag", pizzariaGo, typeof(Image), typeof(Button), typeof(UnityEngine.EventSystems.EventTrigger));
         pizzaria.MoneyTarget = UI("MoneyTarget", canvas);
         pizzaria.RoofTransform = UI("Roof", pizzariaGo).transform;
@@ -526,6 +568,7 @@ public class MenuScenes
         pizzariaGo.SetActive(true);
 
         GameObject social = UI("BtnSocial", top, typeof(Image), typeof(Button));
+        social.GetComponent<Image>().sprite = new Sprite { texture = new Texture2D(512, 512), textureRect = new Rect(128, 0, 128, 64) };
         GameObject newFloor = UI("NewFloor", canvas, typeof(Text));
 
         GameObject root = new GameObject("MainMenuController");
