@@ -171,18 +171,18 @@ public class SaveManager
     }
 
     /// <summary>
-    /// Stores under prefix+"data"; the timestamp is sortable ISO form, written after
+    /// Stores under prefix+"data"; the timestamp is sortable ISO form, written before
     /// PlayerPrefs.Save.
     /// </summary>
     public static void SaveLocal(string prefix)
     {
         // Save data as serialized JSON string.
         PlayerPrefs.SetString(prefix + "data", GetBase64String());
-        PlayerPrefs.Save();
         // Save date, separated for convenience.
         var saveDate = DateTime.Now.ToString("s", CultureInfo.InvariantCulture);
         PlayerPrefs.SetString(GlobalConfiguration.LocalSaveDateKey, saveDate);
         PlayerPrefs.SetString(prefix + "_SAVEDATE", saveDate);
+        PlayerPrefs.Save();
     }
 
     /// <summary>

@@ -84,7 +84,9 @@ public class TimerData : MonoBehaviour
     public void ScheduleMissionUnlock(long targetTime)
     {
         // targetTime is a FileTime, the same form GetReleaseNewMissionTime returns. Targets
-        // already in the past do nothing here. The cast truncates, so 4.9 s becomes 4 s.
+        // already in the past only set the deadline, and GetRemainTimeMission unlocks at its first
+        // call. The cast truncates, so 4.9 s becomes 4 s.
+        TimestampReleaseNewMission = System.DateTime.FromFileTime(targetTime);
         double seconds = (System.DateTime.FromFileTime(targetTime) - System.DateTime.Now).TotalSeconds;
         if (seconds > 0)
             ScheduleMissionUnlock((int)seconds);
@@ -174,6 +176,8 @@ public class TimerData : MonoBehaviour
         if (pause && PlayerDataManager.Instance.missionID > 1) // missãozinha de tutorial sai
         {
             ScheduleFeedBackNotification();
+            // Saved so that a launch after the app was killed in the background cancels them in Start.
+            GameController.Instance.Save();
         }
     }
     #endregion

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Evnenix.Common.Social;
+using GooglePlayGames;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 15, save and restore: the progress the player keeps survives a quit and a new launch
+/// (PlayerDataManager.Save / InitializeLoad over SaveManager and PlayerPrefs), and what a launch
+/// makes of a save it cannot read whole.
+/// </summary>
+public class SaveTests : IDisposable
+{
+    readonly GameHost host = new GameHost();
+
+    public void Dispose() { host.Dispose(); PlayGamesPlatform.Reset(); }
+
+    /// <summary>A launch; the scene's controller sets the game and the social manager up, as the menus do, and a frame runs.</summary>
+    void Launch()
+    {
+        host.Launch();
+        Assert.NotNull(GameController.Instance);
+        Assert.NotNull(SocialManager.Instance);
+        FrameLoop.Step();
+    }
+
+    static GameConfiguration Conf { get { return GameController.Instance.Configuration; } }
+
+    /// <summary>What the player keeps, as text, to compare before the quit and after the launch.</summary>
+    static List<string> Progress()
+    {
+        PlayerDataManager p = PlayerDataManager.Instance;
+        Improvement display = Conf.Improvements.Find(i => i.ID == "lvl1_display_1");
+        return new List<string>
+        {
+            "money " + p.Money, "xp " + p.XP, "nivel " + p.Nivel, "cooking points " + p.CoockingPoints,
+            "ingredients " + string.Join(",", p.AvailableIngredientsName),
+            "recipes " + string.Join(",", p.AvailableRecipes.ConvertAll(r => r.ID)),
+            "improvements " + string.Join(",", p.AvailableImprovements) + " shown " + string.Join(",", p.DisplayImprovements),
+            "display profit " + display.Profit + " turn " + display.CurrentTurn + " active " + display.IsActive + " shown " + display.Display,
+            "power-ups " + string.Join(",", p.AvailablePowerUpsIds),
+            "mission " + p.missionID + " " + p.StateOfMission + " " + p.Mission.ID,
+            "best score " + p.BestScore,
+            "achievements " + string.Join(",", p.Achievements) + " pending " + string.Join(",", p.NotSentAchievements),
+            "music " + p.Music + " sound " + p.SoundFx,
+        };
+    }
+
+    [Fact]
+    public void TheWholeProgress_SurvivesAQuitAndANewLaunch()
+    {
+        PlayGamesPlatform.SignInAllowed = false;
+        Launch();
+        PlayerDataManager p = PlayerDataManager.Instance;
+        GameController game = GameController.Instance;
+
+        // A night's score, the level up it brings, a shop round, a rush record, an achievement
+        // unlocked while signed out, music off, and the first mission's cutscene done.
+        p.SaveRakingScore(6000, 150);
+        Assert.True(p.CheckUpgradeNivel(Conf));
+        p.EarnCoockingPoints(2);
+        Assert.True(game.unlockIngredient(Conf.Pizzas.FindIngredient("Bacon")));
+        Assert.True(game.unlockImprovement(Conf.Improvements.Find(i => i.ID == "lvl1_display_1")));
+        p.CountProfit(Conf, 1);
+        Assert.True(game.unlockPowerUp(Conf.PowerUps.Find(u => u.ID == "DoubleMoney")));
+        p.BestScore = 1234;
+        game.Achievements.AddAchievement(AchievementsController.TipsId);
+        p.Music = false;
+        p.GetNextMission(Conf);
+        Assert.Equal(PlayerDataManager.MissionState.WaitingForTimer, p.StateOfMission);
+        List<string> before = Progress();
+        game.Save();
+        host.Quit();
+
+        Launch();
+
+        Assert.Equal(before, Progress());
+        // The next mission's timer runs on from where it was.
+        int remain = PlayerDataManager.Instance.Timer.GetRemainTimeMission();
+        Assert.InRange(remain, Conf.Missions[1].TimeToUnlock - 5, Conf.Missions[1].TimeToUnlock);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>The saved store as PlayerPrefs holds it, one key changed (null removes it), as if written so.</summary>
+    static void EditSave(string key, string value)
+    {
+        SaveManager.InitializeFromPlayerPrefs(GlobalConfiguration.SavePrefix);
+        Dictionary<string, string> data = new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary();
+        if (value == null) data.Remove(GlobalConfiguration.SavePrefix + key);
+        else data[GlobalConfiguration.SavePrefix + key] = value;
+        PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
+    }
+
+    /// <summary>A phone may kill the app without a quit: what the game saved is found at the next launch.</summary>
+    [Fact]
+    public void AppKilledAfterTheFirstSave_TheNextLaunchLoadsIt()
+    {
+        Launch();
+        PlayerDataManager.Instance.EarnMoney(250);
+        GameController.Instance.Save();
+
+        Launch();
+
+        Assert.Equal(Conf.InitialMoney + 250, PlayerDataManager.Instance.Money);
+    }
+
+    /// <summary>
+    /// The next mission's timer ran out while the game was closed: the main menu saves as it opens,
+    /// and the mission panel's ask for the time left unlocks the next mission.
+    /// </summary>
+    [Fact]
+    public void MissionTimerRanOutWhileClosed_TheSaveGoesThrough_AndTheNextMissionOpens()
+    {
+        Launch();
+        PlayerDataManager.Instance.GetNextMission(Conf);
+        GameController.Instance.Save();
+        EditSave("_TIMETONEXTMISSION", DateTime.Now.AddMinutes(-5).ToFileTime().ToString());
+        host.Quit();
+
+        Launch();
+        PlayerDataManager p = PlayerDataManager.Instance;
+        GameController.Instance.Save();
+        Assert.Equal(0, p.Timer.GetRemainTimeMission());
+
+        Assert.Equal(1, p.missionID);
+        Assert.Equal(PlayerDataManager.MissionState.OnMission, p.StateOfMission);
+        Assert.Equal(Conf.Missions[1].ID, p.Mission.ID);
+        Assert.Equal(Conf.Missions[1].Objectives.Count, p.ObjectivesTodo.Count);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+}
