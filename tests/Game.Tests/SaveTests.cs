@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Evnenix.Common.Social;
 using GooglePlayGames;
@@ -18,9 +19,9 @@ public class SaveTests : IDisposable
     public void Dispose() { host.Dispose(); PlayGamesPlatform.Reset(); }
 
     /// <summary>A launch; the scene's controller sets the game and the social manager up, as the menus do, and a frame runs.</summary>
-    void Launch()
+    void Launch(SystemLanguage language = SystemLanguage.English)
     {
-        host.Launch();
+        host.Launch(language);
         Assert.NotNull(GameController.Instance);
         Assert.NotNull(SocialManager.Instance);
         FrameLoop.Step();
@@ -44,7 +45,7 @@ public class SaveTests : IDisposable
             "mission " + p.missionID + " " + p.StateOfMission + " " + p.Mission.ID,
             "best score " + p.BestScore,
             "achievements " + string.Join(",", p.Achievements) + " pending " + string.Join(",", p.NotSentAchievements),
-            "music " + p.Music + " sound " + p.SoundFx,
+            "music " + p.Music + " sound " + p.SoundFx + " volume " + GlobalConfiguration.Instance.MasterAudioVolume + " " + AudioListener.volume,
         };
     }
 
@@ -57,7 +58,7 @@ public class SaveTests : IDisposable
         GameController game = GameController.Instance;
 
         // A night's score, the level up it brings, a shop round, a rush record, an achievement
-        // unlocked while signed out, music off, and the first mission's cutscene done.
+        // unlocked while signed out, music off and the volume down, and the first mission's cutscene done.
         p.SaveRakingScore(6000, 150);
         Assert.True(p.CheckUpgradeNivel(Conf));
         p.EarnCoockingPoints(2);
@@ -68,6 +69,7 @@ public class SaveTests : IDisposable
         p.BestScore = 1234;
         game.Achievements.AddAchievement(AchievementsController.TipsId);
         p.Music = false;
+        GlobalConfiguration.Instance.SetMasterAudioVolume(0.4f);
         p.GetNextMission(Conf);
         Assert.Equal(PlayerDataManager.MissionState.WaitingForTimer, p.StateOfMission);
         List<string> before = Progress();
@@ -80,6 +82,32 @@ public class SaveTests : IDisposable
         // The next mission's timer runs on from where it was.
         int remain = PlayerDataManager.Instance.Timer.GetRemainTimeMission();
         Assert.InRange(remain, Conf.Missions[1].TimeToUnlock - 5, Conf.Missions[1].TimeToUnlock);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+    }
+
+    /// <summary>Mid-mission: the objectives done and their queued notices (in either language's text) stay done and queued.</summary>
+    [Theory]
+    [InlineData(SystemLanguage.English)]
+    [InlineData(SystemLanguage.Portuguese)]
+    public void MidMission_DoneObjectivesAndQueuedNotices_SurviveALaunch(SystemLanguage language)
+    {
+        Launch(language);
+        PlayerDataManager p = PlayerDataManager.Instance;
+        p.SaveRakingScore(400, 0);
+        p.CheckAndCompleteObjectives(Conf);
+        Assert.Equal(Conf.Missions[0].Objectives.Count - 1, p.ObjectivesTodo.Count);
+        Notification notice = Assert.Single(p.Notifications);
+        GameController.Instance.Save();
+        host.Quit();
+
+        Launch(language);
+        p = PlayerDataManager.Instance;
+
+        Assert.Equal(Conf.Missions[0].ID, p.Mission.ID);
+        Assert.Equal(400, p.MoneyMission);
+        Assert.Equal(Conf.Missions[0].Objectives.Skip(1).Select(o => o.ToString()), p.ObjectivesTodo.Select(o => o.ToString()));
+        Notification loaded = Assert.Single(p.Notifications);
+        Assert.Equal(new[] { notice.ID, notice.MSG, notice.type.ToString() }, new[] { loaded.ID, loaded.MSG, loaded.type.ToString() });
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
@@ -104,6 +132,39 @@ public class SaveTests : IDisposable
         Launch();
 
         Assert.Equal(Conf.InitialMoney + 250, PlayerDataManager.Instance.Money);
+    }
+
+    /// <summary>
+    /// A save the launch cannot read whole (a number it cannot parse, lists and a record it lacks, as
+    /// an older save): those read as zero and empty, the rest loads, and the next save is whole.
+    /// </summary>
+    [Fact]
+    public void PartialSave_UnreadableAndMissingValuesReadAsEmpty_TheRestLoads()
+    {
+        Launch();
+        PlayerDataManager p = PlayerDataManager.Instance;
+        p.SaveRakingScore(0, 150);
+        p.BestScore = 900;
+        GameController.Instance.Achievements.AddAchievement(AchievementsController.TipsId);
+        GameController.Instance.Save();
+        EditSave("_MONEY", "12x");
+        EditSave("_BESTSCORE", null);
+        EditSave("_ACHIEVEMENTS", null);
+        EditSave("_ACHIEVEMENTS_NOT_SENT", null);
+        host.Quit();
+
+        Launch();
+        p = PlayerDataManager.Instance;
+        Assert.Equal(0, p.Money);
+        Assert.Equal(0, p.BestScore);
+        Assert.Empty(p.Achievements);
+        Assert.Empty(p.NotSentAchievements);
+        Assert.Equal(150, p.XP);
+        Assert.Equal(Conf.InitialIngredientsName, p.AvailableIngredientsName);
+        Assert.Equal(Conf.Missions[0].ID, p.Mission.ID);
+        GameController.Instance.Save();
+        Assert.Equal("0", new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary()[GlobalConfiguration.SavePrefix + "_ACHIEVEMENTS"]);
+        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
     /// <summary>
