@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Evnenix.Common.Social;
 using UnityEngine;
 
 /// <summary>
@@ -32,7 +33,7 @@ public class AchievementsController
     public const string WatchedVideosId = "YOUR_ACHIEVEMENT_ID_WATCHED_VIDEOS";
 
     // Marks: an achievement unlocks when its count reaches its mark.
-    public const int PizzasInNightMark = 10;
+    public const int PizzasInNightMark = 3;
     public const int SequenceRecipesMark = 10;
     public const int RushLevelMark = 5;
     public const int RushPowerUpsMark = 3;
@@ -53,6 +54,19 @@ public class AchievementsController
     /// </summary>
     public AchievementsController()
     {
+        if (PlayerDataManager.Instance.NotSentAchievements.Count == 0)
+            return;
+        // The sign-in (started by SocialManager's first use) answers later: pending ones go out
+        // once it succeeds.
+        SocialManager.Instance.OnAuthenticate += (bool success) => {
+            if (success)
+                ReportPending();
+        };
+        ReportPending();
+    }
+
+    void ReportPending()
+    {
         // A copy, since a successful report takes the id off the pending list.
         foreach (string id in new List<string>(PlayerDataManager.Instance.NotSentAchievements))
             Report(id);
@@ -69,11 +83,12 @@ public class AchievementsController
 
     /// <summary>
     /// Reports only while the user is signed in, as SocialManager does with scores; otherwise the
-    /// id stays pending for the next start.
+    /// id stays pending for the next start. SocialManager.Instance also signs the user in on its
+    /// first use.
     /// </summary>
     void Report(string id)
     {
-        if (!Social.Active.localUser.authenticated)
+        if (!SocialManager.Instance.IsUserAuthenticated())
             return;
         Social.ReportProgress(id, 100, (bool success) => {
             if (success)
