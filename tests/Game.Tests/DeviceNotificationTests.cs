@@ -69,6 +69,12 @@ public class DeviceNotificationTests : IDisposable
         Assert.InRange(twoDays.delaySeconds, 2 * 86400 - 2, 2 * 86400);
         Assert.False(twoDays.sound);
         Assert.Equal(all.Select(n => n.message), PlayerDataManager.Instance.LocalNotifications);
+        // Between them, maybe the pizzeria's profit in an hour (or in 15 minutes) and the next day's.
+        List<string> texts = Texts("NOTIFICATION_1DAY_").Concat(Texts("NOTIFICATION_2DAY_")).Concat(Texts("NOTIFICATION_WEEK_")).ToList();
+        texts.Add(LanguageManager.Get("NOTIFICATION_NEWMISSION"));
+        texts.Add(LanguageManager.Get("NOTIFICATION_1HOUR", PlayerDataManager.Instance.PredictProfifImprovements(Conf, 4)));
+        texts.Add(LanguageManager.Get("NOTIFICATION_1HOUR", PlayerDataManager.Instance.PredictProfifImprovements(Conf, 1)));
+        Assert.All(all, n => Assert.Contains(n.message, texts));
 
         FrameLoop.Pause(false);
 
