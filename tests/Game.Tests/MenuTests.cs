@@ -130,13 +130,17 @@ public class MenuTests : IDisposable
         GooglePlayGames.PlayGamesPlatform.Reset();
         host.Launch(SystemLanguage.English, scenes.Build);
 
+        // Not signed in yet: the press signs in, and the UI opens when the sign-in answers.
         scenes.StartMenu.CallAchievementsUI();
+        FrameLoop.Step();
         Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.AchievementsUIShown);
+        scenes.StartMenu.CallAchievementsUI();
+        Assert.Equal(2, GooglePlayGames.PlayGamesPlatform.AchievementsUIShown);
 
         Application.internetReachability = NetworkReachability.NotReachable;
         scenes.StartMenu.CallAchievementsUI();
         FrameLoop.Run(0.6f);
-        Assert.Equal(1, GooglePlayGames.PlayGamesPlatform.AchievementsUIShown);
+        Assert.Equal(2, GooglePlayGames.PlayGamesPlatform.AchievementsUIShown);
         Assert.Equal(new[] { LanguageManager.Get("INTERNET_NOT_AVAILABLE") }, Notices());
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
@@ -375,6 +379,9 @@ public class MenuTests : IDisposable
         GooglePlayGames.PlayGamesPlatform.Reset();
         GooglePlayGames.PlayGamesPlatform.SignInAllowed = false;
         host.Launch(SystemLanguage.English, scenes.Build);
+        // The sign-in was tried, and refused, before the menu opens.
+        Assert.False(Evnenix.Common.Social.SocialManager.Instance.IsUserAuthenticated());
+        FrameLoop.Step();
         ToMainMenu();
         Text post = scenes.MainMenu.PostSocialText;
         Image button = post.transform.parent.GetComponent<Image>();
@@ -386,6 +393,7 @@ public class MenuTests : IDisposable
 
         GooglePlayGames.PlayGamesPlatform.SignInAllowed = true;
         scenes.MainMenu.HandlePostClick();
+        FrameLoop.Step();
         Assert.Equal("Hello, Player!", post.text);
         Assert.NotSame(shine, button.material);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
