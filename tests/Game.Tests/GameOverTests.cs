@@ -1,0 +1,460 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Job 7: a night is lost (the timer runs out or the queue is full), the game-over screen
+    /// shows the night's result and offers one power-up, by reward video or by coins.
+    /// </summary>
+    public class GameOverTests : IDisposable
+    {
+        readonly GameHost host = new GameHost();
+
+        public GameOverTests()
+        {
+            Advertisement.Reset();
+        }
+
+        public void Dispose()
+        {
+            Advertisement.Reset();
+            host.Dispose();
+        }
+
+        [Fact]
+        public void SecondNight_TimeRunsOut_GameOverScreen_VideoGivesThePowerUp()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            NightScenes.AdvanceToNight(1);
+            int moneyBefore = PlayerDataManager.Instance.Money;
+            GameController.Instance.Configuration.ChanceToCallPromoVideo = 1f;
+
+            scenes.StartNight();
+            // The second night opens with its tutorial overlay; its button closes it.
+            Assert.True(scenes.Night.tutorial.overlay.activeSelf);
+            scenes.Night.tutorial.CallBackResourceInfo();
+            Assert.True(GamePlayController.Instance.IsRunning);
+
+            // Nobody serves: the night's 45 seconds run out.
+            FrameLoop.Run(46f);
+            Assert.False(GamePlayController.Instance.IsRunning);
+            Assert.Equal(LanguageManager.Get("GAME_TIMEOUT"), scenes.Night.gameOverMessage.text);
+
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOver
+                && !InterfaceControllerManager.Instance.isLoading, 20f), GameHost.Errors());
+            FrameLoop.Run(3f);
+
+            GameOverScreen screen = scenes.Over;
+            Assert.True(GamePlayController.Instance == null);
+            Assert.Equal(moneyBefore.ToString(), screen.money.text);
+            Assert.Equal(1f, screen.controller.BtnYes.transform.localScale.x, 3);
+            // A lost second night still moves the story on (its level continues on lose).
+            Assert.Equal(2, PlayerDataManager.Instance.levelID);
+
+            // The offer: the video panel with a power-up, not the purchase panel.
+            Assert.True(screen.controller.PowerUpVideo.activeSelf);
+            Assert.False(screen.controller.PowerUpAdvertise.activeSelf);
+            PowerUp offered = GameController.Instance.Configuration.PowerUps
+                .Single(p => LanguageManager.Get("POWERUP_" + p.ID) == screen.controller.PowerUpVideoLabel.text);
+            int owned = PlayerDataManager.Instance.AvailablePowerUpsIds.Count(id => id == offered.ID);
+
+            screen.controller.OpenVideo();
+            FrameLoop.Run(1f);
+
+            Assert.Equal(new[] { GameController.Instance.Configuration.RewardPromoVideoZone }, Advertisement.Shown.ToArray());
+            Assert.False(screen.controller.PowerUpVideo.activeSelf);
+            Assert.Equal(owned + 1, PlayerDataManager.Instance.AvailablePowerUpsIds.Count(id => id == offered.ID));
+            Assert.Equal(PlayerDataManager.Instance.Money, moneyBefore);
+
+            screen.controller.PlayAgain();
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu
+                && !InterfaceControllerManager.Instance.isLoading, 20f));
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+    }
+
+    /// <summary>The gameplay scene's objects, as the scene holds them.</summary>
+    public class NightObjects
+    {
+        public GamePlayController gameplay;
+        public TutorialController tutorial;
+        public TutorialSlider firstSteps, resources;
+        public PizzaController pizza;
+        public OvenController oven;
+        public QueueController queue;
+        public Text gameOverMessage;
+        public GameObject helpScreenPrefab;
+    }
+
+    /// <summary>The game-over scene's objects.</summary>
+    public class GameOverScreen
+    {
+        public GameOverController controller;
+        public Text money;
+    }
+
+    /// <summary>
+    /// Scene building for the night and the game-over screen (J2's helper): the menu scenes get a
+    /// canvas set up as their controllers do, "main" gets the gameplay scene, "GameOver" its screen.
+    /// </summary>
+    public class NightScenes
+    {
+        public NightObjects Night;
+        public GameOverScreen Over;
+        public int QueueSlots = 8;
+        public bool ActiveTutorial = true;
+
+        public static NightScenes Launch(GameHost host)
+        {
+            NightScenes s = new NightScenes();
+            host.Launch(SystemLanguage.English, s.Build);
+            return s;
+        }
+
+        void Build(string scene)
+        {
+            if (scene == InterfaceControllerManager.scene_GamePlay) Night = BuildNight();
+            else if (scene == InterfaceControllerManager.scene_GameOver) Over = BuildGameOver();
+            else GameController.SetUp(Canvas());
+        }
+
+        /// <summary>The menu's start button: the night loads behind the logo animation.</summary>
+        public void StartNight()
+        {
+            InterfaceControllerManager.Instance.loadlevel(InterfaceControllerManager.scene_GamePlay, Logo());
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 30f), GameHost.Errors());
+            FrameLoop.Run(1f);
+        }
+
+        public static void AdvanceToNight(int levelID)
+        {
+            while (PlayerDataManager.Instance.levelID < levelID)
+                PlayerDataManager.Instance.ContinueToNextLevel();
+            PlayerDataManager.Instance.SetLevel(GameController.Instance.Configuration);
+        }
+
+        // ---- the gameplay scene -----------------------------------------------------------------
+
+        NightObjects BuildNight()
+        {
+            NightObjects n = new NightObjects();
+            GameObject canvas = Canvas();
+            canvas.SetActive(false);
+
+            GameObject gpObj = UI("GamePlay", canvas);
+            GamePlayController gp = gpObj.AddComponent<GamePlayController>();
+            n.gameplay = gp;
+            gp.canvas = canvas;
+            gp.CustomIngredientsListAvaiable = new List<string>();
+            gp.Gift = new List<PowerUp>();
+            gp.NivelText = Txt("Nivel", canvas);
+            n.gameOverMessage = gp.GameOverMessageText = Txt("GameOverMessage", canvas);
+            gp.OvenLinesOverlay = UI("OvenLines", canvas, typeof(Image)).GetComponent<Image>();
+
+            GameObject feedback = UI("FeedBack", canvas, typeof(CanvasGroup));
+            gp.FeedBackMessage = feedback.AddComponent<FeedBackMessageController>();
+            gp.FeedBackMessage.MessageTexts = Enumerable.Range(0, 5).Select(i => UI("msg" + i, feedback, typeof(Text))).ToList();
+
+            // Queue and streams.
+            GameObject hurry = UI("HurryUp", canvas, typeof(Image), typeof(Animator));
+            HurryUpController hurryUp = hurry.AddComponent<HurryUpController>();
+            GameObject queueObj = UI("Queue", canvas, typeof(AudioSource));
+            QueueController queue = queueObj.AddComponent<QueueController>();
+            n.queue = queue;
+            queue.HurryUp = hurryUp;
+            queue.Slots = new List<QueueMarker>();
+            for (int i = 0; i < QueueSlots; i++)
+            {
+                GameObject m = UI("Marker" + i, queueObj, typeof(Image), typeof(CanvasGroup), typeof(Animator));
+                m.transform.localPosition = new Vector3(100 * i, 0, 0);
+                QueueMarker marker = m.AddComponent<QueueMarker>();
+                marker.Controller = queue;
+                queue.Slots.Add(marker);
+            }
+            GameObject streams = UI("Streams", canvas);
+            gp.pizzaStreamController = streams.AddComponent<PizzaStreamController>();
+            gp.pizzaStreamController.queue = queue;
+
+            // Night timer.
+            GameObject timerObj = UI("NightTimer", canvas, typeof(Image));
+            GameObject progress = UI("Progress", timerObj, typeof(Image));
+            NightTimer timer = timerObj.AddComponent<NightTimer>();
+            timer.SpriteOverlay = progress.GetComponent<Image>();
+            timer.HurryUpEffect = hurryUp;
+            GameObject bonusAnim = UI("BonusAnimation", timerObj, typeof(CanvasGroup), typeof(AudioSource), typeof(Animator));
+            NightTimerBonusAnimation bonusAnimation = bonusAnim.AddComponent<NightTimerBonusAnimation>();
+            bonusAnimation.Timer = timer.SpriteOverlay;
+            bonusAnimation.Container = UI("Container", bonusAnim).GetComponent<RectTransform>();
+            bonusAnimation.ProgressSprite = UI("ProgressSprite", bonusAnim, typeof(Image)).GetComponent<Image>();
+            bonusAnimation.combo = UI("Combo", null, typeof(Text));
+            bonusAnimation.Coin = UI("Coin", bonusAnim);
+            bonusAnimation.Hit = UI("Hit", bonusAnim);
+            timer.BonusAnimation = bonusAnimation;
+            gp.nightTimer = timer;
+
+            // Scores and bonus bar.
+            GameObject perf = UI("Performance", canvas);
+            LevelPerformanceController performance = perf.AddComponent<LevelPerformanceController>();
+            performance.TextScoreMoney = CounterUI("Money", perf);
+            performance.TextScoreXP = CounterUI("XP", perf);
+            performance.TextScorePoints = CounterUI("Points", perf);
+            performance.MoneyBonus = UI("MoneyBonus", perf, typeof(Text), typeof(CanvasGroup)).GetComponent<Text>();
+            gp.levelPerformance = performance;
+
+            GameObject bonusObj = UI("BonusBar", canvas, typeof(CanvasGroup), typeof(Animator));
+            BonusBarController bonus = bonusObj.AddComponent<BonusBarController>();
+            bonus.BonusBar = UI("Bar", bonusObj, typeof(Image)).GetComponent<Image>();
+            bonus.BonusValueText = Txt("Value", bonusObj);
+            bonus.BonusCountEffect = UI("Count", bonusObj, typeof(CanvasGroup), typeof(Text)).GetComponent<CanvasGroup>();
+            bonus.BonusCountEmitter = UI("Emitter", bonusObj, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            bonus.TargetBonus = UI("Target", bonusObj);
+            bonus.audiosourceCombo = bonusObj.AddComponent<AudioSource>();
+            bonus.audiosourceGotXp = bonus.audiosourceCombo;
+            bonus.BonusMissSounds = Sound(bonusObj);
+            gp.bonusBar = bonus;
+            performance.Pizza = null;
+
+            // Cockroaches.
+            GameObject roaches = UI("CockRoaches", canvas);
+            CockRoachController cockroach = roaches.AddComponent<CockRoachController>();
+            gp.cockroachController = cockroach;
+
+            // Pizza and oven.
+            GameObject pizzaObj = UI("Pizza", canvas, typeof(PolygonCollider2D));
+            pizzaObj.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(0, 0), new Vector2(0, 200), new Vector2(200, 200) };
+            PizzaController pizza = pizzaObj.AddComponent<PizzaController>();
+            n.pizza = pizza;
+            pizza.Dough = UI("Dough", pizzaObj, typeof(Animator), typeof(CanvasGroup));
+            pizza.Molho = UI("Molho", pizzaObj, typeof(Image), typeof(Animator));
+            pizza.Queijo = UI("Queijo", pizzaObj, typeof(Image), typeof(Animator));
+            pizza.Chocolate = UI("Chocolate", pizzaObj, typeof(Image), typeof(Animator));
+            pizza.Slots = Enumerable.Range(0, 8).Select(i => UI("Slot" + i, pizzaObj, typeof(Image), typeof(Animator))).ToList();
+            pizza.WrongPizza = UI("Wrong", pizzaObj, typeof(Animator));
+            pizza.PizzaSupport = UI("Support", pizzaObj).GetComponent<RectTransform>();
+            pizza.DoughAnimations = UI("DoughAnimations", pizzaObj, typeof(Animator));
+            pizza.OnBurnVoices = new[] { Sound(pizzaObj) };
+            pizza.WrongPizzaSound = Sound(pizzaObj);
+            pizza.queue = queue;
+            pizza.cockroachcontroller = cockroach;
+
+            GameObject ovenObj = UI("Oven", canvas, typeof(AudioSource));
+            OvenController oven = ovenObj.AddComponent<OvenController>();
+            n.oven = oven;
+            oven.pizza = pizza;
+            oven.Queue = queue;
+            oven.bonusBar = bonus;
+            oven.soundeffect = ovenObj.GetComponent<AudioSource>();
+            oven.OvenContainer = UI("Container", ovenObj);
+            oven.TimersParent = UI("Timers", ovenObj);
+            oven.Coin = UI("Coin", ovenObj);
+            oven.timers = new List<OvenTimer>();
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject t = UI("Timer" + i, oven.TimersParent, typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
+                OvenTimer ot = t.AddComponent<OvenTimer>();
+                ot.SpriteOverlay = UI("Overlay", t, typeof(Image)).GetComponent<Image>();
+                ot.DonePizza = UI("DonePizza", t).GetComponent<RectTransform>();
+                UI("Bonus", ot.DonePizza.gameObject);
+                oven.timers.Add(ot);
+            }
+            pizza.Oven = oven;
+            gp.ovenController = oven;
+
+            // Ingredients closet.
+            GameObject closetObj = UI("Closet", canvas);
+            IngredientController closet = closetObj.AddComponent<IngredientController>();
+            closet.Slots = Enumerable.Range(0, 4).Select(i => IngredientSlotUI("Slot" + i, closetObj)).ToList();
+            closet.Sauce = IngredientSlotUI("Sauce", closetObj);
+            closet.Cheese = IngredientSlotUI("Cheese", closetObj);
+            closet.OtherIngredientsGroup = UI("Others", closetObj, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            closet.Background = UI("Background", closetObj, typeof(Image)).GetComponent<Image>();
+            closet.CheeseMoonGlow = UI("MoonGlow", closetObj);
+            gp.ingredientController = closet;
+
+            // Power-ups.
+            GameObject powerObj = UI("PowerUps", canvas);
+            PowerUpController power = powerObj.AddComponent<PowerUpController>();
+            power.Slots = Enumerable.Range(0, 3).Select(i => PowerUpSlotUI("PowerSlot" + i, powerObj)).ToList();
+            power.nightTimer = timer;
+            power.queue = queue;
+            power.pizza = pizza;
+            power.closet = closet;
+            power.bonus = bonus;
+            power.FullScreenEffectLayer = UI("FullScreen", powerObj, typeof(Image)).GetComponent<Image>();
+            gp.powerUpController = power;
+
+            // Tutorial.
+            GameObject tutObj = UI("Tutorial", canvas, typeof(Animator));
+            TutorialController tutorial = tutObj.AddComponent<TutorialController>();
+            n.tutorial = tutorial;
+            tutorial.ActiveTutorial = ActiveTutorial;
+            tutorial.Pizza = pizza;
+            tutorial.Oven = oven;
+            tutorial.Closet = closet;
+            tutorial.Queue = queue;
+            tutorial.bonusBar = bonus;
+            tutorial.FirstStepsStates = new List<string> { "Molho", "Queijo", "Tomate", "Forno", "Default" };
+            n.firstSteps = Slider("FirstSteps", tutObj, 3);
+            tutorial.overlayFirstSteps = n.firstSteps.gameObject;
+            n.resources = Slider("Resources", tutObj, 2);
+            tutorial.overlay = n.resources.gameObject;
+            tutorial.overlayCockRoach = UI("CockRoachOverlay", tutObj, typeof(CanvasGroup));
+            tutorial.block = UI("Block", tutObj);
+            tutorial.hand = UI("Hand", tutObj);
+            tutorial.switchCategoryVegetables = UI("Vegetables", tutObj);
+            tutorial.switchCategoryMeat = UI("Meat", tutObj);
+            tutorial.switchCategoryOthers = UI("Others", tutObj);
+            tutorial.SecondsToActivate = 2;
+            tutorial.Abdul = UI("Abdul", tutObj, typeof(CanvasGroup));
+            tutorial.Speech = Txt("Speech", tutorial.Abdul);
+            tutorial.PowerUpSlot1 = power.Slots[0];
+            gp.tutorial = tutorial;
+
+            // The pause menu's help screen, put under the options popup.
+            GameObject help = UI("HelpScreen", null);
+            help.SetActive(false);
+            HelpScreenController helpScreen = help.AddComponent<HelpScreenController>();
+            helpScreen.Fades = Enumerable.Range(0, 2).Select(i => new HelpScreenController.CanvasGroupFadeIn
+            {
+                CanvasGroup = UI("Page" + i, help, typeof(CanvasGroup)).GetComponent<CanvasGroup>(),
+                Duration = 0.5f,
+                Delay = i,
+            }).ToArray();
+            n.helpScreenPrefab = gp.HelpScreenPrefab = help;
+
+            canvas.SetActive(true);
+            return n;
+        }
+
+        // ---- the game-over scene ----------------------------------------------------------------
+
+        GameOverScreen BuildGameOver()
+        {
+            GameOverScreen s = new GameOverScreen();
+            GameObject canvas = Canvas();
+            canvas.SetActive(false);
+            GameObject root = UI("GameOver", canvas, typeof(AudioSource));
+            GameOverController c = root.AddComponent<GameOverController>();
+            s.controller = c;
+            c.canvas = canvas;
+            c.CharImage = UI("Char", root, typeof(Animator)).GetComponent<Animator>();
+            c.BtnYes = UI("BtnYes", root, typeof(Image), typeof(Button)).GetComponent<Button>();
+
+            GameObject bar = UI("LevelBar", root, typeof(SoundEffect));
+            LevelBarController levelBar = bar.AddComponent<LevelBarController>();
+            levelBar.levelBar = UI("Bar", bar, typeof(CanvasGroup));
+            levelBar.progressToNextLevel = UI("Slider", levelBar.levelBar, typeof(Slider)).GetComponent<Slider>();
+            levelBar.lblNivel = Txt("Nivel", levelBar.levelBar);
+            levelBar.lblBonusMultiplier = Txt("Multiplier", bar);
+            levelBar.levelup = UI("LevelUp", bar, typeof(Text));
+            levelBar.cplevelUp = UI("CookingPoint", bar, typeof(Image), typeof(CanvasGroup));
+            levelBar.cplevelUpTarget = UI("CookingPointTarget", bar);
+            c.LevelBar = levelBar;
+
+            c.PowerUpVideo = UI("PowerUpVideo", root, typeof(CanvasGroup));
+            c.PowerUpVideoLabel = Txt("Label", c.PowerUpVideo);
+            c.PowerUpVideoIcone = UI("Icon", c.PowerUpVideo, typeof(Image)).GetComponent<Image>();
+            c.PowerUpInfo = UI("PowerUpInfo", root, typeof(CanvasGroup));
+            c.PowerUpInfoLabel = Txt("Label", c.PowerUpInfo);
+            c.PowerUpInfoTitle = Txt("Title", c.PowerUpInfo);
+            c.PowerUpInfoIcone = UI("Icon", c.PowerUpInfo, typeof(Image)).GetComponent<Image>();
+            c.PowerUpAdvertise = UI("PowerUpAdvertise", root, typeof(CanvasGroup));
+            c.PowerUpAdvertiseLabel = Txt("Label", c.PowerUpAdvertise);
+            c.PowerUpAdvertiseTitle = Txt("Title", c.PowerUpAdvertise);
+            c.PowerUpAdvertisePrice = Txt("Price", c.PowerUpAdvertise);
+            c.PowerUpAdvertiseIcone = UI("Icon", c.PowerUpAdvertise, typeof(Image)).GetComponent<Image>();
+            c.Money = CounterUI("Money", root);
+            s.money = c.Money.GetComponent<Text>();
+
+            canvas.SetActive(true);
+            return s;
+        }
+
+        // ---- pieces -----------------------------------------------------------------------------
+
+        static GameObject Canvas()
+        {
+            return UI("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
+        }
+
+        static TutorialSlider Slider(string name, GameObject parent, int slides)
+        {
+            GameObject go = UI(name, parent, typeof(AudioSource));
+            TutorialSlider slider = go.AddComponent<TutorialSlider>();
+            slider.ClickSound = go.GetComponent<AudioSource>();
+            slider.slides = Enumerable.Range(0, slides).Select(i => UI("Slide" + i, go, typeof(CanvasGroup)).GetComponent<CanvasGroup>()).ToList();
+            return slider;
+        }
+
+        static IngredientSlot IngredientSlotUI(string name, GameObject parent)
+        {
+            GameObject go = UI(name, parent, typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
+            IngredientSlot slot = go.AddComponent<IngredientSlot>();
+            slot.AudioSourceRef = go.GetComponent<AudioSource>();
+            return slot;
+        }
+
+        static PowerUpSlot PowerUpSlotUI(string name, GameObject parent)
+        {
+            GameObject go = UI(name, parent, typeof(CanvasGroup));
+            PowerUpSlot slot = go.AddComponent<PowerUpSlot>();
+            slot.OnActivateEffect = UI("Effect", go, typeof(Image)).GetComponent<Image>();
+            slot.TimerOverlay = UI("Timer", go, typeof(Image)).GetComponent<Image>();
+            slot.ImageOverlay = UI("Overlay", go, typeof(Image)).GetComponent<Image>();
+            slot.ImageBackground = UI("Background", go, typeof(Image)).GetComponent<Image>();
+            slot.AmountText = Txt("Amount", go);
+            return slot;
+        }
+
+        static Counter CounterUI(string name, GameObject parent)
+        {
+            GameObject go = UI(name, parent, typeof(Text));
+            Counter counter = go.AddComponent<Counter>();
+            counter.Mask = "{0}";
+            return counter;
+        }
+
+        static RandomSound Sound(GameObject go)
+        {
+            AudioSource source = go.GetComponent<AudioSource>() ?? go.AddComponent<AudioSource>();
+            return new RandomSound { Sounds = new[] { new AudioClip() }, Source = source };
+        }
+
+        static Text Txt(string name, GameObject parent)
+        {
+            return UI(name, parent, typeof(Text)).GetComponent<Text>();
+        }
+
+        static LogoAnimation Logo()
+        {
+            GameObject go = new GameObject("Logo");
+            go.SetActive(false);
+            go.AddComponent<RectTransform>();
+            LogoAnimation logo = go.AddComponent<LogoAnimation>();
+            logo.logo = UI("logo", go, typeof(Image));
+            logo.label = Txt("label", go);
+            logo.LoadingCanvas = UI("loading", go, typeof(Canvas)).GetComponent<Canvas>();
+            logo.LoadingBar = UI("bar", logo.LoadingCanvas.gameObject, typeof(Scrollbar)).GetComponent<Scrollbar>();
+            logo.particle = UI("particle", go, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            logo.LoadingTimeLimits = new FloatRange { Min = 2f, Max = 4f };
+            go.SetActive(true);
+            return logo;
+        }
+
+        public static GameObject UI(string name, GameObject parent, params Type[] components)
+        {
+            GameObject go = new GameObject(name);
+            go.AddComponent<RectTransform>();
+            foreach (Type t in components) go.AddComponent(t);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+    }
+}
