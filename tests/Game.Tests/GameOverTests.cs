@@ -66,17 +66,99 @@ namespace Game.Tests
             int owned = PlayerDataManager.Instance.AvailablePowerUpsIds.Count(id => id == offered.ID);
 
             screen.controller.OpenVideo();
-            FrameLoop.Run(1f);
+            FrameLoop.Run(0.5f);
 
             Assert.Equal(new[] { GameController.Instance.Configuration.RewardPromoVideoZone }, Advertisement.Shown.ToArray());
             Assert.False(screen.controller.PowerUpVideo.activeSelf);
             Assert.Equal(owned + 1, PlayerDataManager.Instance.AvailablePowerUpsIds.Count(id => id == offered.ID));
             Assert.Equal(PlayerDataManager.Instance.Money, moneyBefore);
+            Assert.Equal(LanguageManager.Get("NOTIFICATION_RECEIVEPOWERUP", screen.controller.PowerUpVideoLabel.text),
+                screen.controller.canvas.GetComponentInChildren<notificationAlert>().label.text);
 
             screen.controller.PlayAgain();
             Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu
                 && !InterfaceControllerManager.Instance.isLoading, 20f));
             Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void NoVideoReady_PurchaseOffer_PaysWithCoinsOrShowsTheNoMoneyAlert(bool hasCoins)
+        {
+            Advertisement.Ready = false;
+            GameOverScreen screen = LoseFirstNightByFullQueue();
+            GameOverController c = screen.controller;
+            Assert.False(c.PowerUpVideo.activeSelf);
+            Assert.True(c.PowerUpAdvertise.activeSelf);
+            PowerUp offered = GameController.Instance.Configuration.PowerUps.Single(p => p.Price.ToString() == c.PowerUpAdvertisePrice.text
+                && LanguageManager.Get("POWERUP_ADVERTISETITLE", LanguageManager.Get("POWERUP_" + p.ID)) == c.PowerUpAdvertiseTitle.text);
+            PlayerDataManager player = PlayerDataManager.Instance;
+            if (!hasCoins) player.SpendMoney(player.Money - offered.Price + 1);
+            int money = player.Money;
+            int owned = player.AvailablePowerUpsIds.Count(id => id == offered.ID);
+
+            c.BuyPowerUp();
+            FrameLoop.Run(1f);
+            windowAlertGuest confirm = c.canvas.GetComponentInChildren<windowAlertGuest>();
+            Assert.Equal(LanguageManager.Get("GUEST_BILLINGCONFIRM"), confirm.label.text);
+            confirm.confirmForm();
+            FrameLoop.Run(2f);
+
+            windowAlert noMoney = c.canvas.GetComponentInChildren<windowAlert>();
+            if (hasCoins)
+            {
+                Assert.Null(noMoney);
+                Assert.Equal(money - offered.Price, player.Money);
+                Assert.Equal(owned + 1, player.AvailablePowerUpsIds.Count(id => id == offered.ID));
+                Assert.Equal(player.Money.ToString(), screen.money.text);
+            }
+            else
+            {
+                Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEY"), noMoney.label.text);
+                Assert.Equal(money, player.Money);
+                Assert.Equal(owned, player.AvailablePowerUpsIds.Count(id => id == offered.ID));
+            }
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Theory]
+        [InlineData(ShowResult.Skipped, "NOTIFICATION_VIDEO_NOT_WATCHED")]
+        [InlineData(ShowResult.Failed, "NOTIFICATION_FAIL_VIDEO")]
+        public void VideoNotFinished_NoPowerUp_PlayerIsTold(ShowResult result, string notification)
+        {
+            GameController.Instance.Configuration.ChanceToCallPromoVideo = 1f;
+            GameOverController c = LoseFirstNightByFullQueue().controller;
+            List<string> owned = new List<string>(PlayerDataManager.Instance.AvailablePowerUpsIds);
+            Advertisement.NextResult = result;
+
+            c.OpenVideo();
+            FrameLoop.Run(0.5f);
+
+            Assert.Equal(owned, PlayerDataManager.Instance.AvailablePowerUpsIds);
+            Assert.Equal(LanguageManager.Get(notification), c.canvas.GetComponentInChildren<notificationAlert>().label.text);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        /// <summary>
+        /// The second night (its timer left running) with a short queue: the orders of its two
+        /// streams do not fit, the night is lost and the game-over screen opens.
+        /// </summary>
+        GameOverScreen LoseFirstNightByFullQueue()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            scenes.QueueSlots = 3;
+            NightScenes.AdvanceToNight(1);
+            scenes.StartNight();
+            scenes.Night.tutorial.CallBackResourceInfo();
+
+            FrameLoop.Run(16f);
+            Assert.False(GamePlayController.Instance.IsRunning);
+            Assert.Equal(LanguageManager.Get("GAME_FULLQUEUE"), scenes.Night.gameOverMessage.text);
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOver
+                && !InterfaceControllerManager.Instance.isLoading, 20f), GameHost.Errors());
+            FrameLoop.Run(3f);
+            return scenes.Over;
         }
     }
 
