@@ -159,11 +159,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            if (!activeInHierarchy) return default(T);
+            // Unity searches the object itself even when inactive; only inactive children are skipped.
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform ch in m_transform.m_children)
             {
+                if (!ch.m_gameObject.activeInHierarchy) continue;
                 T found = ch.m_gameObject.GetComponentInChildren<T>();
                 if (found != null) return found;
             }

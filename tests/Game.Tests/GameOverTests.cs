@@ -171,6 +171,8 @@ namespace Game.Tests
         public PizzaController pizza;
         public OvenController oven;
         public QueueController queue;
+        public IngredientController closet;
+        public PowerUpController powerUps;
         public Text gameOverMessage;
         public GameObject helpScreenPrefab;
     }
@@ -215,6 +217,35 @@ namespace Game.Tests
             FrameLoop.Run(1f);
         }
 
+        /// <summary>
+        /// The player touches the ingredient's slot in the closet and flicks it onto the pizza.
+        /// </summary>
+        public void DropIngredient(string name)
+        {
+            IngredientController closet = Night.closet;
+            IngredientSlot slot = new[] { closet.Sauce, closet.Cheese }.Concat(closet.Slots)
+                .First(s => s.gameObject.activeSelf && s.CurrentIngredient != null && s.CurrentIngredient.Name == name);
+            slot.SelectIngredient();
+            Input.SetTouches(new Vector2(540, 300));
+            FrameLoop.Step();
+            Input.SetTouches(new Vector2(540, 1500));
+            FrameLoop.Step();
+            Input.SetTouches();
+            FrameLoop.Step();
+        }
+
+        /// <summary>The player swipes the pizza up from the screen's centre into the oven.</summary>
+        public void SwipePizzaToOven()
+        {
+            Input.SetMouse(new Vector3(540, 960, 0), true);
+            FrameLoop.Step();
+            Input.SetMouse(new Vector3(540, 1200, 0), true);
+            FrameLoop.Step();
+            Input.SetMouse(new Vector3(540, 1200, 0), false);
+            FrameLoop.Step();
+            FrameLoop.Run(1f);
+        }
+
         public static void AdvanceToNight(int levelID)
         {
             while (PlayerDataManager.Instance.levelID < levelID)
@@ -229,6 +260,10 @@ namespace Game.Tests
             NightObjects n = new NightObjects();
             GameObject canvas = Canvas();
             canvas.SetActive(false);
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 
             GameObject gpObj = UI("GamePlay", canvas);
             GamePlayController gp = gpObj.AddComponent<GamePlayController>();
@@ -309,8 +344,10 @@ namespace Game.Tests
             gp.cockroachController = cockroach;
 
             // Pizza and oven.
+            // The pizza's touch area: a square of 2 world units around the screen's centre.
             GameObject pizzaObj = UI("Pizza", canvas, typeof(PolygonCollider2D));
-            pizzaObj.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(0, 0), new Vector2(0, 200), new Vector2(200, 200) };
+            pizzaObj.tag = "Pizza";
+            pizzaObj.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-1, -1), new Vector2(-1, 1), new Vector2(1, 1), new Vector2(1, -1) };
             PizzaController pizza = pizzaObj.AddComponent<PizzaController>();
             n.pizza = pizza;
             pizza.Dough = UI("Dough", pizzaObj, typeof(Animator), typeof(CanvasGroup));
@@ -342,8 +379,8 @@ namespace Game.Tests
                 GameObject t = UI("Timer" + i, oven.TimersParent, typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
                 OvenTimer ot = t.AddComponent<OvenTimer>();
                 ot.SpriteOverlay = UI("Overlay", t, typeof(Image)).GetComponent<Image>();
-                ot.DonePizza = UI("DonePizza", t).GetComponent<RectTransform>();
-                UI("Bonus", ot.DonePizza.gameObject);
+                ot.DonePizza = UI("DonePizza", t, typeof(Text)).GetComponent<RectTransform>();
+                UI("Bonus", ot.DonePizza.gameObject, typeof(Image));
                 oven.timers.Add(ot);
             }
             pizza.Oven = oven;
@@ -352,9 +389,13 @@ namespace Game.Tests
             // Ingredients closet.
             GameObject closetObj = UI("Closet", canvas);
             IngredientController closet = closetObj.AddComponent<IngredientController>();
-            closet.Slots = Enumerable.Range(0, 4).Select(i => IngredientSlotUI("Slot" + i, closetObj)).ToList();
-            closet.Sauce = IngredientSlotUI("Sauce", closetObj);
-            closet.Cheese = IngredientSlotUI("Cheese", closetObj);
+            n.closet = closet;
+            GameObject item = UI("DraggedItem", canvas, typeof(Image));
+            ItemControl dragged = item.AddComponent<ItemControl>();
+            dragged.pizzaController = pizza;
+            closet.Slots = Enumerable.Range(0, 4).Select(i => IngredientSlotUI("Slot" + i, closetObj, dragged)).ToList();
+            closet.Sauce = IngredientSlotUI("Sauce", closetObj, dragged);
+            closet.Cheese = IngredientSlotUI("Cheese", closetObj, dragged);
             closet.OtherIngredientsGroup = UI("Others", closetObj, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             closet.Background = UI("Background", closetObj, typeof(Image)).GetComponent<Image>();
             closet.CheeseMoonGlow = UI("MoonGlow", closetObj);
@@ -363,6 +404,7 @@ namespace Game.Tests
             // Power-ups.
             GameObject powerObj = UI("PowerUps", canvas);
             PowerUpController power = powerObj.AddComponent<PowerUpController>();
+            n.powerUps = power;
             power.Slots = Enumerable.Range(0, 3).Select(i => PowerUpSlotUI("PowerSlot" + i, powerObj)).ToList();
             power.nightTimer = timer;
             power.queue = queue;
@@ -475,10 +517,11 @@ namespace Game.Tests
             return slider;
         }
 
-        static IngredientSlot IngredientSlotUI(string name, GameObject parent)
+        static IngredientSlot IngredientSlotUI(string name, GameObject parent, ItemControl item)
         {
             GameObject go = UI(name, parent, typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
             IngredientSlot slot = go.AddComponent<IngredientSlot>();
+            slot.Item = item;
             slot.AudioSourceRef = go.GetComponent<AudioSource>();
             return slot;
         }
