@@ -172,6 +172,7 @@ namespace Game.Tests
         public OvenController oven;
         public QueueController queue;
         public IngredientController closet;
+        public CockRoachController cockroaches;
         public PowerUpController powerUps;
         public Text gameOverMessage;
         public GameObject helpScreenPrefab;
@@ -210,9 +211,9 @@ namespace Game.Tests
         }
 
         /// <summary>The menu's start button: the night loads behind the logo animation.</summary>
-        public void StartNight()
+        public void StartNight(List<PowerUp> powerUps = null)
         {
-            InterfaceControllerManager.Instance.loadlevel(InterfaceControllerManager.scene_GamePlay, Logo());
+            InterfaceControllerManager.Instance.loadlevel(InterfaceControllerManager.scene_GamePlay, Logo(), powerUps);
             Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 30f), GameHost.Errors());
             FrameLoop.Run(1f);
         }
@@ -264,6 +265,9 @@ namespace Game.Tests
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            // Prefabs the scene's fields point at: kept under an inactive holder, as assets.
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
 
             GameObject gpObj = UI("GamePlay", canvas);
             GamePlayController gp = gpObj.AddComponent<GamePlayController>();
@@ -310,7 +314,7 @@ namespace Game.Tests
             bonusAnimation.Timer = timer.SpriteOverlay;
             bonusAnimation.Container = UI("Container", bonusAnim).GetComponent<RectTransform>();
             bonusAnimation.ProgressSprite = UI("ProgressSprite", bonusAnim, typeof(Image)).GetComponent<Image>();
-            bonusAnimation.combo = UI("Combo", null, typeof(Text));
+            bonusAnimation.combo = UI("Combo", prefabs, typeof(Text));
             bonusAnimation.Coin = UI("Coin", bonusAnim);
             bonusAnimation.Hit = UI("Hit", bonusAnim);
             timer.BonusAnimation = bonusAnimation;
@@ -342,6 +346,18 @@ namespace Game.Tests
             GameObject roaches = UI("CockRoaches", canvas);
             CockRoachController cockroach = roaches.AddComponent<CockRoachController>();
             gp.cockroachController = cockroach;
+            n.cockroaches = cockroach;
+            cockroach.ColliderTransform = UI("Counter", roaches).GetComponent<RectTransform>();
+            cockroach.minCockRoachSpeed = 1;
+            cockroach.maxCockRoachSpeed = 2;
+            GameObject roach = UI("CockRoach", prefabs, typeof(Image), typeof(Animator), typeof(SoundEffect), typeof(AudioSource));
+            CockRoach roachScript = roach.AddComponent<CockRoach>();
+            roachScript.icon = UI("Icon", roach);
+            roachScript.touchIcon = UI("Touch", roach);
+            roachScript.GiftIcon = UI("Gift", roach);
+            roachScript.Watchout = UI("Watchout", roach);
+            roachScript.RunSoundEffect = roachScript.InSoundEffect = roachScript.WalkSoundEffect = roach.GetComponent<AudioSource>();
+            cockroach.CockRoachPrefab = roach;
 
             // Pizza and oven.
             // The pizza's touch area: a square of 2 world units around the screen's centre.
@@ -442,14 +458,13 @@ namespace Game.Tests
             gp.tutorial = tutorial;
 
             // The pause menu's help screen, put under the options popup.
-            GameObject help = UI("HelpScreen", null);
-            help.SetActive(false);
+            GameObject help = UI("HelpScreen", prefabs);
             HelpScreenController helpScreen = help.AddComponent<HelpScreenController>();
             helpScreen.Fades = Enumerable.Range(0, 2).Select(i => new HelpScreenController.CanvasGroupFadeIn
             {
                 CanvasGroup = UI("Page" + i, help, typeof(CanvasGroup)).GetComponent<CanvasGroup>(),
                 Duration = 0.5f,
-                Delay = i,
+                Delay = 1 + i,
             }).ToArray();
             n.helpScreenPrefab = gp.HelpScreenPrefab = help;
 
@@ -528,7 +543,7 @@ namespace Game.Tests
 
         static PowerUpSlot PowerUpSlotUI(string name, GameObject parent)
         {
-            GameObject go = UI(name, parent, typeof(CanvasGroup));
+            GameObject go = UI(name, parent, typeof(CanvasGroup), typeof(AudioSource));
             PowerUpSlot slot = go.AddComponent<PowerUpSlot>();
             slot.OnActivateEffect = UI("Effect", go, typeof(Image)).GetComponent<Image>();
             slot.TimerOverlay = UI("Timer", go, typeof(Image)).GetComponent<Image>();

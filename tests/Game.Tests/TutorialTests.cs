@@ -68,5 +68,88 @@ namespace Game.Tests
             Assert.False(tutorial.gameObject.activeSelf);
             Assert.Empty(FrameLoop.Exceptions);
         }
+
+        [Fact]
+        public void ThirdNight_ThreeOrdersQueued_PowerUpHint_ClearingTheQueueResumes()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            NightScenes.AdvanceToNight(2);
+            PowerUp clear = GameController.Instance.Configuration.PowerUps.Single(p => p.PowerType == PowerUp.PowerTypeCategory.ClearQueue);
+            scenes.StartNight(new List<PowerUp> { clear });
+            TutorialController tutorial = scenes.Night.tutorial;
+
+            Assert.True(FrameLoop.RunUntil(() => tutorial.hand.activeSelf, 25f));
+            Assert.False(GamePlayController.Instance.IsRunning);
+            Assert.Equal(LanguageManager.Get("TUTORIAL_POWERUP"), tutorial.Speech.text);
+            Assert.Equal("Powerup", tutorial.GetComponent<Animator>().lastPlayedState);
+            Assert.True(tutorial.PowerUpSlot1.IsActive);
+
+            tutorial.PowerUpSlot1.ActivatePowerUp();
+
+            Assert.False(tutorial.gameObject.activeSelf);
+            Assert.True(GamePlayController.Instance.IsRunning);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void FirstCockroachEver_OverlayPausesTheNight_NextNightsCockroachComesWithoutIt()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            NightScenes.AdvanceToNight(3);
+            scenes.StartNight();
+            TutorialController tutorial = scenes.Night.tutorial;
+            // No story tutorial from the fourth night on.
+            Assert.False(tutorial.gameObject.activeSelf);
+            Assert.True(GamePlayController.Instance.IsRunning);
+
+            Assert.True(FrameLoop.RunUntil(() => scenes.Night.cockroaches.CockRoach != null, 25f), GameHost.Errors());
+            Assert.True(tutorial.overlayCockRoach.activeSelf);
+            Assert.True(tutorial.block.activeSelf);
+            Assert.False(GamePlayController.Instance.IsRunning);
+            Assert.True(PlayerDataManager.Instance.SawCockRoach);
+            FrameLoop.Run(tutorial.SecondsToActivate + 0.1f);
+            Assert.False(tutorial.block.activeSelf);
+
+            tutorial.ClickOverlay();
+            Assert.False(tutorial.gameObject.activeSelf);
+            Assert.True(GamePlayController.Instance.IsRunning);
+
+            // The pause menu's exit (back to the menu the night came from), then the next night.
+            GamePlayController.Instance.ExitGame();
+            Assert.True(FrameLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != InterfaceControllerManager.scene_GamePlay
+                && !InterfaceControllerManager.Instance.isLoading, 20f));
+            scenes.StartNight();
+            Assert.True(FrameLoop.RunUntil(() => scenes.Night.cockroaches.CockRoach != null, 25f), GameHost.Errors());
+            Assert.False(scenes.Night.tutorial.overlayCockRoach.activeSelf);
+            Assert.True(GamePlayController.Instance.IsRunning);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AppLeftDuringANight_OptionsWithTheHelpScreen_ClosingResumes()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            NightScenes.AdvanceToNight(3);
+            scenes.StartNight();
+            Assert.True(GamePlayController.Instance.IsRunning);
+
+            FrameLoop.Pause(true);
+            FrameLoop.Step();
+
+            Assert.False(GamePlayController.Instance.IsRunning);
+            popupOptions options = GamePlayController.Instance.canvas.GetComponentInChildren<popupOptions>();
+            HelpScreenController help = options.GetComponentInChildren<HelpScreenController>();
+            Assert.All(help.Fades, f => Assert.Equal(0f, f.CanvasGroup.alpha));
+            FrameLoop.Run(1.6f);
+            Assert.Equal(new[] { 1f, 0f }, help.Fades.Select(f => f.CanvasGroup.alpha).ToArray());
+            FrameLoop.Run(1f);
+            Assert.All(help.Fades, f => Assert.Equal(1f, f.CanvasGroup.alpha));
+
+            options.confirmForm();
+            FrameLoop.Run(1f);
+            Assert.True(options == null);
+            Assert.True(GamePlayController.Instance.IsRunning);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
     }
 }
