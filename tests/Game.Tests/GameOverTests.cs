@@ -270,18 +270,13 @@ namespace Game.Tests
             prefabs.SetActive(false);
 
             GameObject gpObj = UI("GamePlay", canvas);
-            GamePlayController gp = gpObj.AddComponent<GamePlayController>();
-            n.gameplay = gp;
-            gp.canvas = canvas;
-            gp.CustomIngredientsListAvaiable = new List<string>();
-            gp.Gift = new List<PowerUp>();
-            gp.NivelText = Txt("Nivel", canvas);
-            n.gameOverMessage = gp.GameOverMessageText = Txt("GameOverMessage", canvas);
-            gp.OvenLinesOverlay = UI("OvenLines", canvas, typeof(Image)).GetComponent<Image>();
+            Text nivelText = Txt("Nivel", canvas);
+            n.gameOverMessage = Txt("GameOverMessage", canvas);
+            Image ovenLines = UI("OvenLines", canvas, typeof(Image)).GetComponent<Image>();
 
             GameObject feedback = UI("FeedBack", canvas, typeof(CanvasGroup));
-            gp.FeedBackMessage = feedback.AddComponent<FeedBackMessageController>();
-            gp.FeedBackMessage.MessageTexts = Enumerable.Range(0, 5).Select(i => UI("msg" + i, feedback, typeof(Text))).ToList();
+            FeedBackMessageController feedbackMessage = feedback.AddComponent<FeedBackMessageController>();
+            feedbackMessage.MessageTexts = Enumerable.Range(0, 5).Select(i => UI("msg" + i, feedback, typeof(Text))).ToList();
 
             // Queue and streams.
             GameObject hurry = UI("HurryUp", canvas, typeof(Image), typeof(Animator));
@@ -300,8 +295,8 @@ namespace Game.Tests
                 queue.Slots.Add(marker);
             }
             GameObject streams = UI("Streams", canvas);
-            gp.pizzaStreamController = streams.AddComponent<PizzaStreamController>();
-            gp.pizzaStreamController.queue = queue;
+            PizzaStreamController streamController = streams.AddComponent<PizzaStreamController>();
+            streamController.queue = queue;
 
             // Night timer.
             GameObject timerObj = UI("NightTimer", canvas, typeof(Image));
@@ -318,7 +313,6 @@ namespace Game.Tests
             bonusAnimation.Coin = UI("Coin", bonusAnim);
             bonusAnimation.Hit = UI("Hit", bonusAnim);
             timer.BonusAnimation = bonusAnimation;
-            gp.nightTimer = timer;
 
             // Scores and bonus bar.
             GameObject perf = UI("Performance", canvas);
@@ -327,7 +321,6 @@ namespace Game.Tests
             performance.TextScoreXP = CounterUI("XP", perf);
             performance.TextScorePoints = CounterUI("Points", perf);
             performance.MoneyBonus = UI("MoneyBonus", perf, typeof(Text), typeof(CanvasGroup)).GetComponent<Text>();
-            gp.levelPerformance = performance;
 
             GameObject bonusObj = UI("BonusBar", canvas, typeof(CanvasGroup), typeof(Animator));
             BonusBarController bonus = bonusObj.AddComponent<BonusBarController>();
@@ -339,13 +332,11 @@ namespace Game.Tests
             bonus.audiosourceCombo = bonusObj.AddComponent<AudioSource>();
             bonus.audiosourceGotXp = bonus.audiosourceCombo;
             bonus.BonusMissSounds = Sound(bonusObj);
-            gp.bonusBar = bonus;
             performance.Pizza = null;
 
             // Cockroaches.
             GameObject roaches = UI("CockRoaches", canvas);
             CockRoachController cockroach = roaches.AddComponent<CockRoachController>();
-            gp.cockroachController = cockroach;
             n.cockroaches = cockroach;
             cockroach.ColliderTransform = UI("Counter", roaches).GetComponent<RectTransform>();
             cockroach.minCockRoachSpeed = 1;
@@ -400,7 +391,6 @@ namespace Game.Tests
                 oven.timers.Add(ot);
             }
             pizza.Oven = oven;
-            gp.ovenController = oven;
 
             // Ingredients closet.
             GameObject closetObj = UI("Closet", canvas);
@@ -415,7 +405,6 @@ namespace Game.Tests
             closet.OtherIngredientsGroup = UI("Others", closetObj, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             closet.Background = UI("Background", closetObj, typeof(Image)).GetComponent<Image>();
             closet.CheeseMoonGlow = UI("MoonGlow", closetObj);
-            gp.ingredientController = closet;
 
             // Power-ups.
             GameObject powerObj = UI("PowerUps", canvas);
@@ -428,7 +417,6 @@ namespace Game.Tests
             power.closet = closet;
             power.bonus = bonus;
             power.FullScreenEffectLayer = UI("FullScreen", powerObj, typeof(Image)).GetComponent<Image>();
-            gp.powerUpController = power;
 
             // Tutorial.
             GameObject tutObj = UI("Tutorial", canvas, typeof(Animator));
@@ -455,7 +443,16 @@ namespace Game.Tests
             tutorial.Abdul = UI("Abdul", tutObj, typeof(CanvasGroup));
             tutorial.Speech = Txt("Speech", tutorial.Abdul);
             tutorial.PowerUpSlot1 = power.Slots[0];
-            gp.tutorial = tutorial;
+
+            // The pizza rush's controller, made by the gameplay controller in rush mode.
+            GameObject rushObj = UI("PizzaRushController", prefabs);
+            PizzaRushController rush = rushObj.AddComponent<PizzaRushController>();
+            rush.RushConfiguration = Resources.Load<PizzaRushConfiguration>("PizzaRushConfiguration");
+            // Serialized lists, empty as the inspector keeps them.
+            rush.AvailableRecipes = new List<Recipe>();
+            rush.AvailableIngredientsName = new List<string>();
+            rush.LevelUpText = Txt("LevelUp", rushObj);
+            rush.SkipButton = UI("Skip", rushObj, typeof(Image), typeof(Button)).GetComponent<Button>();
 
             // The pause menu's help screen, put under the options popup.
             GameObject help = UI("HelpScreen", prefabs);
@@ -466,7 +463,30 @@ namespace Game.Tests
                 Duration = 0.5f,
                 Delay = 1 + i,
             }).ToArray();
-            n.helpScreenPrefab = gp.HelpScreenPrefab = help;
+            n.helpScreenPrefab = help;
+
+            // The gameplay controller starts after the scene's other scripts (the rush starts in its
+            // Start and needs them ready), so it is added last.
+            GamePlayController gp = gpObj.AddComponent<GamePlayController>();
+            n.gameplay = gp;
+            gp.canvas = canvas;
+            gp.CustomIngredientsListAvaiable = new List<string>();
+            gp.Gift = new List<PowerUp>();
+            gp.NivelText = nivelText;
+            gp.GameOverMessageText = n.gameOverMessage;
+            gp.OvenLinesOverlay = ovenLines;
+            gp.FeedBackMessage = feedbackMessage;
+            gp.pizzaStreamController = streamController;
+            gp.nightTimer = timer;
+            gp.levelPerformance = performance;
+            gp.bonusBar = bonus;
+            gp.cockroachController = cockroach;
+            gp.ovenController = oven;
+            gp.ingredientController = closet;
+            gp.powerUpController = power;
+            gp.tutorial = tutorial;
+            gp.PizzaRushControllerPrefab = rushObj;
+            gp.HelpScreenPrefab = help;
 
             canvas.SetActive(true);
             return n;

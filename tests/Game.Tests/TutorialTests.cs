@@ -125,6 +125,61 @@ namespace Game.Tests
             Assert.Empty(FrameLoop.Exceptions);
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void RushTutorialAskedFor_SlidesThenTheHand_OrSkipped_TheTimerStartsAfterIt(bool skip)
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            // The start menu's tutorial button opens the rush lobby; the lobby's play loads the night.
+            GameObject menuObj = new GameObject("StartMenu");
+            menuObj.SetActive(false);
+            menuObj.AddComponent<StartMenuController>().ForceTutorial();
+            Assert.True(FrameLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOverRush
+                && !InterfaceControllerManager.Instance.isLoading, 20f));
+            InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_GamePlay, true);
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 20f), GameHost.Errors());
+            FrameLoop.Run(1f);
+
+            NightObjects night = scenes.Night;
+            TutorialController tutorial = night.tutorial;
+            PizzaRushController rush = GamePlayController.Instance.RushController;
+            NightTimer timer = GamePlayController.Instance.nightTimer;
+            Assert.True(night.firstSteps.gameObject.activeSelf, GameHost.Errors());
+            Assert.True(rush.SkipButton.gameObject.activeSelf);
+            Assert.False(GamePlayController.Instance.IsRunning);
+            Assert.False(timer.IsPlaying);
+
+            if (skip)
+            {
+                tutorial.SkipTutorial();
+            }
+            else
+            {
+                // In the rush, the resource slides come between the intro and the hand.
+                tutorial.CallBackFirstStepsInfo();
+                Assert.True(night.resources.gameObject.activeSelf);
+                FrameLoop.Run(1f);
+                night.resources.NextSlide();
+                tutorial.CallBackResourceInfo();
+                Assert.True(tutorial.hand.activeSelf);
+                Assert.False(timer.IsPlaying);
+
+                FrameLoop.Run(1f);
+                scenes.DropIngredient("Molho");
+                scenes.DropIngredient("Queijo");
+                scenes.DropIngredient("Tomate");
+                scenes.SwipePizzaToOven();
+                Assert.False(tutorial.gameObject.activeSelf);
+                FrameLoop.Run(night.oven.DurationToCook + 0.5f);
+            }
+
+            Assert.False(rush.SkipButton.gameObject.activeSelf);
+            Assert.True(GamePlayController.Instance.IsRunning);
+            Assert.True(timer.IsPlaying);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
         [Fact]
         public void AppLeftDuringANight_OptionsWithTheHelpScreen_ClosingResumes()
         {
