@@ -203,11 +203,32 @@ namespace Game.Tests
             return s;
         }
 
+        /// <summary>When set, the main menu scene is built with its controller (for its overlays).</summary>
+        public bool RealMenu;
+        public MainMenuController Menu;
+
         void Build(string scene)
         {
             if (scene == InterfaceControllerManager.scene_GamePlay) Night = BuildNight();
             else if (scene == InterfaceControllerManager.scene_GameOver) Over = BuildGameOver();
+            else if (scene == InterfaceControllerManager.scene_MainMenu && RealMenu) Menu = BuildMenu();
             else GameController.SetUp(Canvas());
+        }
+
+        /// <summary>A new start of the app, with these scenes.</summary>
+        public void Relaunch(GameHost host)
+        {
+            host.Launch(SystemLanguage.English, Build);
+        }
+
+        /// <summary>The start menu's button to the main menu.</summary>
+        public void OpenMainMenu()
+        {
+            if (SceneManager.GetActiveScene().name != InterfaceControllerManager.scene_MainMenu)
+                InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_MainMenu);
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu
+                && !InterfaceControllerManager.Instance.isLoading, 20f), GameHost.Errors());
+            FrameLoop.Run(2f);
         }
 
         /// <summary>The menu's start button: the night loads behind the logo animation.</summary>
@@ -490,6 +511,83 @@ namespace Game.Tests
 
             canvas.SetActive(true);
             return n;
+        }
+
+        // ---- the main menu scene (what its start and its overlays reach) ---------------------------
+
+        MainMenuController BuildMenu()
+        {
+            GameObject canvas = Canvas();
+            canvas.SetActive(false);
+            GameObject prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+
+            GameObject root = UI("MainMenu", canvas);
+            MainMenuController m = root.AddComponent<MainMenuController>();
+            m.canvas = canvas;
+            m.NewFloor = UI("NewFloor", root);
+            m.MoreCoins = UI("MoreCoins", root, typeof(Button));
+            m.Money = CounterUI("Money", root);
+            m.MoneyCenter = CounterUI("MoneyCenter", root);
+            m.lblNight = Txt("Night", root);
+            m.lblCookingPoints = Txt("CookingPoints", root);
+            m.lblNivel = Txt("Nivel", root);
+            m.lblNextLevel = Txt("NextLevel", root);
+            m.progressToNextLevel = UI("Progress", root, typeof(Slider)).GetComponent<Slider>();
+            m.Fireworks = UI("Fireworks", root);
+            m.center = UI("Center", root, typeof(CanvasGroup));
+            m.btnStartContainer = UI("Start", m.center, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            m.btnExit = Showable("Exit", root);
+            m.progressDisplay = Showable("ProgressDisplay", root);
+            m.TopInterface = Showable("Top", root);
+            m.btnZoom = Showable("Zoom", root);
+            m.btnZoom.gameObject.AddComponent<CanvasGroup>();
+            m.btnZoom.gameObject.AddComponent<Image>();
+            m.TopHorizontalLayoutTransform = UI("TopRow", root).GetComponent<RectTransform>();
+            m.StoreHorizontalLayoutTransform = UI("StoreRow", root).GetComponent<RectTransform>();
+            m.GetResourcesButton = m.btnGetResources = ButtonWithIcon("GetResources", m.StoreHorizontalLayoutTransform.gameObject);
+            m.btnBuyItem = ButtonWithIcon("BuyItem", m.StoreHorizontalLayoutTransform.gameObject);
+            m.btnBuyItem.AddComponent<CanvasGroup>();
+            m.btnSlide = UI("Slide", root);
+            m.OverlayLeft = Overlay("OverlayLeft", prefabs);
+            m.OverlayRight = Overlay("OverlayRight", prefabs);
+
+            GameObject pizzaria = UI("Pizzaria", root);
+            PizzariaController p = pizzaria.AddComponent<PizzariaController>();
+            p.slots = new List<SlotController>();
+            p.Timer = UI("Timer", pizzaria, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            p.MoneyBag = UI("MoneyBag", pizzaria, typeof(UnityEngine.EventSystems.EventTrigger));
+            p.RoofTransform = UI("Roof", pizzaria).transform;
+            m.Pizzaria = p;
+
+            canvas.SetActive(true);
+            return m;
+        }
+
+        static ShowableRectTransform Showable(string name, GameObject parent)
+        {
+            ShowableRectTransform s = UI(name, parent).AddComponent<ShowableRectTransform>();
+            s.ToBeDisabledObjects = new GameObject[0];
+            s.Duration = 0.5f;
+            return s;
+        }
+
+        static GameObject ButtonWithIcon(string name, GameObject parent)
+        {
+            GameObject go = UI(name, parent, typeof(Image), typeof(Button));
+            UI("Label", go, typeof(Text));
+            UI("Icon", go, typeof(Image));
+            return go;
+        }
+
+        static GameObject Overlay(string name, GameObject parent)
+        {
+            GameObject go = UI(name, parent, typeof(Image), typeof(CanvasGroup));
+            OverlayTutorial overlay = go.AddComponent<OverlayTutorial>();
+            overlay.textMessage = Txt("Message", go);
+            // Serialized strings are empty, never null; the menu sets the key for each message.
+            overlay.textMessage.gameObject.AddComponent<TextMultilanguage>().key = string.Empty;
+            return go;
         }
 
         // ---- the game-over scene ----------------------------------------------------------------

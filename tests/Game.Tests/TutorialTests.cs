@@ -181,6 +181,50 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThirdNightsMenu_WithoutBasil_OverlayLiftsTheIngredientsButton()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            scenes.RealMenu = true;
+            NightScenes.AdvanceToNight(2);
+
+            scenes.OpenMainMenu();
+
+            OverlayTutorial overlay = scenes.Menu.canvas.GetComponentInChildren<OverlayTutorial>();
+            Assert.Equal(1f, overlay.GetComponent<CanvasGroup>().alpha);
+            // The button sits on the canvas above the overlay, so only it can be pressed.
+            Assert.Same(scenes.Menu.canvas.transform, scenes.Menu.GetResourcesButton.transform.parent);
+            Assert.True(scenes.Menu.GetResourcesButton.transform.GetSiblingIndex() > overlay.transform.GetSiblingIndex());
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
+        public void SecondMissionsThirdNight_BuyCoinsOverlayOnce_NotAfterARelaunch()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            scenes.RealMenu = true;
+            GameConfiguration conf = GameController.Instance.Configuration;
+            PlayerDataManager player = PlayerDataManager.Instance;
+            NightScenes.AdvanceToNight(4);
+            player.GetNextMission(conf);
+            player.UnlockNextMission(conf);
+            player.ContinueToNextLevel();
+            player.ContinueToNextLevel();
+
+            scenes.OpenMainMenu();
+
+            OverlayTutorial overlay = scenes.Menu.canvas.GetComponentInChildren<OverlayTutorial>();
+            Assert.Equal(LanguageManager.Get("TUTORIAL_BUY_COINS"), overlay.textMessage.text);
+            Assert.Same(scenes.Menu.canvas.transform, scenes.Menu.MoreCoins.transform.parent);
+            Assert.True(player.HasShownBuyCoinTutorial);
+
+            host.Quit();
+            scenes.Relaunch(host);
+            scenes.OpenMainMenu();
+            Assert.Null(scenes.Menu.canvas.GetComponentInChildren<OverlayTutorial>());
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Fact]
         public void AppLeftDuringANight_OptionsWithTheHelpScreen_ClosingResumes()
         {
             NightScenes scenes = NightScenes.Launch(host);
