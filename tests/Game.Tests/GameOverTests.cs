@@ -82,6 +82,43 @@ namespace Game.Tests
         }
 
         [Theory]
+        [InlineData(0, 1, 0)]
+        [InlineData(99, 2, 1)]
+        public void LostNightWithAPizzaSold_KeepsHalfItsXP_NoMoney_LevelUpWhenItReaches(int xpBefore, int nivel, int cookingPoints)
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            NightScenes.AdvanceToNight(1);
+            PlayerDataManager player = PlayerDataManager.Instance;
+            player.SaveRakingScore(0, xpBefore);
+            int money = player.Money, xp = player.XP;
+            scenes.StartNight();
+            scenes.Night.tutorial.CallBackResourceInfo();
+            FrameLoop.Run(1f);
+            scenes.DropIngredient("Molho");
+            scenes.DropIngredient("Queijo");
+            scenes.DropIngredient("Tomate");
+            scenes.SwipePizzaToOven();
+            FrameLoop.Run(4f);
+            int nightXP = GamePlayController.Instance.scoreXP;
+            Assert.True(nightXP > 0 && GamePlayController.Instance.scoreMoney > 0);
+
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOver
+                && !InterfaceControllerManager.Instance.isLoading, 60f), GameHost.Errors());
+            FrameLoop.Run(6f);
+
+            int kept = (int)(nightXP * GameController.Instance.Configuration.factorGameOverScoreWin);
+            Assert.True(kept > 0);
+            Assert.Equal(xp + kept, player.XP);
+            Assert.Equal(money, player.Money);
+            Slider bar = scenes.Over.controller.LevelBar.progressToNextLevel;
+            Assert.Equal(player.XP, bar.value, 3);
+            Assert.Equal(nivel, player.Nivel);
+            Assert.Equal(cookingPoints, player.CoockingPoints);
+            Assert.Equal(LanguageManager.Get("GAME_LEVELNUM_PREFIX", nivel), scenes.Over.controller.LevelBar.lblNivel.text);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Theory]
         [InlineData(true)]
         [InlineData(false)]
         public void NoVideoReady_PurchaseOffer_PaysWithCoinsOrShowsTheNoMoneyAlert(bool hasCoins)
