@@ -159,7 +159,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            // Unity searches the object itself even when inactive; only inactive children are skipped.
+            // The object itself is always searched; its children only when active.
             T own = GetComponent<T>();
             if (own != null) return own;
             foreach (Transform ch in m_transform.m_children)
