@@ -210,6 +210,7 @@ namespace Game.Tests
         public QueueController queue;
         public IngredientController closet;
         public CockRoachController cockroaches;
+        public RecipeDisplayController recipe;
         public PowerUpController powerUps;
         public Text gameOverMessage;
         public GameObject helpScreenPrefab;
@@ -464,6 +465,31 @@ namespace Game.Tests
             closet.Background = UI("Background", closetObj, typeof(Image)).GetComponent<Image>();
             closet.CheeseMoonGlow = UI("MoonGlow", closetObj);
 
+            // The top order's recipe card.
+            GameObject recipeObj = UI("Recipe", canvas, typeof(CanvasGroup), typeof(Animator), typeof(AudioSource), typeof(ParticleSystem));
+            RecipeDisplayController recipe = recipeObj.AddComponent<RecipeDisplayController>();
+            n.recipe = recipe;
+            recipe.Slots = Enumerable.Range(0, 8).Select(i =>
+            {
+                GameObject slot = UI("Slot" + i, recipeObj, typeof(Image));
+                slot.AddComponent<SlotRecipeController>().check = UI("Check", slot, typeof(Image));
+                return slot;
+            }).ToList();
+            recipe.Pizza = pizza;
+            recipe.BonusBar = bonus;
+            recipe.Closet = closet;
+            closet.recipe = recipe;
+            recipe.currentNameText = Txt("Name", recipeObj);
+            recipe.PizzaProfit = Txt("Profit", recipeObj);
+            recipe.MoneyLossText = UI("MoneyLoss", recipeObj, typeof(Text), typeof(CanvasGroup)).GetComponent<Text>();
+            recipe.RecipeImage = UI("Image", recipeObj);
+            recipe.Mask = UI("Mask", recipeObj).GetComponent<RectTransform>();
+            recipe.Canvas = recipeObj.GetComponent<CanvasGroup>();
+            recipe.AnimatorBurn = recipeObj.GetComponent<Animator>();
+            recipe.DropSound = recipe.DropComboSound = recipeObj.GetComponent<AudioSource>();
+            recipe.DropSoundComboClips = Enumerable.Range(0, 8).Select(i => new AudioClip()).ToArray();
+            recipe.OnDropParticle = recipeObj.GetComponent<ParticleSystem>();
+
             // Power-ups.
             GameObject powerObj = UI("PowerUps", canvas);
             PowerUpController power = powerObj.AddComponent<PowerUpController>();
@@ -541,6 +567,7 @@ namespace Game.Tests
             gp.cockroachController = cockroach;
             gp.ovenController = oven;
             gp.ingredientController = closet;
+            gp.recipeController = recipe;
             gp.powerUpController = power;
             gp.tutorial = tutorial;
             gp.PizzaRushControllerPrefab = rushObj;
@@ -560,7 +587,28 @@ namespace Game.Tests
             prefabs.SetActive(false);
 
             GameObject root = UI("MainMenu", canvas);
-            MainMenuController m = root.AddComponent<MainMenuController>();
+            GameObject center = UI("Center", root, typeof(CanvasGroup));
+            ShowableRectTransform exit = Showable("Exit", root);
+            ShowableRectTransform progressDisplay = Showable("ProgressDisplay", root);
+            ShowableRectTransform top = Showable("Top", root);
+            ShowableRectTransform zoom = Showable("Zoom", root);
+            zoom.gameObject.AddComponent<CanvasGroup>();
+            zoom.gameObject.AddComponent<Image>();
+            GameObject storeRow = UI("StoreRow", root);
+            GameObject getResources = ButtonWithIcon("GetResources", storeRow);
+            GameObject buyItem = ButtonWithIcon("BuyItem", storeRow);
+            buyItem.AddComponent<CanvasGroup>();
+
+            GameObject pizzaria = UI("Pizzaria", root);
+            PizzariaController p = pizzaria.AddComponent<PizzariaController>();
+            p.slots = new List<SlotController>();
+            p.Timer = UI("Timer", pizzaria, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            p.MoneyBag = UI("MoneyBag", pizzaria, typeof(UnityEngine.EventSystems.EventTrigger));
+            p.RoofTransform = UI("Roof", pizzaria).transform;
+
+            // Its panels (ShowableRectTransform) start before it shows them: the controller comes last.
+            GameObject menuObj = UI("MainMenuController", canvas);
+            MainMenuController m = menuObj.AddComponent<MainMenuController>();
             m.canvas = canvas;
             m.NewFloor = UI("NewFloor", root);
             m.MoreCoins = UI("MoreCoins", root, typeof(Button));
@@ -572,29 +620,19 @@ namespace Game.Tests
             m.lblNextLevel = Txt("NextLevel", root);
             m.progressToNextLevel = UI("Progress", root, typeof(Slider)).GetComponent<Slider>();
             m.Fireworks = UI("Fireworks", root);
-            m.center = UI("Center", root, typeof(CanvasGroup));
-            m.btnStartContainer = UI("Start", m.center, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            m.btnExit = Showable("Exit", root);
-            m.progressDisplay = Showable("ProgressDisplay", root);
-            m.TopInterface = Showable("Top", root);
-            m.btnZoom = Showable("Zoom", root);
-            m.btnZoom.gameObject.AddComponent<CanvasGroup>();
-            m.btnZoom.gameObject.AddComponent<Image>();
+            m.center = center;
+            m.btnStartContainer = UI("Start", center, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            m.btnExit = exit;
+            m.progressDisplay = progressDisplay;
+            m.TopInterface = top;
+            m.btnZoom = zoom;
             m.TopHorizontalLayoutTransform = UI("TopRow", root).GetComponent<RectTransform>();
-            m.StoreHorizontalLayoutTransform = UI("StoreRow", root).GetComponent<RectTransform>();
-            m.GetResourcesButton = m.btnGetResources = ButtonWithIcon("GetResources", m.StoreHorizontalLayoutTransform.gameObject);
-            m.btnBuyItem = ButtonWithIcon("BuyItem", m.StoreHorizontalLayoutTransform.gameObject);
-            m.btnBuyItem.AddComponent<CanvasGroup>();
+            m.StoreHorizontalLayoutTransform = storeRow.GetComponent<RectTransform>();
+            m.GetResourcesButton = m.btnGetResources = getResources;
+            m.btnBuyItem = buyItem;
             m.btnSlide = UI("Slide", root);
             m.OverlayLeft = Overlay("OverlayLeft", prefabs);
             m.OverlayRight = Overlay("OverlayRight", prefabs);
-
-            GameObject pizzaria = UI("Pizzaria", root);
-            PizzariaController p = pizzaria.AddComponent<PizzariaController>();
-            p.slots = new List<SlotController>();
-            p.Timer = UI("Timer", pizzaria, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-            p.MoneyBag = UI("MoneyBag", pizzaria, typeof(UnityEngine.EventSystems.EventTrigger));
-            p.RoofTransform = UI("Roof", pizzaria).transform;
             m.Pizzaria = p;
 
             canvas.SetActive(true);
