@@ -269,6 +269,29 @@ namespace Game.Tests
             FrameLoop.Run(2f);
         }
 
+        /// <summary>
+        /// The start menu's pizza rush button (or its tutorial button) opens the rush lobby; the
+        /// lobby's play loads the rush night.
+        /// </summary>
+        public void StartRush(bool tutorialButton)
+        {
+            GameObject menuObj = new GameObject("StartMenu");
+            menuObj.SetActive(false);
+            StartMenuController menu = menuObj.AddComponent<StartMenuController>();
+            menu.ConfirmSound = menuObj.AddComponent<SoundEffect>();
+            if (tutorialButton) menu.ForceTutorial();
+            else
+            {
+                PlayerPrefs.SetInt("EnabledPizzaRush", 1);
+                menu.startPizzaRush();
+            }
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOverRush
+                && !InterfaceControllerManager.Instance.isLoading, 20f));
+            InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_GamePlay, true);
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 20f), GameHost.Errors());
+            FrameLoop.Run(1f);
+        }
+
         /// <summary>The menu's start button: the night loads behind the logo animation.</summary>
         public void StartNight(List<PowerUp> powerUps = null)
         {
@@ -532,11 +555,16 @@ namespace Game.Tests
             GameObject rushObj = UI("PizzaRushController", prefabs);
             PizzaRushController rush = rushObj.AddComponent<PizzaRushController>();
             rush.RushConfiguration = Resources.Load<PizzaRushConfiguration>("PizzaRushConfiguration");
+            rush.ForceTutorial = false;
             // Serialized lists, empty as the inspector keeps them.
             rush.AvailableRecipes = new List<Recipe>();
             rush.AvailableIngredientsName = new List<string>();
             rush.LevelUpText = Txt("LevelUp", rushObj);
             rush.SkipButton = UI("Skip", rushObj, typeof(Image), typeof(Button)).GetComponent<Button>();
+            GameObject unlock = UI("IngredientsUnlock", rushObj, typeof(SoundEffect), typeof(AudioSource), typeof(CanvasGroup));
+            rush.IngredientsUnlock = unlock.AddComponent<IngredientsUnlock>();
+            rush.IngredientsUnlock.box = UI("Box", unlock, typeof(CanvasGroup));
+            rush.IngredientsUnlock.ingredientPrefab = UI("Ingredient", prefabs, typeof(Image), typeof(CanvasGroup));
 
             // The pause menu's help screen, put under the options popup.
             GameObject help = UI("HelpScreen", prefabs);

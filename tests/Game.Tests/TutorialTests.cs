@@ -131,15 +131,9 @@ namespace Game.Tests
         public void RushTutorialAskedFor_SlidesThenTheHand_OrSkipped_TheTimerStartsAfterIt(bool skip)
         {
             NightScenes scenes = NightScenes.Launch(host);
-            // The start menu's tutorial button opens the rush lobby; the lobby's play loads the night.
-            GameObject menuObj = new GameObject("StartMenu");
-            menuObj.SetActive(false);
-            menuObj.AddComponent<StartMenuController>().ForceTutorial();
-            Assert.True(FrameLoop.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GameOverRush
-                && !InterfaceControllerManager.Instance.isLoading, 20f));
-            InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_GamePlay, true);
-            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 20f), GameHost.Errors());
-            FrameLoop.Run(1f);
+            // An experienced player: without the tutorial button the rush would have none.
+            NightScenes.AdvanceToNight(2);
+            scenes.StartRush(tutorialButton: true);
 
             NightObjects night = scenes.Night;
             TutorialController tutorial = night.tutorial;
@@ -177,6 +171,25 @@ namespace Game.Tests
             Assert.False(rush.SkipButton.gameObject.activeSelf);
             Assert.True(GamePlayController.Instance.IsRunning);
             Assert.True(timer.IsPlaying);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
+        [Theory]
+        [InlineData(0, true)]
+        [InlineData(2, false)]
+        public void RushFromItsButton_TutorialOnlyForANewPlayer(int levelID, bool tutorial)
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            NightScenes.AdvanceToNight(levelID);
+
+            scenes.StartRush(tutorialButton: false);
+
+            Assert.Equal(tutorial, scenes.Night.firstSteps.gameObject.activeSelf);
+            Assert.False(GamePlayController.Instance.RushController.SkipButton.gameObject.activeSelf);
+            Assert.Equal(!tutorial, GamePlayController.Instance.nightTimer.IsPlaying);
+            // Without it, the first level's new ingredients are shown, then the night goes on.
+            FrameLoop.Run(5f);
+            Assert.Equal(!tutorial, GamePlayController.Instance.IsRunning);
             Assert.Empty(FrameLoop.Exceptions);
         }
 
