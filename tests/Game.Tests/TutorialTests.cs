@@ -69,6 +69,27 @@ namespace Game.Tests
             Assert.Empty(FrameLoop.Exceptions);
         }
 
+        [Theory]
+        [InlineData("Tomate,Molho,Queijo", "TUTORIAL_STEP_04", "Forno")]
+        [InlineData("Queijo,Molho", "TUTORIAL_STEP_03", "Tomate")]
+        [InlineData("Molho,Tomate", "TUTORIAL_STEP_02", "Queijo")]
+        public void FirstNightSteps_OutOfOrder_TheHandPointsAtWhatIsStillMissing(string drops, string speech, string state)
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            scenes.StartNight();
+            TutorialController tutorial = scenes.Night.tutorial;
+            tutorial.CallBackFirstStepsInfo();
+            FrameLoop.Run(1f);
+
+            foreach (string ingredient in drops.Split(','))
+                scenes.DropIngredient(ingredient);
+
+            Assert.Equal(LanguageManager.Get(speech), tutorial.Speech.text);
+            Assert.Equal(state, tutorial.GetComponent<Animator>().lastPlayedState);
+            Assert.True(tutorial.gameObject.activeSelf);
+            Assert.Empty(FrameLoop.Exceptions);
+        }
+
         [Fact]
         public void ThirdNight_ThreeOrdersQueued_PowerUpHint_ClearingTheQueueResumes()
         {
