@@ -8,8 +8,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 16: the tutorials of the first story nights, the cockroach tutorial and the help
-    /// screen of the pause menu (scenes from NightScenes in GameOverTests.cs).
+    /// Job 16: the tutorials of the first story nights, the cockroach tutorial, the rush
+    /// tutorial, the main menu's overlays and the help screen of the pause menu (scenes from
+    /// NightScenes in GameOverTests.cs).
     /// </summary>
     public class TutorialTests : IDisposable
     {
