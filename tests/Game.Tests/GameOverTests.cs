@@ -124,7 +124,7 @@ namespace Game.Tests
         public void NoVideoReady_PurchaseOffer_PaysWithCoinsOrShowsTheNoMoneyAlert(bool hasCoins)
         {
             Advertisement.Ready = false;
-            GameOverScreen screen = LoseFirstNightByFullQueue();
+            GameOverScreen screen = LoseSecondNightByFullQueue();
             GameOverController c = screen.controller;
             Assert.False(c.PowerUpVideo.activeSelf);
             Assert.True(c.PowerUpAdvertise.activeSelf);
@@ -165,7 +165,7 @@ namespace Game.Tests
         public void VideoNotFinished_NoPowerUp_PlayerIsTold(ShowResult result, string notification)
         {
             GameController.Instance.Configuration.ChanceToCallPromoVideo = 1f;
-            GameOverController c = LoseFirstNightByFullQueue().controller;
+            GameOverController c = LoseSecondNightByFullQueue().controller;
             List<string> owned = new List<string>(PlayerDataManager.Instance.AvailablePowerUpsIds);
             Advertisement.NextResult = result;
 
@@ -181,7 +181,7 @@ namespace Game.Tests
         /// The second night (its timer left running) with a short queue: the orders of its two
         /// streams do not fit, the night is lost and the game-over screen opens.
         /// </summary>
-        GameOverScreen LoseFirstNightByFullQueue()
+        GameOverScreen LoseSecondNightByFullQueue()
         {
             NightScenes scenes = NightScenes.Launch(host);
             scenes.QueueSlots = 3;
