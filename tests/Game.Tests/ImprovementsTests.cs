@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -15,22 +14,16 @@ using Xunit;
 public class ImprovementsTests : IDisposable
 {
     readonly GameHost host = new GameHost();
-    ImprovementsController shop;
-    PizzariaController pizzaria;
-    TimerProfit timer;
+    readonly MenuScenes scenes = new MenuScenes();
+
+    ImprovementsController shop { get { return scenes.ImprovementsShop; } }
+    PizzariaController pizzaria { get { return scenes.MainMenu.Pizzaria; } }
 
     public void Dispose() { host.Dispose(); }
 
     void Launch()
     {
-        host.Launch(SystemLanguage.English, Build);
-    }
-
-    void Build(string scene)
-    {
-        if (scene == InterfaceControllerManager.scene_ImprovementsMenu) shop = PizzariaScene.BuildShop();
-        else if (scene == InterfaceControllerManager.scene_MainMenu) PizzariaScene.BuildMainMenu(out pizzaria, out timer);
-        else ShopScene.MenuCanvas();
+        host.Launch(SystemLanguage.English, scenes.Build);
     }
 
     /// <summary>
@@ -44,7 +37,7 @@ public class ImprovementsTests : IDisposable
             InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_MainMenu);
             WaitFor(InterfaceControllerManager.scene_MainMenu);
         }
-        ShopScene.Menu().buyImproviments();
+        scenes.MainMenu.buyImproviments();
         WaitFor(InterfaceControllerManager.scene_ImprovementsMenu);
     }
 
@@ -132,7 +125,7 @@ public class ImprovementsTests : IDisposable
 
         int remain = player.Timer.GetRemainTimeToProfit();
         Assert.InRange(remain, 1, conf.TimeToFixedProfit);
-        Assert.Equal(LanguageManager.Get("MENU_MISSIONTIME_MINUTES", Mathf.CeilToInt(remain / 60f)), timer.time.text);
+        Assert.Equal(LanguageManager.Get("MENU_MISSIONTIME_MINUTES", Mathf.CeilToInt(remain / 60f)), pizzaria.Timer.GetComponent<TimerProfit>().time.text);
         FrameLoop.Run(remain + 1, 0.5f);
 
         Assert.True(pizzaria.MoneyBag.activeSelf);
@@ -245,106 +238,5 @@ public class ImprovementsTests : IDisposable
         int expectedRemain = deadlineFromNow > 0 ? deadlineFromNow : GameController.Instance.Configuration.TimeToFixedProfit;
         Assert.InRange(player.Timer.GetRemainTimeToProfit(), expectedRemain - 5, expectedRemain);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
-    }
-}
-
-/// <summary>
-/// The ImprovementsMenu scene's objects, and the main menu's pizzeria with its profit timer, as the
-/// scenes hold them.
-/// </summary>
-static class PizzariaScene
-{
-    static GameObject UI(string name, GameObject parent, params Type[] components)
-    {
-        return ShopScene.UI(name, parent, components);
-    }
-
-    public static ImprovementsController BuildShop()
-    {
-        GameObject canvas = ShopScene.Canvas();
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-
-        GameObject root = new GameObject("ImprovementsController");
-        root.SetActive(false);
-        ImprovementsController shop = root.AddComponent<ImprovementsController>();
-        shop.canvas = canvas;
-        GameObject scroll = UI("Scroll", canvas, typeof(ScrollRect));
-        shop.ScrollPanel = scroll.GetComponent<ScrollRect>();
-        shop.scrollPanelContent = UI("Content", scroll);
-        shop.ScrollPanel.content = shop.scrollPanelContent.GetComponent<RectTransform>();
-        shop.lblMoney = UI("Money", canvas, typeof(Text)).GetComponent<Text>();
-        shop.Message = UI("Message", canvas, typeof(Text)).GetComponent<Text>();
-        shop.btnBuy = UI("BtnBuy", canvas, typeof(Image), typeof(Button), typeof(CanvasGroup));
-        shop.btnItens = UI("BtnItens", canvas, typeof(Image), typeof(Button), typeof(CanvasGroup));
-        shop.btnOvens = UI("BtnOvens", canvas, typeof(Image), typeof(Button), typeof(CanvasGroup));
-        shop.btnStage = UI("BtnStage", canvas, typeof(Image), typeof(Button), typeof(CanvasGroup));
-        shop.GetMoreCoins = UI("GetMoreCoins", canvas, typeof(Image), typeof(Button)).GetComponent<Button>();
-        shop.OverlayOven01 = Overlay(prefabs);
-        shop.OverlayOven02 = Overlay(prefabs);
-        shop.nodeDefault = Node(prefabs);
-        root.SetActive(true);
-        return shop;
-    }
-
-    static GameObject Node(GameObject parent)
-    {
-        GameObject go = UI("ImprovementNode", parent, typeof(Button));
-        ImprovementNode node = go.AddComponent<ImprovementNode>();
-        node.background = go.AddComponent<Image>();
-        node.title = UI("Title", go, typeof(Text)).GetComponent<Text>();
-        node.price = UI("Price", go, typeof(Text)).GetComponent<Text>();
-        node.level = UI("Level", go, typeof(Text)).GetComponent<Text>();
-        node.bestBuyIcon = UI("BestBuy", go, typeof(Image));
-        node.icon = UI("Icon", go, typeof(Image)).GetComponent<Image>();
-        node.levelLock = UI("Lock", go, typeof(Image));
-        node.Bin = UI("Bin", go, typeof(Image), typeof(Button));
-        node.Use = UI("Use", go, typeof(Image), typeof(Button));
-        return go;
-    }
-
-    static GameObject Overlay(GameObject parent)
-    {
-        GameObject go = UI("OverlayOven", parent, typeof(Image), typeof(CanvasGroup));
-        OverlayTutorial overlay = go.AddComponent<OverlayTutorial>();
-        overlay.textMessage = UI("Message", go, typeof(Text)).GetComponent<Text>();
-        overlay.referenceToObject = UI("Reference", go);
-        return go;
-    }
-
-    /// <summary>The main menu's canvas with the pizzeria: a floor slot per mission, the money bag and the profit timer.</summary>
-    public static void BuildMainMenu(out PizzariaController pizzaria, out TimerProfit timer)
-    {
-        GameObject canvas = ShopScene.MenuCanvas();
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-
-        GameObject root = UI("Pizzaria", canvas);
-        root.SetActive(false);
-        pizzaria = root.AddComponent<PizzariaController>();
-        pizzaria.IsMainMenu = true;
-        pizzaria.slots = new List<SlotController>();
-        for (int i = 0; i < GameController.Instance.Configuration.Missions.Count; i++)
-            pizzaria.slots.Add(UI("Slot" + i, root).AddComponent<SlotController>());
-        pizzaria.RoofTransform = UI("Roof", root).transform;
-        pizzaria.MoneyBag = UI("MoneyBag", root, typeof(Image), typeof(Button));
-        pizzaria.MoneyTarget = UI("MoneyTarget", canvas, typeof(Image));
-        pizzaria.DisableFloorMaterial = new Material();
-        pizzaria.Timer = UI("Timer", root, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-        timer = pizzaria.Timer.gameObject.AddComponent<TimerProfit>();
-        timer.Progress = UI("Progress", pizzaria.Timer.gameObject, typeof(Image)).GetComponent<Image>();
-        timer.time = UI("Time", pizzaria.Timer.gameObject, typeof(Text)).GetComponent<Text>();
-
-        GameObject display = UI("ImprovementDisplay", prefabs);
-        ImprovementDisplay d = display.AddComponent<ImprovementDisplay>();
-        d.ProfitBtn = UI("ProfitBtn", display, typeof(Image), typeof(Button));
-        d.SpinProfit = UI("SpinProfit", display);
-        d.SpinProfitProgres = UI("Progress", d.SpinProfit, typeof(Image)).GetComponent<Image>();
-        pizzaria.DisplayItemPrefab = display;
-
-        GameObject bag = UI("AnimateBag", prefabs, typeof(Image), typeof(CanvasGroup));
-        UI("Text", bag, typeof(Text));
-        pizzaria.AnimateBagPrefab = bag;
-        root.SetActive(true);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -13,29 +12,25 @@ using Xunit;
 public class IngredientsShopTests : IDisposable
 {
     readonly GameHost host = new GameHost();
-    GetItensController shop;
+    readonly MenuScenes scenes = new MenuScenes();
+
+    GetItensController shop { get { return scenes.IngredientsShop; } }
 
     public void Dispose() { host.Dispose(); }
 
     /// <summary>Launch, then the main menu's shop button; returns when the shop is on screen.</summary>
     void OpenShop()
     {
-        host.Launch(SystemLanguage.English, Build);
+        host.Launch(SystemLanguage.English, scenes.Build);
         EnterShop();
     }
 
     void EnterShop()
     {
-        ShopScene.Menu().buyStore();
+        MenuScenes.MenuButtons().buyStore();
         Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_UseMoneyMenu
             && !InterfaceControllerManager.Instance.isLoading, 10f), "shop not loaded" + GameHost.Errors());
         FrameLoop.Run(1f);
-    }
-
-    void Build(string scene)
-    {
-        if (scene == InterfaceControllerManager.scene_UseMoneyMenu) shop = ShopScene.BuildShop();
-        else ShopScene.MenuCanvas();
     }
 
     IngredientsNode Node(string name)
@@ -51,7 +46,7 @@ public class IngredientsShopTests : IDisposable
     [Fact]
     public void UnlockAnIngredient_SpendsCookingPoints_AndItsRecipesAreOwnedAndSaved()
     {
-        host.Launch(SystemLanguage.English, Build);
+        host.Launch(SystemLanguage.English, scenes.Build);
         PlayerDataManager.Instance.EarnCoockingPoints(1);
         EnterShop();
 
@@ -95,7 +90,7 @@ public class IngredientsShopTests : IDisposable
         // The main menu saves when the player gets back to it; the next launch has it all.
         GameController.Instance.Save();
         host.Quit();
-        host.Launch(SystemLanguage.English, Build);
+        host.Launch(SystemLanguage.English, scenes.Build);
         player = PlayerDataManager.Instance;
         Assert.Equal(0, player.CoockingPoints);
         Assert.Contains("Bacon", player.AvailableIngredientsName);
@@ -179,7 +174,7 @@ public class IngredientsShopTests : IDisposable
     [InlineData("Bacon", 0, "ERROR_NOTENOUGHTCOOCKINGPOINTS")]
     public void UnlockRefused_NothingSpentNorOwned(string ingredient, int points, string alertKey)
     {
-        host.Launch(SystemLanguage.English, Build);
+        host.Launch(SystemLanguage.English, scenes.Build);
         PlayerDataManager.Instance.EarnCoockingPoints(points);
         EnterShop();
         IngredientsNode node = Node(ingredient);
@@ -196,117 +191,5 @@ public class IngredientsShopTests : IDisposable
         Assert.Same(node, Node(ingredient));
         Assert.Equal(alertKey == "ERROR_LEVEL", Window<popupIngredient>() != null);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
-    }
-}
-
-/// <summary>
-/// The UseSkillPointsMenu scene's objects as the scene holds them, and a menu canvas for the scenes
-/// the shop is entered from.
-/// </summary>
-static class ShopScene
-{
-    /// <summary>What a menu scene's controller does in Awake: its canvas set up with the game.</summary>
-    public static GameObject MenuCanvas()
-    {
-        GameObject canvas = Canvas();
-        GameController.SetUp(canvas);
-        return canvas;
-    }
-
-    /// <summary>The main menu's controller, only for its buttons (its scene setup does not run).</summary>
-    public static MainMenuController Menu()
-    {
-        GameObject go = new GameObject("MainMenu");
-        go.SetActive(false);
-        return go.AddComponent<MainMenuController>();
-    }
-
-    public static GameObject Canvas()
-    {
-        GameObject canvas = UI("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
-        canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
-        return canvas;
-    }
-
-    public static GetItensController BuildShop()
-    {
-        GameObject canvas = Canvas();
-        GameObject prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
-
-        GameObject root = new GameObject("GetItensController");
-        root.SetActive(false);
-        GetItensController shop = root.AddComponent<GetItensController>();
-        shop.canvas = canvas;
-        shop.lblCookingPoints = UI("CookingPoints", canvas, typeof(Text)).GetComponent<Text>();
-        shop.lblMoney = UI("Money", canvas, typeof(Text)).GetComponent<Text>();
-        shop.lblLevel = UI("Level", canvas, typeof(Text)).GetComponent<Text>();
-        shop.GetMoreCoins = UI("GetMoreCoins", canvas, typeof(Image), typeof(Button)).GetComponent<Button>();
-
-        GameObject ingredients = UI("Ingredients", canvas, typeof(ScrollRect));
-        ingredients.GetComponent<RectTransform>().sizeDelta = new Vector2(1168, 400);
-        shop.IngredientsScrollPlane = UI("Content", ingredients);
-        ingredients.GetComponent<ScrollRect>().content = shop.IngredientsScrollPlane.GetComponent<RectTransform>();
-        shop.IngredientsScrollContainer = ingredients.AddComponent<ScrollRectCenter>();
-        shop.PowerUpsScrollPlane = UI("Content", UI("PowerUps", canvas));
-
-        GameObject recipes = UI("Recipes", canvas, typeof(ScrollRect));
-        recipes.GetComponent<RectTransform>().sizeDelta = new Vector2(1200, 500);
-        shop.RecipesCoverFlowPlane = UI("Content", recipes);
-        recipes.GetComponent<ScrollRect>().content = shop.RecipesCoverFlowPlane.GetComponent<RectTransform>();
-        shop.recipesCarousel = recipes.AddComponent<ScrollRectCarousel>();
-        shop.recipesCarousel.Radius = 1000;
-
-        shop.preFabIngredients = IngredientNode(prefabs);
-        shop.preFabIngredientsTutorial = IngredientNode(prefabs);
-        shop.preFabPowerUps = PowerUpNode(prefabs);
-        shop.preFabRecipes = Resources.Load("Alerts/RecipeNode") as GameObject;
-        shop.Overlay = Overlay(prefabs);
-
-        root.SetActive(true);
-        return shop;
-    }
-
-    static GameObject IngredientNode(GameObject parent)
-    {
-        GameObject go = UI("IngredientNode", parent, typeof(Image), typeof(Button), typeof(CanvasGroup));
-        IngredientsNode node = go.AddComponent<IngredientsNode>();
-        node.title = UI("Title", go, typeof(Text)).GetComponent<Text>();
-        node.price = UI("Price", go, typeof(Text)).GetComponent<Text>();
-        node.icon = UI("Icon", go, typeof(Image)).GetComponent<Image>();
-        node.locked = UI("Locked", go, typeof(Image));
-        node.level = UI("Level", node.locked, typeof(Text)).GetComponent<Text>();
-        return go;
-    }
-
-    static GameObject PowerUpNode(GameObject parent)
-    {
-        GameObject go = UI("PowerUpNode", parent, typeof(Image), typeof(Button));
-        PowerUpNode node = go.AddComponent<PowerUpNode>();
-        node.title = UI("Title", go, typeof(Text)).GetComponent<Text>();
-        node.icon = UI("Icon", go, typeof(Image)).GetComponent<Image>();
-        node.amountDisplay = UI("AmountDisplay", go, typeof(Image));
-        node.amount = UI("Amount", node.amountDisplay, typeof(Text)).GetComponent<Text>();
-        node.price = UI("Price", go, typeof(Text)).GetComponent<Text>();
-        node.amountFactor = UI("Factor", go, typeof(Text)).GetComponent<Text>();
-        return go;
-    }
-
-    static GameObject Overlay(GameObject parent)
-    {
-        GameObject go = UI("Overlay", parent, typeof(Image), typeof(CanvasGroup));
-        OverlayTutorial overlay = go.AddComponent<OverlayTutorial>();
-        overlay.textMessage = UI("Message", go, typeof(Text)).GetComponent<Text>();
-        overlay.referenceToObject = UI("Reference", go);
-        return go;
-    }
-
-    public static GameObject UI(string name, GameObject parent, params Type[] components)
-    {
-        GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        foreach (Type t in components) go.AddComponent(t);
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        return go;
     }
 }

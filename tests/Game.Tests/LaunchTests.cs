@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -14,50 +13,14 @@ using Xunit;
 public class LaunchTests : IDisposable
 {
     readonly GameHost host = new GameHost();
-    StartMenuController startMenu;
+    readonly MenuScenes scenes = new MenuScenes();
 
     public void Dispose() { host.Dispose(); }
-
-    /// <summary>The StartMenu scene's objects with their inspector fields, as the scene holds them.</summary>
-    void BuildScenes(string scene)
-    {
-        if (scene != "StartMenu") return;
-
-        GameObject canvas = new GameObject("Canvas");
-        canvas.AddComponent<RectTransform>();
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<GraphicRaycaster>();
-
-        GameObject root = new GameObject("StartMenuController");
-        root.SetActive(false);
-        StartMenuController menu = root.AddComponent<StartMenuController>();
-        menu.canvas = canvas;
-        menu.logo = Child(canvas, "Logo");
-        menu.menu = Child(canvas, "Menu");
-        menu.hero = Child(canvas, "Hero");
-        menu.btnRushLock = Child(canvas, "RushLock");
-        menu.bottom = Child(canvas, "Bottom").AddComponent<CanvasGroup>();
-        menu.evnenix = Child(canvas, "Signature").AddComponent<Image>();
-        GameObject rush = Child(canvas, "BtnRush");
-        rush.AddComponent<CanvasGroup>();
-        menu.btnRush = rush.AddComponent<Button>();
-        menu.ConfirmSound = root.AddComponent<SoundEffect>();
-        root.SetActive(true);
-        startMenu = menu;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
 
     [Fact]
     public void FirstLaunch_LoadsEnglishAndANewPlayer_AndReachesStartMenu()
     {
-        string scene = host.Launch(SystemLanguage.English, BuildScenes);
+        string scene = host.Launch(SystemLanguage.English, scenes.Build);
 
         Assert.Equal("StartMenu", scene);
         Assert.Equal("en-US", GlobalConfiguration.Instance.Language);
@@ -78,10 +41,10 @@ public class LaunchTests : IDisposable
         // The controller and its mixer outlive the scene switch; the start menu runs with them.
         Assert.True(GameController.Instance.gameObject);
         Assert.True(GameController.Instance.Mixer);
-        Assert.NotNull(startMenu);
+        Assert.NotNull(scenes.StartMenu);
         FrameLoop.Run(2f);
-        Assert.Equal(0.5f, startMenu.btnRush.GetComponent<CanvasGroup>().alpha);
-        Assert.False(startMenu.btnRush.GetComponent<CanvasGroup>().interactable);
+        Assert.Equal(0.5f, scenes.StartMenu.btnRush.GetComponent<CanvasGroup>().alpha);
+        Assert.False(scenes.StartMenu.btnRush.GetComponent<CanvasGroup>().interactable);
         Assert.Empty(LanguageManager.NotFoundedKeys);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
@@ -89,11 +52,11 @@ public class LaunchTests : IDisposable
     [Fact]
     public void AfterTheStoryWasStarted_ALaunchLoadsTheSavedPlayer_AndReachesMainMenu()
     {
-        Assert.Equal("StartMenu", host.Launch(SystemLanguage.English, BuildScenes));
+        Assert.Equal("StartMenu", host.Launch(SystemLanguage.English, scenes.Build));
         PlayerDataManager.Instance.EarnMoney(250);
 
         // The player presses Start: the opening cutscene loads behind the Transition fade.
-        startMenu.startGame();
+        scenes.StartMenu.startGame();
         bool loaded = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "newcutscene1" && !InterfaceControllerManager.Instance.isLoading, 10f);
         Assert.True(loaded, "cutscene not loaded" + GameHost.Errors());
         Assert.Equal(1, PlayerDataManager.Instance.StartGameCount);
@@ -102,7 +65,7 @@ public class LaunchTests : IDisposable
         GameController.Instance.Save();
         host.Quit();
 
-        string scene = host.Launch(SystemLanguage.English, BuildScenes);
+        string scene = host.Launch(SystemLanguage.English, scenes.Build);
 
         Assert.Equal("MainMenu", scene);
         Assert.True(PlayerPrefs.HasKey(GlobalConfiguration.LocalSaveDateKey));
@@ -114,25 +77,20 @@ public class LaunchTests : IDisposable
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 
-    [Fact]
-    public void PortugueseSystemLanguage_LoadsPtBr()
+    /// <summary>Portuguese loads pt-br (its culture formats numbers); any other language falls back to English.</summary>
+    [Theory]
+    [InlineData(SystemLanguage.Portuguese, "pt-br", "Jogar", "O relógio da noite anda 1,5x mais devagar por 10 segundos.")]
+    [InlineData(SystemLanguage.German, "en-US", "Play", null)]
+    public void SystemLanguage_PicksTheTable(SystemLanguage language, string table, string play, string slowAbout)
     {
-        host.Launch(SystemLanguage.Portuguese, BuildScenes);
+        host.Launch(language, scenes.Build);
 
-        Assert.Equal("pt-br", GlobalConfiguration.Instance.Language);
+        Assert.Equal(table, GlobalConfiguration.Instance.Language);
+        Assert.Equal(play, LanguageManager.Get("MENU_PLAY"));
+        if (slowAbout == null) return;
         Assert.Equal("pt-BR", LanguageManager.Culture.Name);
-        Assert.Equal("Jogar", LanguageManager.Get("MENU_PLAY"));
         PowerUp slow = GameController.Instance.Configuration.PowerUps.Find(p => p.PowerType == PowerUp.PowerTypeCategory.TimeDelay);
-        Assert.Equal("O relógio da noite anda 1,5x mais devagar por 10 segundos.", slow.GetAbout());
-    }
-
-    [Fact]
-    public void OtherSystemLanguage_FallsBackToEnglish()
-    {
-        host.Launch(SystemLanguage.German, BuildScenes);
-
-        Assert.Equal("en-US", GlobalConfiguration.Instance.Language);
-        Assert.Equal("Play", LanguageManager.Get("MENU_PLAY"));
+        Assert.Equal(slowAbout, slow.GetAbout());
     }
 
     [Theory]
@@ -140,7 +98,7 @@ public class LaunchTests : IDisposable
     [InlineData(SystemLanguage.Portuguese)]
     public void EveryTextTheDataNeeds_IsInTheTable_AndTakesItsArguments(SystemLanguage language)
     {
-        host.Launch(language, BuildScenes);
+        host.Launch(language, scenes.Build);
         GameConfiguration conf = GameController.Instance.Configuration;
 
         var keys = new List<string>();
@@ -167,7 +125,7 @@ public class LaunchTests : IDisposable
     [Fact]
     public void TheLaunchData_IsConsistent()
     {
-        host.Launch(SystemLanguage.English, BuildScenes);
+        host.Launch(SystemLanguage.English, scenes.Build);
         GameConfiguration conf = GameController.Instance.Configuration;
 
         // Names the code asks for by name.
@@ -211,7 +169,7 @@ public class LaunchTests : IDisposable
     [Fact]
     public void SaveVersionMigration_PaysOwnedImprovementsOnce()
     {
-        host.Launch(SystemLanguage.English, BuildScenes);
+        host.Launch(SystemLanguage.English, scenes.Build);
         GameConfiguration conf = GameController.Instance.Configuration;
         PlayerDataManager.Instance.EarnMoney(3000);
         Improvement balcony = conf.Improvements.Find(i => i.ID == "lvl2_balcony");
@@ -225,7 +183,7 @@ public class LaunchTests : IDisposable
         PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
         host.Quit();
 
-        host.Launch(SystemLanguage.English, BuildScenes);
+        host.Launch(SystemLanguage.English, scenes.Build);
         PlayerDataManager player = PlayerDataManager.Instance;
         Assert.Contains("lvl2_balcony", player.AvailableImprovements);
         Assert.Equal(money + 3000, player.Money);
@@ -233,7 +191,7 @@ public class LaunchTests : IDisposable
         GameController.Instance.Save();
         host.Quit();
 
-        host.Launch(SystemLanguage.English, BuildScenes);
+        host.Launch(SystemLanguage.English, scenes.Build);
         Assert.Equal(money + 3000, PlayerDataManager.Instance.Money);
         Assert.Null(PlayerDataManager.Instance.UpdateMessage);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());

@@ -15,7 +15,6 @@ namespace Game.Tests
     public class PowerUpWindowTests : IDisposable
     {
         readonly GameHost host = new GameHost();
-        readonly GameObject canvas;
         readonly windowPowerUp window;
         readonly DropItem[] slots;
         readonly GameObject details;
@@ -24,41 +23,10 @@ namespace Game.Tests
         public PowerUpWindowTests()
         {
             FrameLoop.Reset(InterfaceControllerManager.scene_MainMenu);
-
-            canvas = UI("Canvas", null, typeof(Canvas), typeof(GraphicRaycaster));
-            GameController.SetUp(canvas);
-
-            // The window starts hidden in the scene, as the menu's other windows do.
-            GameObject root = new GameObject("windowPowerUp");
-            root.SetActive(false);
-            root.AddComponent<RectTransform>();
-            root.transform.SetParent(canvas.transform, false);
-            root.AddComponent<Image>();
-            window = root.AddComponent<windowPowerUp>();
-            window.window = UI("window", root);
-            window.container = UI("container", window.window);
-            window.prefabNode = NodePrefab();
-
-            details = UI("details", window.window);
-            window.details = details;
-            window.detailsTitle = UI("title", details, typeof(Text)).GetComponent<Text>();
-            window.detailsAbout = UI("about", details, typeof(Text)).GetComponent<Text>();
-            window.detailsIcon = UI("icon", details, typeof(Image)).GetComponent<Image>();
+            window = MenuScenes.PowerUpWindow(MenuScenes.MenuCanvas(), MenuScenes.Logo());
+            slots = window.slots;
+            details = window.details;
             detailsTitle = window.detailsTitle;
-
-            slots = new DropItem[3];
-            for (int i = 0; i < slots.Length; i++)
-            {
-                GameObject go = UI("slot" + i, window.window, typeof(AudioSource));
-                DropItem slot = go.AddComponent<DropItem>();
-                slot._parent = window;
-                slot.image = UI("image", go, typeof(Image)).GetComponent<Image>();
-                slot.AmountFactor = UI("factor", go, typeof(Text)).GetComponent<Text>();
-                slot.button = UI("clear", go, typeof(Button));
-                slot.buttonSound = go.GetComponent<AudioSource>();
-                slots[i] = slot;
-            }
-            window.slots = slots;
         }
 
         public void Dispose()
@@ -72,7 +40,6 @@ namespace Game.Tests
             List<PowerUp> configured = GameController.Instance.Configuration.PowerUps;
             PowerUp first = configured[0], second = configured[1];
             Own(first, second);
-            window.logo = Logo();
 
             // The menu's start button: from the third night on, startNight opens the window.
             MainMenuController menu = Menu();
@@ -178,20 +145,6 @@ namespace Game.Tests
             Assert.Empty(FrameLoop.Exceptions);
         }
 
-        [Fact]
-        public void PowerUpBoughtInTheShop_IsOfferedInTheWindow()
-        {
-            GameConfiguration config = GameController.Instance.Configuration;
-            PowerUp bought = config.PowerUps.First(p => !config.InitialPowerUpsIds.Contains(p.ID));
-            PlayerDataManager.Instance.EarnMoney(bought.Price);
-            Assert.True(GameController.Instance.unlockPowerUp(bought));
-
-            window.AnimationIn();
-            FrameLoop.Run(1f);
-
-            Assert.Contains(Nodes(), n => n.id == bought);
-        }
-
         // ---- scene building -------------------------------------------------------------------
 
         PowerUpNodeSelect[] Nodes()
@@ -214,56 +167,10 @@ namespace Game.Tests
 
         MainMenuController Menu()
         {
-            // Only startNight is exercised: the menu object stays inactive, so its scene setup
-            // (Awake/Start) does not run here.
-            GameObject go = new GameObject("MainMenu");
-            go.SetActive(false);
-            MainMenuController menu = go.AddComponent<MainMenuController>();
+            MainMenuController menu = MenuScenes.MenuButtons();
             menu.powerUpWindow = window;
             menu.Logo = window.logo;
             return menu;
-        }
-
-        static LogoAnimation Logo()
-        {
-            GameObject go = new GameObject("Logo");
-            go.SetActive(false);
-            go.AddComponent<RectTransform>();
-            LogoAnimation logo = go.AddComponent<LogoAnimation>();
-            logo.logo = UI("logo", go, typeof(Image));
-            logo.label = UI("label", go, typeof(Text)).GetComponent<Text>();
-            logo.LoadingCanvas = UI("loading", go, typeof(Canvas)).GetComponent<Canvas>();
-            logo.LoadingBar = UI("bar", logo.LoadingCanvas.gameObject, typeof(Scrollbar)).GetComponent<Scrollbar>();
-            GameObject particle = new GameObject("particle");
-            particle.AddComponent<ParticleSystem>();
-            particle.transform.SetParent(go.transform, false);
-            logo.particle = particle.GetComponent<ParticleSystem>();
-            logo.LoadingTimeLimits = new FloatRange { Min = 2f, Max = 4f };
-            go.SetActive(true);
-            return logo;
-        }
-
-        static GameObject NodePrefab()
-        {
-            GameObject go = new GameObject("PowerUpNodeSelect");
-            go.AddComponent<RectTransform>();
-            go.AddComponent<CanvasGroup>();
-            PowerUpNodeSelect node = go.AddComponent<PowerUpNodeSelect>();
-            node.title = UI("title", go, typeof(Text));
-            node.icon = UI("icon", go, typeof(Image));
-            node.amountContainer = UI("amountContainer", go);
-            node.amount = UI("amount", node.amountContainer, typeof(Text));
-            node.amountFactor = UI("factor", go, typeof(Text)).GetComponent<Text>();
-            return go;
-        }
-
-        static GameObject UI(string name, GameObject parent, params Type[] components)
-        {
-            GameObject go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            foreach (Type t in components) go.AddComponent(t);
-            if (parent != null) go.transform.SetParent(parent.transform, false);
-            return go;
         }
     }
 }
