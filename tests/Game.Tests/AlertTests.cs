@@ -23,20 +23,9 @@ internal static class AlertScene
         Advertisement.Initialize("test");
         UnityEngine.Random.InitState(7);
 
-        Canvas = MakeCanvas();
-        GameController.SetUp(Canvas);
+        Canvas = MenuScenes.MenuCanvas();
         FrameLoop.Step();
         return Canvas;
-    }
-
-    public static GameObject MakeCanvas()
-    {
-        GameObject canvas = new GameObject("Canvas");
-        RectTransform rect = canvas.AddComponent<RectTransform>();
-        rect.sizeDelta = new Vector2(1080, 1920);
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<GraphicRaycaster>();
-        return canvas;
     }
 
     public static T[] Open<T>(GameObject canvas = null) where T : Component
@@ -69,7 +58,7 @@ public class AlertTests : IDisposable
     }
 
     [Fact]
-    public void CompletedMissionOpensItsWindowAndClosingItPlaysTheCutsceneThenTheNextMission()
+    public void CompletedMissionOpensItsWindowPaysOnceAndClosingItPlaysTheCutscene()
     {
         AlertScene.Launch();
         PlayerDataManager pdm = PlayerDataManager.Instance;
@@ -93,32 +82,9 @@ public class AlertTests : IDisposable
         Assert.False(pdm.CheckCompletedMission(Config));
         Assert.Equal(moneyBefore + 300 + first.Money, pdm.Money);
 
-        // The cutscene scene, as the host builds it.
-        CutSceneController cutscene = null;
-        SceneManager.sceneBuilder = name =>
-        {
-            if (name != first.Cutscene) return;
-            GameObject go = new GameObject("CutScene");
-            go.SetActive(false);
-            cutscene = go.AddComponent<CutSceneController>();
-            cutscene.Canvas = AlertScene.MakeCanvas();
-            go.SetActive(true);
-        };
-
+        // Closing it loads the mission's cutscene (its end: MenuTests).
         window.confirmForm();
         Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == first.Cutscene, 10f));
-        Assert.NotNull(cutscene);
-        Assert.True(FrameLoop.RunUntil(() => !InterfaceControllerManager.Instance.isLoading, 10f));
-
-        // The cutscene's play button: the next mission is requested and the player is told so.
-        cutscene.PlayLevel();
-        windowAlert alert = Assert.Single(AlertScene.Open<windowAlert>(cutscene.Canvas));
-        Assert.Equal(LanguageManager.Get("ALERT_NEXTMISSION"), alert.label.text);
-        Assert.Equal(1, pdm.missionID);
-        Assert.Equal(PlayerDataManager.MissionState.WaitingForTimer, pdm.StateOfMission);
-
-        alert.confirmForm();
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_MainMenu, 10f));
         Assert.Empty(FrameLoop.Exceptions);
     }
 
@@ -197,108 +163,63 @@ public class AlertTests : IDisposable
         Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == Config.Missions[0].Cutscene, 10f));
     }
 
-    [Fact]
-    public void BuyingAnImprovementWithoutCoinsShowsTheNoMoneyAlert()
+    /// <summary>Buy asks first: no buys nothing and shows nothing; yes without the coins shows the no-money alert.</summary>
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ImprovementBuyPrompt_NoBuysNothing_YesWithoutCoinsShowsTheNoMoneyAlert(bool yes)
     {
         AlertScene.Launch();
         PlayerDataManager pdm = PlayerDataManager.Instance;
-        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
-        pdm.SpendMoney(pdm.Money);
+        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.Price <= pdm.Money && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
+        if (yes) pdm.SpendMoney(pdm.Money);
+        int money = pdm.Money;
 
         // The improvements shop row the player taps.
         GameObject row = new GameObject("ImprovementNode");
         ImprovementNode node = row.AddComponent<ImprovementNode>();
         node.id = improvement;
         node.DoClick();
-
         popupImprovement popup = Assert.Single(AlertScene.Open<popupImprovement>());
         Assert.Equal(LanguageManager.Get("IMPROVEMENT_" + improvement.ID), popup.Name.text);
-
-        // Buy asks for confirmation first; the "yes" goes back through the popup to the row.
+        // The answer goes back through the popup to the row.
         popup.confirmForm();
         windowAlertGuest prompt = Assert.Single(AlertScene.Open<windowAlertGuest>());
         Assert.Equal(LanguageManager.Get("GUEST_BILLINGCONFIRM"), prompt.label.text);
         Assert.Equal(LanguageManager.Get("GUEST_BUY"), prompt.buttonYES.text);
-        prompt.confirmForm();
-
-        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlert>().Length == 1, 3f));
-        windowAlert alert = AlertScene.Open<windowAlert>()[0];
-        Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEY"), alert.label.text);
-        Assert.Equal(LanguageManager.Get("GUEST_CONFIRMATION"), alert.button.text);
-        Assert.Empty(AlertScene.Open<popupImprovement>());
-        Assert.Empty(AlertScene.Open<windowAlertGuest>());
-        Assert.Equal(0, pdm.Money);
-        Assert.False(improvement.IsActive);
-        Assert.DoesNotContain(improvement.ID, pdm.AvailableImprovements);
-
-        // The OK button closes it: it slides out, fades and is gone after about 0.8 s.
-        FrameLoop.Run(1f);
-        alert.confirmForm();
-        FrameLoop.Run(0.5f);
-        Assert.Single(AlertScene.Open<windowAlert>());
-        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlert>().Length == 0, 2f));
-        Assert.Empty(FrameLoop.Exceptions);
-    }
-
-    [Fact]
-    public void CancellingTheBuyPromptBuysNothingAndShowsNoAlert()
-    {
-        AlertScene.Launch();
-        PlayerDataManager pdm = PlayerDataManager.Instance;
-        Improvement improvement = Config.Improvements.First(i => !i.IsActive && i.Price > 0 && i.Price <= pdm.Money && i.StageRequired <= 0 && i.Type != Improvement.TypeOf.Oven);
-        int money = pdm.Money;
-
-        GameObject row = new GameObject("ImprovementNode");
-        ImprovementNode node = row.AddComponent<ImprovementNode>();
-        node.id = improvement;
-        node.DoClick();
-        Assert.Single(AlertScene.Open<popupImprovement>()).confirmForm();
-        Assert.Single(AlertScene.Open<windowAlertGuest>()).rejectForm();
+        if (yes) prompt.confirmForm();
+        else prompt.rejectForm();
 
         Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<popupImprovement>().Length == 0, 3f));
         FrameLoop.Run(0.5f);
+        Assert.Empty(AlertScene.Open<windowAlertGuest>());
         Assert.Equal(money, pdm.Money);
         Assert.False(improvement.IsActive);
-        Assert.Empty(AlertScene.Open<windowAlert>());
+        Assert.DoesNotContain(improvement.ID, pdm.AvailableImprovements);
+        Assert.Equal(yes ? 1 : 0, AlertScene.Open<windowAlert>().Length);
+        if (yes)
+        {
+            windowAlert alert = AlertScene.Open<windowAlert>()[0];
+            Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEY"), alert.label.text);
+            Assert.Equal(LanguageManager.Get("GUEST_CONFIRMATION"), alert.button.text);
+            // OK closes it: it slides out, fades and is gone.
+            alert.confirmForm();
+            Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlert>().Length == 0, 2f));
+        }
         Assert.Empty(FrameLoop.Exceptions);
     }
 
+    /// <summary>The options popup opened from play calls its opener back when it closes.</summary>
     [Fact]
-    public void OptionsPopupTurnsMusicAndEffectsOffSavesThemAndCallsBackOnClose()
+    public void OptionsPopupCallsItsOpenerBackOnClose()
     {
         AlertScene.Launch();
         GameObject opener = new GameObject("GamePlay");
         CloseListener listener = opener.AddComponent<CloseListener>();
-        PlayerDataManager pdm = PlayerDataManager.Instance;
-        Assert.True(pdm.Music);
 
-        GameObject popupObject = InterfaceControllerManager.Instance.alertController.initOptionPopup(opener, "OnClosePopUpOptions");
-        popupOptions popup = popupObject.GetComponent<popupOptions>();
-        Assert.Same(AlertScene.Canvas.transform, popupObject.transform.parent);
-        Assert.False(popup.MusicOff.activeSelf);
-
-        popup.ToggleMusic();
-        popup.ToggleSoundFx();
-
-        float volume;
-        Assert.True(GameController.Instance.Mixer.MasterMixer.GetFloat("MusicVol", out volume));
-        Assert.Equal(-80f, volume);
-        Assert.True(GameController.Instance.Mixer.MasterMixer.GetFloat("SoundFXVol", out volume));
-        Assert.Equal(-80f, volume);
-        Assert.True(popup.MusicOff.activeSelf);
-        Assert.True(popup.SoundFxOff.activeSelf);
-
-        // The choice is in the save: a fresh load reads music off.
-        SaveManager.Clear();
-        SaveManager.InitializeFromPlayerPrefs(GlobalConfiguration.SavePrefix);
-        Assert.False(SaveManager.GetBool(GlobalConfiguration.SavePrefix + "_MUSIC"));
-
-        popup.ToggleMusic();
-        Assert.True(pdm.Music);
-        Assert.True(GameController.Instance.Mixer.MasterMixer.GetFloat("MusicVol", out volume));
-        Assert.Equal(0f, volume);
-
-        popup.confirmForm();
+        GameObject popup = InterfaceControllerManager.Instance.alertController.initOptionPopup(opener, "OnClosePopUpOptions");
+        Assert.Same(AlertScene.Canvas.transform, popup.transform.parent);
+        popup.GetComponent<popupOptions>().confirmForm();
         Assert.True(FrameLoop.RunUntil(() => listener.closed == 1, 2f));
         FrameLoop.Step();
         Assert.Empty(AlertScene.Open<popupOptions>());

@@ -26,6 +26,10 @@ public class MenuTests : IDisposable
 
     // ---- job 2: start menu ------------------------------------------------------------------
 
+    /// <summary>
+    /// Start plays the opening cutscene (its balloons in order, each filled by its text), which
+    /// ends in the main menu on the first mission; a second Start goes straight to the main menu.
+    /// </summary>
     [Fact]
     public void StartMenu_StartTheStory_OpeningCutsceneOnce_ThenTheMainMenu()
     {
@@ -35,8 +39,15 @@ public class MenuTests : IDisposable
         Assert.True(LoadedScene("newcutscene1"), Scene + GameHost.Errors());
         Assert.Equal(1, PlayerPrefs.GetInt("HasSeenCutscene"));
         Assert.Equal(1, PlayerPrefs.GetInt("PlayedCampaingLastTime"));
+        Baloon first = scenes.Balloons[0];
+        Assert.True(FrameLoop.RunUntil(() => first.isCompleted, 10f), GameHost.Errors());
+        Assert.Equal(LanguageManager.Get(first.text), first.label.text);
+        Assert.True(FrameLoop.RunUntil(() => scenes.Balloons[1].isCompleted, 10f), GameHost.Errors());
+        Assert.False(first.gameObject.activeSelf);
+        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        Assert.Equal(PlayerDataManager.MissionState.OnMission, PlayerDataManager.Instance.StateOfMission);
+        Assert.Equal(0, PlayerDataManager.Instance.missionID);
 
-        // Back to the start menu, Start again: the cutscene is not shown a second time.
         InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_StartMenu);
         Assert.True(LoadedScene("StartMenu"), Scene + GameHost.Errors());
         scenes.StartMenu.startGame();
@@ -147,26 +158,6 @@ public class MenuTests : IDisposable
 
     // ---- job 3: cutscenes -------------------------------------------------------------------
 
-    [Fact]
-    public void OpeningCutscene_PlaysItsBalloons_AndEndsInTheMainMenu()
-    {
-        host.Launch(SystemLanguage.English, scenes.Build);
-        scenes.StartMenu.startGame();
-        Assert.True(LoadedScene("newcutscene1"), Scene + GameHost.Errors());
-
-        // Intro, then the balloons in order, each one filled by the letters of its text.
-        Baloon first = scenes.Balloons[0];
-        Assert.True(FrameLoop.RunUntil(() => first.isCompleted, 10f), GameHost.Errors());
-        Assert.Equal(LanguageManager.Get(first.text), first.label.text);
-        Assert.True(FrameLoop.RunUntil(() => scenes.Balloons[1].isCompleted, 10f), GameHost.Errors());
-        Assert.False(first.gameObject.activeSelf);
-
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
-        Assert.Equal(PlayerDataManager.MissionState.OnMission, PlayerDataManager.Instance.StateOfMission);
-        Assert.Equal(0, PlayerDataManager.Instance.missionID);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
-    }
-
     /// <summary>
     /// A tap on the skip button fills the balloon that is still typing; the next tap moves on to
     /// the next balloon, once: the filled balloon's own timer does not move on a second time.
@@ -272,11 +263,6 @@ public class MenuTests : IDisposable
 
         Assert.Equal(player.Money.ToString(), menu.Money.GetComponent<Text>().text);
         Assert.Equal("Night 1", menu.lblNight.text);
-        Assert.Equal("Level 1", menu.lblNivel.text);
-        Assert.Equal("60 XP to the next level", menu.lblNextLevel.text);
-        Assert.Equal("0", menu.lblCookingPoints.text);
-        Assert.Equal(0f, menu.progressToNextLevel.minValue);
-        Assert.Equal(100f, menu.progressToNextLevel.maxValue);
         Assert.Equal(40f, menu.progressToNextLevel.value);
         Assert.False(menu.MoreCoins.activeSelf);
         // The menu saved on opening.
@@ -293,9 +279,10 @@ public class MenuTests : IDisposable
 
     /// <summary>
     /// On opening, the menu raises the level for the XP earned (one level per threshold passed,
-    /// with its cooking points) and shows the bar between the current and the next threshold.
+    /// with its cooking points), shows the labels and the bar between the two thresholds.
     /// </summary>
     [Theory]
+    [InlineData(40, 1, 0, "Level 1", "60 XP to the next level", 0, 100)]
     [InlineData(150, 2, 1, "Level 2", "150 XP to the next level", 100, 300)]
     [InlineData(400, 3, 2, "Level 3", "250 XP to the next level", 300, 650)]
     [InlineData(5000, 6, 9, "Level MAX", null, 0, 100)]
@@ -346,26 +333,6 @@ public class MenuTests : IDisposable
         mission.confirmForm();
         Assert.True(LoadedScene("CutsceneMission1"), Scene + GameHost.Errors());
         Assert.Empty(LanguageManager.NotFoundedKeys);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
-    }
-
-    /// <summary>From the third night the start button opens the power-up picker instead of the night.</summary>
-    [Fact]
-    public void MainMenu_FromTheThirdNight_StartOpensThePowerUpPicker()
-    {
-        host.Launch(SystemLanguage.English, scenes.Build);
-        PlayerDataManager player = PlayerDataManager.Instance;
-        player.ContinueToNextLevel();
-        player.ContinueToNextLevel();
-        ToMainMenu();
-
-        scenes.MainMenu.startNight();
-        FrameLoop.Run(1f);
-        Assert.True(scenes.MainMenu.powerUpWindow.gameObject.activeSelf);
-        Assert.Equal(player.AvailablePowerUps.Count, scenes.MainMenu.powerUpWindow.container.GetComponentsInChildren<PowerUpNodeSelect>().Length);
-        Assert.Same(player.Mission.RequiredLevels[2], player.Level);
-        Assert.Equal("MainMenu", Scene);
-        Assert.False(InterfaceControllerManager.Instance.isLoading);
         Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
     }
 

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
+/// <summary>Job 11, the promo video window offered after nights: coins or a power-up for a watched video.</summary>
 public class PromoTests : IDisposable
 {
     readonly GameHost host = new GameHost();
@@ -54,40 +55,28 @@ public class PromoTests : IDisposable
         Assert.Empty(FrameLoop.Exceptions);
     }
 
-    [Fact]
-    public void SkippedVideoPaysNothingAndSaysSo()
+    /// <summary>A skipped video, or one the ads cannot show, pays nothing and says so.</summary>
+    [Theory]
+    [InlineData(windowPromo.WindowPromoType.Coins, true, "NOTIFICATION_VIDEO_NOT_WATCHED")]
+    [InlineData(windowPromo.WindowPromoType.PowerUp, false, "NOTIFICATION_FAIL_VIDEO")]
+    public void VideoNotWatchedPaysNothingAndSaysWhy(windowPromo.WindowPromoType type, bool ready, string message)
     {
         AlertScene.Launch();
         PlayerDataManager pdm = PlayerDataManager.Instance;
         int moneyBefore = pdm.Money;
         int powerUpsBefore = pdm.AvailablePowerUpsIds.Count;
 
-        windowPromo promo = OpenPromo(windowPromo.WindowPromoType.Coins);
+        windowPromo promo = OpenPromo(type);
         Advertisement.NextResult = ShowResult.Skipped;
+        Advertisement.Ready = ready;
         promo.confirmForm();
 
         Assert.Equal(moneyBefore, pdm.Money);
         Assert.Equal(powerUpsBefore, pdm.AvailablePowerUpsIds.Count);
         Assert.Equal(0, pdm.WatchedVideos);
-        Assert.Equal(LanguageManager.Get("NOTIFICATION_VIDEO_NOT_WATCHED"), ShownNotification());
+        Assert.Equal(LanguageManager.Get(message), ShownNotification());
         Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowPromo>().Length == 0, 3f));
         Assert.Equal(moneyBefore, pdm.Money);
-    }
-
-    [Fact]
-    public void FailedVideoPaysNothingAndSaysItCouldNotBeShown()
-    {
-        AlertScene.Launch();
-        PlayerDataManager pdm = PlayerDataManager.Instance;
-        int moneyBefore = pdm.Money;
-
-        windowPromo promo = OpenPromo(windowPromo.WindowPromoType.PowerUp);
-        Advertisement.Ready = false;
-        promo.confirmForm();
-
-        Assert.Equal(moneyBefore, pdm.Money);
-        Assert.Equal(0, pdm.WatchedVideos);
-        Assert.Equal(LanguageManager.Get("NOTIFICATION_FAIL_VIDEO"), ShownNotification());
     }
 
     [Fact]
