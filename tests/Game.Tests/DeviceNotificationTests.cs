@@ -81,7 +81,7 @@ public class DeviceNotificationTests : IDisposable
         Assert.Empty(LocalNotification.Scheduled);
         Assert.Empty(PlayerDataManager.Instance.LocalNotifications);
         Assert.Empty(LanguageManager.NotFoundedKeys);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The phone kills the app while it is in the background: the next launch cancels what that pause scheduled.</summary>
@@ -97,7 +97,7 @@ public class DeviceNotificationTests : IDisposable
         Launch();
 
         Assert.Empty(LocalNotification.Scheduled);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The tutorial missions (0 and 1) get no reminders.</summary>

@@ -89,6 +89,19 @@ public sealed class GameHost : IDisposable
         return s;
     }
 
+    /// <summary>Frames until the game has loaded the scene and its fade is over; fails the test if not.</summary>
+    public static void WaitForScene(string name, float seconds = 30f)
+    {
+        bool loaded = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == name && !InterfaceControllerManager.Instance.isLoading, seconds);
+        Xunit.Assert.True(loaded, name + " not loaded; active: " + SceneManager.GetActiveScene().name + Errors());
+    }
+
+    /// <summary>Fails the test with what the game's callbacks threw, if anything.</summary>
+    public static void AssertNoErrors()
+    {
+        Xunit.Assert.True(FrameLoop.Exceptions.Count == 0, Errors());
+    }
+
     /// <summary>The player quits: OnApplicationQuit and PlayerPrefs written to the file.</summary>
     public void Quit()
     {

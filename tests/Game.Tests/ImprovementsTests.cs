@@ -43,8 +43,7 @@ public class ImprovementsTests : IDisposable
 
     static void WaitFor(string scene)
     {
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && !InterfaceControllerManager.Instance.isLoading, 10f),
-            scene + " not loaded" + GameHost.Errors());
+        GameHost.WaitForScene(scene);
         FrameLoop.Run(1f);
     }
 
@@ -138,7 +137,7 @@ public class ImprovementsTests : IDisposable
         Assert.Equal(0, Find("lvl1_display_1").Profit);
         Assert.False(display.ProfitBtn.activeSelf);
         Assert.Empty(LanguageManager.NotFoundedKeys);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -173,7 +172,7 @@ public class ImprovementsTests : IDisposable
         FrameLoop.Run(1f);
         Assert.Equal(new[] { "DefaultOvenLVL2" }, DisplayedOvens());
         Assert.Equal(500, player.Money);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     static string[] DisplayedOvens()
@@ -205,7 +204,7 @@ public class ImprovementsTests : IDisposable
         Assert.Equal(1000, PlayerDataManager.Instance.Money);
         Assert.DoesNotContain("lvl2_display_1", PlayerDataManager.Instance.AvailableImprovements);
         Assert.Contains("lvl2_display_1", Shown());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -237,6 +236,6 @@ public class ImprovementsTests : IDisposable
         Assert.True(player.Timer.isScheduledProfit);
         int expectedRemain = deadlineFromNow > 0 ? deadlineFromNow : GameController.Instance.Configuration.TimeToFixedProfit;
         Assert.InRange(player.Timer.GetRemainTimeToProfit(), expectedRemain - 5, expectedRemain);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -28,8 +27,7 @@ public class IngredientsShopTests : IDisposable
     void EnterShop()
     {
         MenuScenes.MenuButtons().buyStore();
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_UseMoneyMenu
-            && !InterfaceControllerManager.Instance.isLoading, 10f), "shop not loaded" + GameHost.Errors());
+        GameHost.WaitForScene(InterfaceControllerManager.scene_UseMoneyMenu);
         FrameLoop.Run(1f);
     }
 
@@ -95,7 +93,7 @@ public class IngredientsShopTests : IDisposable
         Assert.Equal(0, player.CoockingPoints);
         Assert.Contains("Bacon", player.AvailableIngredientsName);
         Assert.Contains(player.AvailableRecipes, r => r.ID == "Bacon");
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     [Fact]
@@ -133,7 +131,7 @@ public class IngredientsShopTests : IDisposable
         Assert.Equal(2, player.AvailablePowerUpsIds.Count(id => id == "DoubleMoney"));
         Assert.Equal(LanguageManager.Get("ERROR_NOTENOUGHTMONEYPOWERUP"), Window<windowAlert>().label.text);
         Assert.Null(Window<popupPowerUp>());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -162,7 +160,7 @@ public class IngredientsShopTests : IDisposable
         popup.confirmForm();
         FrameLoop.Run(1f);
         Assert.Null(Window<popupRecipe>());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -190,6 +188,6 @@ public class IngredientsShopTests : IDisposable
         Assert.DoesNotContain(ingredient, PlayerDataManager.Instance.AvailableIngredientsName);
         Assert.Same(node, Node(ingredient));
         Assert.Equal(alertKey == "ERROR_LEVEL", Window<popupIngredient>() != null);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -46,7 +45,7 @@ public class LaunchTests : IDisposable
         Assert.Equal(0.5f, scenes.StartMenu.btnRush.GetComponent<CanvasGroup>().alpha);
         Assert.False(scenes.StartMenu.btnRush.GetComponent<CanvasGroup>().interactable);
         Assert.Empty(LanguageManager.NotFoundedKeys);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     [Fact]
@@ -57,8 +56,7 @@ public class LaunchTests : IDisposable
 
         // The player presses Start: the opening cutscene loads behind the Transition fade.
         scenes.StartMenu.startGame();
-        bool loaded = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "newcutscene1" && !InterfaceControllerManager.Instance.isLoading, 10f);
-        Assert.True(loaded, "cutscene not loaded" + GameHost.Errors());
+        GameHost.WaitForScene(InterfaceControllerManager.scene_CutScene1);
         Assert.Equal(1, PlayerDataManager.Instance.StartGameCount);
 
         // The main menu saves when it opens; then the player quits.
@@ -74,7 +72,7 @@ public class LaunchTests : IDisposable
         // The saved count plus the launcher's count for going straight to the story.
         Assert.Equal(2, player.StartGameCount);
         Assert.Null(player.UpdateMessage);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>Portuguese loads pt-br (its culture formats numbers); any other language falls back to English.</summary>
@@ -194,6 +192,6 @@ public class LaunchTests : IDisposable
         host.Launch(SystemLanguage.English, scenes.Build);
         Assert.Equal(money + 3000, PlayerDataManager.Instance.Money);
         Assert.Null(PlayerDataManager.Instance.UpdateMessage);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 }

@@ -19,11 +19,6 @@ public class MenuTests : IDisposable
 
     string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-    bool LoadedScene(string name)
-    {
-        return FrameLoop.RunUntil(() => Scene == name && !InterfaceControllerManager.Instance.isLoading, 30f);
-    }
-
     // ---- job 2: start menu ------------------------------------------------------------------
 
     /// <summary>
@@ -36,7 +31,7 @@ public class MenuTests : IDisposable
         Assert.Equal("StartMenu", host.Launch(SystemLanguage.English, scenes.Build));
 
         scenes.StartMenu.startGame();
-        Assert.True(LoadedScene("newcutscene1"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("newcutscene1");
         Assert.Equal(1, PlayerPrefs.GetInt("HasSeenCutscene"));
         Assert.Equal(1, PlayerPrefs.GetInt("PlayedCampaingLastTime"));
         Baloon first = scenes.Balloons[0];
@@ -44,16 +39,16 @@ public class MenuTests : IDisposable
         Assert.Equal(LanguageManager.Get(first.text), first.label.text);
         Assert.True(FrameLoop.RunUntil(() => scenes.Balloons[1].isCompleted, 10f), GameHost.Errors());
         Assert.False(first.gameObject.activeSelf);
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("MainMenu");
         Assert.Equal(PlayerDataManager.MissionState.OnMission, PlayerDataManager.Instance.StateOfMission);
         Assert.Equal(0, PlayerDataManager.Instance.missionID);
 
         InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_StartMenu);
-        Assert.True(LoadedScene("StartMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("StartMenu");
         scenes.StartMenu.startGame();
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("MainMenu");
         Assert.Equal(2, PlayerDataManager.Instance.StartGameCount);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The texts of the notifications on the current canvas.</summary>
@@ -80,9 +75,9 @@ public class MenuTests : IDisposable
         PlayerDataManager.Instance._SetNivel(nivel);
         // The player comes back to the start menu from the main menu.
         InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_MainMenu);
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("MainMenu");
         InterfaceControllerManager.Instance.loadScene(InterfaceControllerManager.scene_StartMenu);
-        Assert.True(LoadedScene("StartMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("StartMenu");
         FrameLoop.Run(2f);
 
         CanvasGroup rush = scenes.StartMenu.btnRush.GetComponent<CanvasGroup>();
@@ -96,7 +91,7 @@ public class MenuTests : IDisposable
         scenes.StartMenu.startPizzaRush();
         if (unlocked)
         {
-            Assert.True(LoadedScene("GameOverRush"), Scene + GameHost.Errors());
+            GameHost.WaitForScene("GameOverRush");
             Assert.True(InterfaceControllerManager.Instance.isPizzaRush);
             Assert.Equal(1, PlayerDataManager.Instance.StartPizzaRushCount);
         }
@@ -107,7 +102,7 @@ public class MenuTests : IDisposable
             Assert.Equal("StartMenu", Scene);
             Assert.False(InterfaceControllerManager.Instance.isLoading);
         }
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>Each outside link opens its address; with no network a notice shows and nothing opens.</summary>
@@ -132,7 +127,7 @@ public class MenuTests : IDisposable
         FrameLoop.Run(0.6f);
         Assert.Single(Application.OpenedURLs);
         Assert.Equal(new[] { LanguageManager.Get("INTERNET_NOT_AVAILABLE") }, Notices());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     [Fact]
@@ -153,7 +148,7 @@ public class MenuTests : IDisposable
         FrameLoop.Run(0.6f);
         Assert.Equal(2, GooglePlayGames.PlayGamesPlatform.AchievementsUIShown);
         Assert.Equal(new[] { LanguageManager.Get("INTERNET_NOT_AVAILABLE") }, Notices());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     // ---- job 3: cutscenes -------------------------------------------------------------------
@@ -167,7 +162,7 @@ public class MenuTests : IDisposable
     {
         host.Launch(SystemLanguage.English, scenes.Build);
         scenes.StartMenu.startGame();
-        Assert.True(LoadedScene("newcutscene1"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("newcutscene1");
         TalkStageController talk = scenes.Cutscene.TalkingStage;
         Baloon first = scenes.Balloons[0], second = scenes.Balloons[1];
         Assert.True(FrameLoop.RunUntil(() => first.startedTalking, 10f), GameHost.Errors());
@@ -187,8 +182,8 @@ public class MenuTests : IDisposable
         FrameLoop.Run(first.delay + 0.2f);
         Assert.True(second.gameObject.activeSelf);
         Assert.Equal("newcutscene1", Scene);
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.WaitForScene("MainMenu");
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The first mission's objectives, met as play meets them.</summary>
@@ -212,7 +207,7 @@ public class MenuTests : IDisposable
 
         // The mission window, closing, loads the mission's cutscene.
         InterfaceControllerManager.Instance.loadScene(player.Mission.Cutscene);
-        Assert.True(LoadedScene("CutsceneMission1"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("CutsceneMission1");
         Assert.True(FrameLoop.RunUntil(() => player.missionID == 1, 20f), GameHost.Errors());
 
         // The next mission waits for its timer; the alert tells so, and its button goes to the menu.
@@ -223,7 +218,7 @@ public class MenuTests : IDisposable
         Assert.Equal(LanguageManager.Get("ALERT_NEXTMISSION"), alert.label.text);
         Assert.Empty(LanguageManager.NotFoundedKeys);
         alert.confirmForm();
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("MainMenu");
 
         // The menu opens on the new floor: it scrolls up to it and celebrates it, once.
         MainMenuController menu = scenes.MainMenu;
@@ -239,7 +234,7 @@ public class MenuTests : IDisposable
         FrameLoop.Run(conf.Missions[1].TimeToUnlock);
         Assert.Equal(PlayerDataManager.MissionState.OnMission, player.StateOfMission);
         Assert.Equal(conf.Missions[1].ID, player.Mission.ID);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     // ---- job 4: main menu -------------------------------------------------------------------
@@ -249,7 +244,7 @@ public class MenuTests : IDisposable
     {
         PlayerPrefs.SetInt("HasSeenCutscene", 1);
         scenes.StartMenu.startGame();
-        Assert.True(LoadedScene("MainMenu"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("MainMenu");
     }
 
     [Fact]
@@ -271,10 +266,10 @@ public class MenuTests : IDisposable
         // The first nights skip the power-up window: the night loads behind the logo.
         menu.startNight();
         Assert.False(menu.powerUpWindow.gameObject.activeSelf);
-        Assert.True(LoadedScene(InterfaceControllerManager.scene_GamePlay), Scene + GameHost.Errors());
+        GameHost.WaitForScene(InterfaceControllerManager.scene_GamePlay);
         Assert.Same(player.Mission.RequiredLevels[0], player.Level);
         Assert.Empty(LanguageManager.NotFoundedKeys);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -302,7 +297,7 @@ public class MenuTests : IDisposable
         if (nextLabel != null) Assert.Equal(nextLabel, menu.lblNextLevel.text);
         Assert.Equal(min, menu.progressToNextLevel.minValue);
         Assert.Equal(max, menu.progressToNextLevel.maxValue);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -331,9 +326,9 @@ public class MenuTests : IDisposable
         Assert.Equal(GameController.Instance.Configuration.Missions[0].Money.ToString(), mission.price.GetComponent<Text>().text);
 
         mission.confirmForm();
-        Assert.True(LoadedScene("CutsceneMission1"), Scene + GameHost.Errors());
+        GameHost.WaitForScene("CutsceneMission1");
         Assert.Empty(LanguageManager.NotFoundedKeys);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -363,7 +358,7 @@ public class MenuTests : IDisposable
         FrameLoop.Step();
         Assert.Equal("Hello, Player!", post.text);
         Assert.NotSame(shine, button.material);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     [Theory]
@@ -377,8 +372,8 @@ public class MenuTests : IDisposable
         ToMainMenu();
 
         typeof(MainMenuController).GetMethod(button).Invoke(scenes.MainMenu, null);
-        Assert.True(LoadedScene(scene), Scene + GameHost.Errors());
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.WaitForScene(scene);
+        GameHost.AssertNoErrors();
     }
 
     [Fact]

@@ -82,7 +82,7 @@ public class OptionsTests : IDisposable
         Assert.False(popup.MusicOff.activeSelf);
         Assert.Equal(0f, Param("MusicVol"));
         Assert.Equal(-80f, Param("SoundFXVol"));
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The saved master volume is applied at launch, kept within 0..1.</summary>
@@ -135,6 +135,6 @@ public class OptionsTests : IDisposable
         Assert.True(FrameLoop.RunUntil(() => music.isPlaying, 1f + 2 * Mixer.SilenceFactor), "no next loop");
         Assert.Same(menuLoops[1], music.clip);
         Assert.True(FrameLoop.RunUntil(() => music.clip == menuLoops[0], 2f + 2 * Mixer.SilenceFactor), "not back to the first loop");
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 }

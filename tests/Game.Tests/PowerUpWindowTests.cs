@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -65,8 +64,7 @@ namespace Game.Tests
             Assert.Equal(LanguageManager.Get("POWERUP_" + second.ID), detailsTitle.text);
 
             window.confirmForm();
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_GamePlay
-                && !InterfaceControllerManager.Instance.isLoading, 30f));
+            GameHost.WaitForScene(InterfaceControllerManager.scene_GamePlay);
 
             Assert.Equal(new[] { second }, PlayerDataManager.Instance.AllocatedPowerUps.ToArray());
             // Nothing is spent before the night; the window flag stays set so the next menu visit

@@ -82,7 +82,7 @@ public class SaveTests : IDisposable
         // The next mission's timer runs on from where it was.
         int remain = PlayerDataManager.Instance.Timer.GetRemainTimeMission();
         Assert.InRange(remain, Conf.Missions[1].TimeToUnlock - 5, Conf.Missions[1].TimeToUnlock);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>Mid-mission: the objectives done and their queued notices (in either language's text) stay done and queued.</summary>
@@ -108,7 +108,7 @@ public class SaveTests : IDisposable
         Assert.Equal(Conf.Missions[0].Objectives.Skip(1).Select(o => o.ToString()), p.ObjectivesTodo.Select(o => o.ToString()));
         Notification loaded = Assert.Single(p.Notifications);
         Assert.Equal(new[] { notice.ID, notice.MSG, notice.type.ToString() }, new[] { loaded.ID, loaded.MSG, loaded.type.ToString() });
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The saved store as PlayerPrefs holds it, one key changed (null removes it), as if written so.</summary>
@@ -164,7 +164,7 @@ public class SaveTests : IDisposable
         Assert.Equal(Conf.Missions[0].ID, p.Mission.ID);
         GameController.Instance.Save();
         Assert.Equal("0", new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary()[GlobalConfiguration.SavePrefix + "_ACHIEVEMENTS"]);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -189,6 +189,6 @@ public class SaveTests : IDisposable
         Assert.Equal(PlayerDataManager.MissionState.OnMission, p.StateOfMission);
         Assert.Equal(Conf.Missions[1].ID, p.Mission.ID);
         Assert.Equal(Conf.Missions[1].Objectives.Count, p.ObjectivesTodo.Count);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 }

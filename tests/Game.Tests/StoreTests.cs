@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
@@ -60,7 +59,7 @@ public class StoreTests : IDisposable
         Assert.Equal(LanguageManager.Get("NOTIFICATION_PURCHASECOIN", small.Amount),
             Assert.Single(Shown<notificationAlert>()).label.text);
         Assert.False(scenes.Store.GetComponent<Purchaser>().OverlayLoading.gameObject.activeSelf);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>Leaving the store and coming back: one paid purchase still credits once.</summary>
@@ -69,7 +68,7 @@ public class StoreTests : IDisposable
     {
         Open();
         scenes.Store.goBack();
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "StartMenu" && !InterfaceControllerManager.Instance.isLoading, 10f));
+        GameHost.WaitForScene(InterfaceControllerManager.scene_StartMenu);
         Open();
         ItemStore big = GameController.Instance.Configuration.StoreMoneyPackages.Find(i => i.ID == "coins_big");
         int money = PlayerDataManager.Instance.Money;
@@ -79,7 +78,7 @@ public class StoreTests : IDisposable
         FrameLoop.Run(2f);
 
         Assert.Equal(money + big.Amount, PlayerDataManager.Instance.Money);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     [Theory]
@@ -106,7 +105,7 @@ public class StoreTests : IDisposable
         Assert.Equal(LanguageManager.Format("{0:N0}", PlayerDataManager.Instance.Money), scenes.Store.lblMoney.text);
         Assert.Equal(LanguageManager.Get(message, video.Amount),
             Assert.Single(Shown<notificationAlert>()).label.text);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The main menu's coin button, then frames until the store is shown.</summary>
@@ -115,8 +114,7 @@ public class StoreTests : IDisposable
         foreach (ItemStore item in GameController.Instance.Configuration.StoreMoneyPackages)
             if (item.Price > 0) UnityPurchasing.TestStore.SetPrice(item.IDConsumable, "$" + item.Price.ToString(System.Globalization.CultureInfo.InvariantCulture));
         MenuScenes.MenuButtons().buyMoney();
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_StoreMoneyMenu
-            && !InterfaceControllerManager.Instance.isLoading, 10f), "store not loaded" + GameHost.Errors());
+        GameHost.WaitForScene(InterfaceControllerManager.scene_StoreMoneyMenu);
         FrameLoop.Run(1f);
     }
 
