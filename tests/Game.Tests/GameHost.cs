@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -100,6 +102,16 @@ public sealed class GameHost : IDisposable
     public static void AssertNoErrors()
     {
         Xunit.Assert.True(FrameLoop.Exceptions.Count == 0, Errors());
+    }
+
+    /// <summary>The saved store as PlayerPrefs holds it, one key changed (null removes it), as if written so.</summary>
+    public static void EditSave(string key, string value)
+    {
+        SaveManager.InitializeFromPlayerPrefs(GlobalConfiguration.SavePrefix);
+        Dictionary<string, string> data = new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary();
+        if (value == null) data.Remove(GlobalConfiguration.SavePrefix + key);
+        else data[GlobalConfiguration.SavePrefix + key] = value;
+        PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
     }
 
     /// <summary>The player quits: OnApplicationQuit and PlayerPrefs written to the file.</summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -224,9 +223,7 @@ public class ImprovementsTests : IDisposable
         GameController.Instance.Save();
 
         // The same save as the player left it, with the next payout due at the given time.
-        Dictionary<string, string> data = new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary();
-        data[GlobalConfiguration.SavePrefix + "_TIMETONEXTPROFIT"] = DateTime.Now.AddSeconds(deadlineFromNow).ToFileTime().ToString();
-        PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
+        GameHost.EditSave("_TIMETONEXTPROFIT", DateTime.Now.AddSeconds(deadlineFromNow).ToFileTime().ToString());
         host.Quit();
 
         Launch();

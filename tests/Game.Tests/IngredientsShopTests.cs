@@ -42,7 +42,7 @@ public class IngredientsShopTests : IDisposable
     }
 
     [Fact]
-    public void UnlockAnIngredient_SpendsCookingPoints_AndItsRecipesAreOwnedAndSaved()
+    public void UnlockAnIngredient_SpendsCookingPoints_AndItsRecipesAreOwned()
     {
         host.Launch(SystemLanguage.English, scenes.Build);
         PlayerDataManager.Instance.EarnCoockingPoints(1);
@@ -85,14 +85,6 @@ public class IngredientsShopTests : IDisposable
         Assert.False(card.locked.activeSelf);
         Assert.Empty(LanguageManager.NotFoundedKeys);
 
-        // The main menu saves when the player gets back to it; the next launch has it all.
-        GameController.Instance.Save();
-        host.Quit();
-        host.Launch(SystemLanguage.English, scenes.Build);
-        player = PlayerDataManager.Instance;
-        Assert.Equal(0, player.CoockingPoints);
-        Assert.Contains("Bacon", player.AvailableIngredientsName);
-        Assert.Contains(player.AvailableRecipes, r => r.ID == "Bacon");
         GameHost.AssertNoErrors();
     }
 

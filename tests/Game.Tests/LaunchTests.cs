@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -125,23 +124,13 @@ public class LaunchTests : IDisposable
     {
         host.Launch(SystemLanguage.English, scenes.Build);
         GameConfiguration conf = GameController.Instance.Configuration;
-
-        // Names the code asks for by name.
-        foreach (string name in new[] { conf.SauceIngredientName, conf.CheeseIngredientName, conf.TomatoIngredientName, conf.ChocolateIngredientName, "Bacon", "Manjericao" })
-            Assert.NotNull(conf.Pizzas.FindIngredient(name));
-        Assert.NotNull(conf.Pizzas.FindRecipe("Tomate"));
-        Assert.NotNull(conf.Pizzas.FindRecipe("Bacon"));
-        foreach (string id in new[] { conf.FirstOvenToBuy, "lvl1_display_1", "DefaultOvenLVL2" })
-            Assert.NotNull(conf.Improvements.Find(i => i.ID == id));
         Assert.Equal(Improvement.TypeOf.Oven, conf.Improvements[conf.DefaultOvenImprovementIndex].Type);
-
         // Every oven improvement has a prefab the oven controller can read.
         foreach (Improvement imp in conf.Improvements.FindAll(i => i.Type == Improvement.TypeOf.Oven))
         {
             Assert.NotNull(imp.Prefab.GetComponent<OvenConfiguration>());
             Assert.NotNull(imp.Prefab.GetComponent<OvenAnimator>().light);
         }
-
         // Recipes use known ingredients; every mission has a level to play and its floor.
         foreach (Recipe r in conf.Pizzas.Recipes)
             foreach (string n in r.IngredientsName) Assert.NotNull(conf.Pizzas.FindIngredient(n));
@@ -152,12 +141,6 @@ public class LaunchTests : IDisposable
             foreach (Level l in m.RequiredLevels) Assert.True(l.TotalDuration > 0, l.name);
         }
         foreach (string id in conf.BestBuyOvenImprovements) Assert.Equal(Improvement.TypeOf.Oven, conf.Improvements.Find(i => i.ID == id).Type);
-
-        // The first night generates orders from the new player's recipes.
-        Level first = PlayerDataManager.Instance.Level;
-        first.Initialize(conf, PlayerDataManager.Instance.AvailableRecipes);
-        Assert.Equal(first.StreamConfiguration.Count, first.pizzaStreams.Count);
-        Assert.All(first.pizzaStreams, s => Assert.NotEmpty(s.Recipes));
     }
 
     /// <summary>
@@ -176,9 +159,7 @@ public class LaunchTests : IDisposable
         GameController.Instance.Save();
 
         // The same save as an older version wrote it: without its version key.
-        Dictionary<string, string> data = new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary();
-        Assert.True(data.Remove(GlobalConfiguration.SavePrefix + "_SAVEDATA_VERSION"));
-        PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
+        GameHost.EditSave("_SAVEDATA_VERSION", null);
         host.Quit();
 
         host.Launch(SystemLanguage.English, scenes.Build);

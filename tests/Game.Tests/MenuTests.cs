@@ -361,6 +361,7 @@ public class MenuTests : IDisposable
         GameHost.AssertNoErrors();
     }
 
+    /// <summary>Each shop button loads its scene; the coin store only with the network, else a notice shows.</summary>
     [Theory]
     [InlineData("buyStore", "UseSkillPointsMenu")]
     [InlineData("buyImproviments", "ImprovementsMenu")]
@@ -370,23 +371,19 @@ public class MenuTests : IDisposable
     {
         host.Launch(SystemLanguage.English, scenes.Build);
         ToMainMenu();
+        if (button == "buyMoney")
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            scenes.MainMenu.buyMoney();
+            FrameLoop.Run(0.6f);
+            Assert.Equal(new[] { LanguageManager.Get("INTERNET_NOT_AVAILABLE") }, Notices());
+            Assert.Equal("MainMenu", Scene);
+            Assert.False(InterfaceControllerManager.Instance.isLoading);
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
 
         typeof(MainMenuController).GetMethod(button).Invoke(scenes.MainMenu, null);
         GameHost.WaitForScene(scene);
         GameHost.AssertNoErrors();
-    }
-
-    [Fact]
-    public void MainMenu_CoinStore_NeedsTheNetwork()
-    {
-        host.Launch(SystemLanguage.English, scenes.Build);
-        ToMainMenu();
-
-        Application.internetReachability = NetworkReachability.NotReachable;
-        scenes.MainMenu.buyMoney();
-        FrameLoop.Run(0.6f);
-        Assert.Equal(new[] { LanguageManager.Get("INTERNET_NOT_AVAILABLE") }, Notices());
-        Assert.Equal("MainMenu", Scene);
-        Assert.False(InterfaceControllerManager.Instance.isLoading);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using Evnenix.Common.Social;
 using GooglePlayGames;
 using UnityEngine;
@@ -111,16 +110,6 @@ public class SaveTests : IDisposable
         GameHost.AssertNoErrors();
     }
 
-    /// <summary>The saved store as PlayerPrefs holds it, one key changed (null removes it), as if written so.</summary>
-    static void EditSave(string key, string value)
-    {
-        SaveManager.InitializeFromPlayerPrefs(GlobalConfiguration.SavePrefix);
-        Dictionary<string, string> data = new JSONObject(SaveManager.GetJSONFromDictionary()).ToDictionary();
-        if (value == null) data.Remove(GlobalConfiguration.SavePrefix + key);
-        else data[GlobalConfiguration.SavePrefix + key] = value;
-        PlayerPrefs.SetString(GlobalConfiguration.SavePrefix + "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(new JSONObject(data).ToString())));
-    }
-
     /// <summary>A phone may kill the app without a quit: what the game saved is found at the next launch.</summary>
     [Fact]
     public void AppKilledAfterTheFirstSave_TheNextLaunchLoadsIt()
@@ -147,10 +136,10 @@ public class SaveTests : IDisposable
         p.BestScore = 900;
         GameController.Instance.Achievements.AddAchievement(AchievementsController.TipsId);
         GameController.Instance.Save();
-        EditSave("_MONEY", "12x");
-        EditSave("_BESTSCORE", null);
-        EditSave("_ACHIEVEMENTS", null);
-        EditSave("_ACHIEVEMENTS_NOT_SENT", null);
+        GameHost.EditSave("_MONEY", "12x");
+        GameHost.EditSave("_BESTSCORE", null);
+        GameHost.EditSave("_ACHIEVEMENTS", null);
+        GameHost.EditSave("_ACHIEVEMENTS_NOT_SENT", null);
         host.Quit();
 
         Launch();
@@ -177,7 +166,7 @@ public class SaveTests : IDisposable
         Launch();
         PlayerDataManager.Instance.GetNextMission(Conf);
         GameController.Instance.Save();
-        EditSave("_TIMETONEXTMISSION", DateTime.Now.AddMinutes(-5).ToFileTime().ToString());
+        GameHost.EditSave("_TIMETONEXTMISSION", DateTime.Now.AddMinutes(-5).ToFileTime().ToString());
         host.Quit();
 
         Launch();
