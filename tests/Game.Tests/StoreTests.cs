@@ -31,6 +31,10 @@ public class StoreTests : IDisposable
     [Fact]
     public void CoinPackage_UnpaidShowsThePaymentError_PaidCreditsItsCoinsOnce()
     {
+        // The store opened a second time: its purchase listener must still credit once.
+        Open();
+        scenes.Store.goBack();
+        GameHost.WaitForScene(InterfaceControllerManager.scene_StartMenu);
         Open();
         ItemStore small = GameController.Instance.Configuration.StoreMoneyPackages.Find(i => i.ID == "coins_small");
         int money = PlayerDataManager.Instance.Money;
@@ -59,25 +63,6 @@ public class StoreTests : IDisposable
         Assert.Equal(LanguageManager.Get("NOTIFICATION_PURCHASECOIN", small.Amount),
             Assert.Single(Shown<notificationAlert>()).label.text);
         Assert.False(scenes.Store.GetComponent<Purchaser>().OverlayLoading.gameObject.activeSelf);
-        GameHost.AssertNoErrors();
-    }
-
-    /// <summary>Leaving the store and coming back: one paid purchase still credits once.</summary>
-    [Fact]
-    public void StoreOpenedTwice_PaidPurchaseCreditsOnce()
-    {
-        Open();
-        scenes.Store.goBack();
-        GameHost.WaitForScene(InterfaceControllerManager.scene_StartMenu);
-        Open();
-        ItemStore big = GameController.Instance.Configuration.StoreMoneyPackages.Find(i => i.ID == "coins_big");
-        int money = PlayerDataManager.Instance.Money;
-
-        UnityPurchasing.TestStore.PayNextPurchase = true;
-        NodeOf(big).DoClick();
-        FrameLoop.Run(2f);
-
-        Assert.Equal(money + big.Amount, PlayerDataManager.Instance.Money);
         GameHost.AssertNoErrors();
     }
 
