@@ -6,11 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// The scene of the alert and promo tests: a menu scene's canvas with GameController set up on
-/// it, after a fresh start (GameHost: the engine loop, a private PlayerPrefs folder, the game's
-/// statics), with ads ready.
-/// </summary>
+/// <summary>The scene of the alert and promo tests: a menu canvas with the game set up on it, ads ready.</summary>
 internal static class AlertScene
 {
     public static GameObject Canvas;
@@ -41,6 +37,7 @@ public class CloseListener : MonoBehaviour
     void OnClosePopUpOptions() { closed++; }
 }
 
+/// <summary>Jobs 8 and 14: the mission window, the in-game notifications queue, the alerts and prompts.</summary>
 public class AlertTests : IDisposable
 {
     readonly GameHost host = new GameHost();
@@ -68,6 +65,7 @@ public class AlertTests : IDisposable
 
         // What the main menu does on arrival.
         Assert.True(pdm.CheckCompletedMission(Config));
+        NotificationController.Instance.AddNotification("LATER", "later message", Notification.TypeOf.alert);
         // Notifications queued before it (new recipes from Bacon) show first, one after another.
         NotificationController.Instance.RequestAllQueueNotification();
         Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowMission>().Length == 1, 15f));
@@ -82,8 +80,12 @@ public class AlertTests : IDisposable
         Assert.False(pdm.CheckCompletedMission(Config));
         Assert.Equal(moneyBefore + 300 + first.Money, pdm.Money);
 
-        // Closing it loads the mission's cutscene (its end: MenuTests).
+        // Closing it loads the mission's cutscene (its end: MenuTests); the notice queued behind it waits.
         window.confirmForm();
+        Assert.True(FrameLoop.RunUntil(() => InterfaceControllerManager.Instance.isLoading, 5f));
+        FrameLoop.Run(0.5f);
+        Assert.Empty(AlertScene.Open<notificationAlert>());
+        Assert.Equal("LATER", Assert.Single(pdm.Notifications).ID);
         Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == first.Cutscene, 10f));
         Assert.Empty(FrameLoop.Exceptions);
     }
@@ -141,26 +143,6 @@ public class AlertTests : IDisposable
         Assert.Empty(AlertScene.Open<windowMission>());
         Assert.Equal("next message", Assert.Single(AlertScene.Open<notificationAlert>()).label.text);
         Assert.False(InterfaceControllerManager.Instance.isLoading);
-    }
-
-    [Fact]
-    public void NotificationsQueuedBehindTheMissionWaitForTheNextScene()
-    {
-        AlertScene.Launch();
-        PlayerDataManager pdm = PlayerDataManager.Instance;
-        CompleteFirstMission(pdm);
-        Assert.True(pdm.CheckCompletedMission(Config));
-        NotificationController.Instance.AddNotification("LATER", "later message", Notification.TypeOf.alert);
-
-        NotificationController.Instance.RequestAllQueueNotification();
-        Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowMission>().Length == 1, 15f));
-        Assert.Single(AlertScene.Open<windowMission>()).confirmForm();
-        Assert.True(FrameLoop.RunUntil(() => InterfaceControllerManager.Instance.isLoading, 5f));
-        FrameLoop.Run(0.5f);
-
-        Assert.Empty(AlertScene.Open<notificationAlert>());
-        Assert.Equal("LATER", Assert.Single(pdm.Notifications).ID);
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == Config.Missions[0].Cutscene, 10f));
     }
 
     /// <summary>Buy asks first: no buys nothing and shows nothing; yes without the coins shows the no-money alert.</summary>
