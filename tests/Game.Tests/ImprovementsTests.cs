@@ -25,10 +25,7 @@ public class ImprovementsTests : IDisposable
         host.Launch(SystemLanguage.English, scenes.Build);
     }
 
-    /// <summary>
-    /// To the main menu (where the story's start leads), then its improvements button; returns when
-    /// the shop is on screen.
-    /// </summary>
+    /// <summary>To the main menu, then its improvements button; returns when the shop is on screen.</summary>
     void EnterShop()
     {
         if (SceneManager.GetActiveScene().name != InterfaceControllerManager.scene_MainMenu)

@@ -5,11 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>
-/// Jobs 2, 3 and 4: the start menu (the story, pizza rush, options, outside links, achievements),
-/// the cutscenes (the opening one, a mission's) and the main menu (labels, level-up and mission
-/// checks, the notifications queue, a night, the shops).
-/// </summary>
+/// <summary>Jobs 2, 3 and 4: the start menu, the cutscenes and the main menu.</summary>
 public class MenuTests : IDisposable
 {
     readonly GameHost host = new GameHost();
@@ -19,7 +15,7 @@ public class MenuTests : IDisposable
 
     string Scene { get { return SceneManager.GetActiveScene().name; } }
 
-    // ---- job 2: start menu ------------------------------------------------------------------
+    // Job 2: start menu.
 
     /// <summary>
     /// Start plays the opening cutscene (its balloons in order, each filled by its text), which
@@ -151,7 +147,7 @@ public class MenuTests : IDisposable
         GameHost.AssertNoErrors();
     }
 
-    // ---- job 3: cutscenes -------------------------------------------------------------------
+    // Job 3: cutscenes.
 
     /// <summary>
     /// A tap on the skip button fills the balloon that is still typing; the next tap moves on to
@@ -237,7 +233,7 @@ public class MenuTests : IDisposable
         GameHost.AssertNoErrors();
     }
 
-    // ---- job 4: main menu -------------------------------------------------------------------
+    // Job 4: main menu.
 
     /// <summary>The story started before: Start goes straight to the main menu.</summary>
     void ToMainMenu()

@@ -122,8 +122,6 @@ public class PowerUpWindowTests : IDisposable
         Assert.Empty(FrameLoop.Exceptions);
     }
 
-    // ---- scene building -------------------------------------------------------------------
-
     PowerUpNodeSelect[] Nodes()
     {
         return window.container.GetComponentsInChildren<PowerUpNodeSelect>();

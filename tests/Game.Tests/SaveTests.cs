@@ -6,11 +6,7 @@ using GooglePlayGames;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// Job 15, save and restore: the progress the player keeps survives a quit and a new launch
-/// (PlayerDataManager.Save / InitializeLoad over SaveManager and PlayerPrefs), and what a launch
-/// makes of a save it cannot read whole.
-/// </summary>
+/// <summary>Job 15: the progress survives a quit and a new launch; a save read only in part.</summary>
 public class SaveTests : IDisposable
 {
     readonly GameHost host = new GameHost();
