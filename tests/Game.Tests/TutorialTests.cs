@@ -10,7 +10,7 @@ namespace Game.Tests
     /// <summary>
     /// Job 16: the tutorials of the first story nights, the cockroach tutorial, the rush
     /// tutorial, the main menu's overlays and the help screen of the pause menu (scenes from
-    /// NightScenes in GameOverTests.cs).
+    /// NightScenes).
     /// </summary>
     public class TutorialTests : IDisposable
     {
@@ -58,7 +58,7 @@ namespace Game.Tests
             Assert.Equal("Forno", hand.lastPlayedState);
 
             // Into the oven: the tutorial closes and the pizza is sold once baked.
-            scenes.SwipePizzaToOven();
+            scenes.PushToOven();
             Assert.False(tutorial.gameObject.activeSelf);
             FrameLoop.Run(4f);
             Assert.True(GamePlayController.Instance.scoreMoney > 0, GameHost.Errors());
@@ -97,7 +97,7 @@ namespace Game.Tests
             NightScenes scenes = NightScenes.Launch(host);
             NightScenes.AdvanceToNight(2);
             PowerUp clear = GameController.Instance.Configuration.PowerUps.Single(p => p.PowerType == PowerUp.PowerTypeCategory.ClearQueue);
-            scenes.StartNight(new List<PowerUp> { clear });
+            scenes.StartNight(clear);
             TutorialController tutorial = scenes.Night.tutorial;
 
             Assert.True(FrameLoop.RunUntil(() => tutorial.hand.activeSelf, 25f));
@@ -185,7 +185,7 @@ namespace Game.Tests
                 scenes.DropIngredient("Molho");
                 scenes.DropIngredient("Queijo");
                 scenes.DropIngredient("Tomate");
-                scenes.SwipePizzaToOven();
+                scenes.PushToOven();
                 Assert.False(tutorial.gameObject.activeSelf);
                 FrameLoop.Run(night.oven.DurationToCook + 0.5f);
             }
@@ -259,30 +259,40 @@ namespace Game.Tests
             Assert.Empty(FrameLoop.Exceptions);
         }
 
+        /// <summary>The app to the background mid-night: the options with the help screen, the night paused until OK.</summary>
         [Fact]
-        public void AppLeftDuringANight_OptionsWithTheHelpScreen_ClosingResumes()
+        public void AppLeftDuringANight_OptionsWithTheHelpScreen_NightPausedUntilTheyClose()
         {
             NightScenes scenes = NightScenes.Launch(host);
-            NightScenes.AdvanceToNight(3);
+            scenes.ActiveTutorial = false;
+            NightScenes.AdvanceToNight(1);
             scenes.StartNight();
-            Assert.True(GamePlayController.Instance.IsRunning);
+            GamePlayController game = GamePlayController.Instance;
+            scenes.MakePizza(scenes.Night.queue.CurrentRecipe);
+            scenes.PushToOven();
+            float clock = game.nightTimer.SpriteOverlay.fillAmount;
 
             FrameLoop.Pause(true);
             FrameLoop.Step();
 
-            Assert.False(GamePlayController.Instance.IsRunning);
-            popupOptions options = GamePlayController.Instance.canvas.GetComponentInChildren<popupOptions>();
+            Assert.False(game.IsRunning);
+            popupOptions options = Assert.Single(game.canvas.GetComponentsInChildren<popupOptions>());
             HelpScreenController help = options.GetComponentInChildren<HelpScreenController>();
             Assert.All(help.Fades, f => Assert.Equal(0f, f.CanvasGroup.alpha));
             FrameLoop.Run(1.6f);
             Assert.Equal(new[] { 1f, 0f }, help.Fades.Select(f => f.CanvasGroup.alpha).ToArray());
-            FrameLoop.Run(1f);
+            FrameLoop.Run(3f);
             Assert.All(help.Fades, f => Assert.Equal(1f, f.CanvasGroup.alpha));
+            Assert.Equal(clock, game.nightTimer.SpriteOverlay.fillAmount);
+            Assert.Equal(0, game.scoreMoney);
 
+            // OK closes the options; the night goes on and the pizza finishes baking.
             options.confirmForm();
-            FrameLoop.Run(1f);
+            FrameLoop.Run(3.5f);
             Assert.True(options == null);
-            Assert.True(GamePlayController.Instance.IsRunning);
+            Assert.True(game.IsRunning);
+            Assert.True(game.nightTimer.SpriteOverlay.fillAmount > clock);
+            Assert.Equal(4, game.scoreMoney);
             Assert.Empty(FrameLoop.Exceptions);
         }
     }
