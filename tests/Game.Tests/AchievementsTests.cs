@@ -4,7 +4,6 @@ using Evnenix.Common.Social;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.UI;
 using Game.Tests;
 using Xunit;
 

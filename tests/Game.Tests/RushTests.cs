@@ -4,8 +4,6 @@ using System.Linq;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Game.Tests;
 using Xunit;
