@@ -30,20 +30,18 @@ namespace UnityEngine.Advertisements
 
         public static bool isSupported { get { return true; } }
         public static bool isInitialized { get; private set; }
-        public static string gameId { get; private set; }
 
-        public static void Initialize(string gameId, bool testMode = false)
+        public static void Initialize(string gameId)
         {
-            Advertisement.gameId = gameId;
             isInitialized = true;
         }
 
-        public static bool IsReady(string placementId = null)
+        public static bool IsReady(string placementId)
         {
             return isInitialized && Ready;
         }
 
-        public static void Show(string placementId = null, ShowOptions showOptions = null)
+        public static void Show(string placementId, ShowOptions showOptions)
         {
             ShowResult result;
             if (IsReady(placementId))
@@ -64,7 +62,6 @@ namespace UnityEngine.Advertisements
         public static void Reset()
         {
             isInitialized = false;
-            gameId = null;
             Ready = true;
             NextResult = ShowResult.Finished;
             Shown.Clear();

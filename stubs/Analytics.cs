@@ -5,17 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult
-    {
-        Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform,
-    }
-
     public static class Analytics
     {
         /// <summary>Every custom event sent, in order (host-readable).</summary>
         public static readonly List<KeyValuePair<string, Dictionary<string, object>>> Events = new List<KeyValuePair<string, Dictionary<string, object>>>();
 
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             var data = eventData != null ? new Dictionary<string, object>(eventData) : new Dictionary<string, object>();
             Events.Add(new KeyValuePair<string, Dictionary<string, object>>(customEventName, data));
@@ -23,7 +18,6 @@ namespace UnityEngine.Analytics
             var parts = new List<string>();
             foreach (var kv in data) parts.Add(kv.Key + "=" + kv.Value);
             Debug.Log("Analytics.CustomEvent " + customEventName + " {" + string.Join(", ", parts) + "}");
-            return AnalyticsResult.Ok;
         }
     }
 }
