@@ -10,8 +10,6 @@ public static class LocalNotification
     public enum NotificationExecuteMode
     {
         Inexact = 0,
-        Exact = 1,
-        ExactAndAllowWhileIdle = 2,
     }
 
     public class ScheduledNotification
@@ -21,12 +19,7 @@ public static class LocalNotification
         public DateTime due;
         public string title;
         public string message;
-        public Color32 bgColor;
         public bool sound;
-        public bool vibrate;
-        public bool lights;
-        public string bigIcon;
-        public NotificationExecuteMode executeMode;
     }
 
     /// <summary>Scheduled notifications by id (host-readable).</summary>
@@ -37,7 +30,7 @@ public static class LocalNotification
         Scheduled[id] = new ScheduledNotification
         {
             id = id, delaySeconds = delay, due = DateTime.Now.AddSeconds(delay), title = title, message = message,
-            bgColor = bgColor, sound = sound, vibrate = vibrate, lights = lights, bigIcon = bigIcon, executeMode = executeMode,
+            sound = sound,
         };
         Debug.Log("LocalNotification " + id + " in " + delay + " s: " + title + " - " + message);
     }
