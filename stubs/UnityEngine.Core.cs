@@ -71,7 +71,6 @@ namespace UnityEngine
         internal readonly List<Component> m_components = new List<Component>();
         internal Transform m_transform;
 
-        public GameObject() : this("New Game Object", false) { }
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool asset)
@@ -204,7 +203,6 @@ namespace UnityEngine
         public Transform transform { get { return m_gameObject.m_transform; } }
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
@@ -238,7 +236,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.InvokeEntry { owner = this, method = methodName, due = Engine.time + time, rate = -1f }); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.invokes.Add(new Engine.InvokeEntry { owner = this, method = methodName, due = Engine.time + time, rate = repeatRate }); }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(e => ReferenceEquals(e.owner, this)); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(e => ReferenceEquals(e.owner, this) && e.method == methodName); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -254,9 +251,6 @@ namespace UnityEngine
             Engine.Advance(co);
             return co;
         }
-
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
     }
 
     public class Transform : Component, IEnumerable
@@ -267,7 +261,7 @@ namespace UnityEngine
         internal Vector3 m_localScale = new Vector3(1f, 1f, 1f);
         internal Vector3 m_localEulerAngles;
 
-        public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+        public Transform parent { get { return m_parent; } }
         public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -372,8 +366,7 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Engine.time; } }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; } = 0.02f;
     }
 
     public class YieldInstruction { }
@@ -424,7 +417,7 @@ namespace UnityEngine
         {
             if (QuitRequested) return;
             FrameCount++;
-            Time.deltaTime = deltaTime * Time.timeScale;
+            Time.deltaTime = deltaTime;
             Engine.time += Time.deltaTime;
             SceneManager.SwitchIfPending();
             Engine.RunNextFrame();
@@ -474,7 +467,6 @@ namespace UnityEngine
             Engine.delayedDestroys.Clear();
             Engine.time = 0;
             Time.deltaTime = 0f;
-            Time.timeScale = 1f;
             FrameCount = 0;
             QuitRequested = false;
             Exceptions.Clear();
