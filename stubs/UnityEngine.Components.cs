@@ -2,18 +2,17 @@
 // Plain state holders. Host side (not Unity API):
 // - Input: SetMouse(Vector3 position, bool held) sets Input.mousePosition and whether button 0 is held; going from
 //   not held to held makes GetMouseButtonDown(0) true for the next frame the host steps (FrameLoop.Step) and, before
-//   that step, for direct calls. PressKey(KeyCode) makes GetKeyDown(key) true for that same frame. SetTouches(params
-//   Vector2[] positions) sets the touches (none: SetTouches()). Input.Reset() (internal) clears all; FrameLoop.Reset
-//   calls it.
-// - AudioClip.length is settable: a clip with length > 0 that does not loop stops playing after that many seconds
+//   that step, for direct calls. SetTouches(params Vector2[] positions) sets the touches (none: SetTouches()).
+//   Input.Reset() (internal) clears all; FrameLoop.Reset calls it.
+// - AudioClip.length is settable: a clip with length > 0 stops playing after that many seconds
 //   of Time.time; length 0 (a placeholder) plays until Stop.
-// - Animator records what the game asked: playedStates / lastPlayedState, triggers / lastTrigger, stopped.
+// - Animator records what the game asked: playedStates / lastPlayedState.
 // - Animation keeps an AnimationState per name asked (this[name]), created on first use; Play marks it playing.
 // - Camera.main: the first live Camera, enabled, on an active object tagged "MainCamera" (creation order).
 //   Screen to world is orthographic and unrotated: world = camera position + (screen - screen centre) *
 //   (2 * orthographicSize / Screen.height), z = camera z + screen z.
 // - Physics2D.OverlapPoint tests live, enabled 2D colliders on active objects, in creation order, by their shape
-//   (box size, circle radius, polygon path 0) scaled by the transform's lossyScale around transform.position + offset.
+//   (polygon path 0) scaled by the transform's lossyScale around transform.position.
 using System;
 using System.Collections.Generic;
 
@@ -30,12 +29,10 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
 
-        float m_Aspect = -1f;
-        /// <summary>Screen.width / Screen.height unless set.</summary>
+        /// <summary>Screen.width / Screen.height.</summary>
         public float aspect
         {
-            get { return m_Aspect > 0f ? m_Aspect : (float)Screen.width / Screen.height; }
-            set { m_Aspect = value; }
+            get { return (float)Screen.width / Screen.height; }
         }
 
         public static Camera main
@@ -93,8 +90,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
 
         bool m_Playing;
         float m_StartTime;
@@ -104,7 +99,7 @@ namespace UnityEngine
             get
             {
                 if (!m_Playing) return false;
-                if (!loop && clip != null && clip.length > 0f && Time.time - m_StartTime >= clip.length)
+                if (clip != null && clip.length > 0f && Time.time - m_StartTime >= clip.length)
                     m_Playing = false;
                 return m_Playing;
             }
@@ -117,7 +112,6 @@ namespace UnityEngine
         }
 
         public void Stop() { m_Playing = false; }
-        public void Pause() { m_Playing = false; }
     }
 
     public class AudioListener : Behaviour
@@ -127,19 +121,13 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal AnimationState(string name) { this.name = name; }
-        public string name { get; private set; }
         public float speed { get; set; } = 1f;
-        public float time { get; set; }
     }
 
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
         bool m_Playing;
-
-        /// <summary>The name last given to Play (host-readable).</summary>
-        public string playingClip { get; private set; }
 
         public AnimationState this[string name]
         {
@@ -148,7 +136,7 @@ namespace UnityEngine
                 AnimationState s;
                 if (!m_States.TryGetValue(name, out s))
                 {
-                    s = new AnimationState(name);
+                    s = new AnimationState();
                     m_States[name] = s;
                 }
                 return s;
@@ -160,8 +148,6 @@ namespace UnityEngine
         public bool Play(string animation)
         {
             AnimationState s = this[animation];
-            s.time = 0f;
-            playingClip = animation;
             m_Playing = true;
             return true;
         }
@@ -169,13 +155,10 @@ namespace UnityEngine
         public void Stop()
         {
             m_Playing = false;
-            playingClip = null;
-            foreach (AnimationState s in m_States.Values) s.time = 0f;
         }
 
         public void Rewind()
         {
-            foreach (AnimationState s in m_States.Values) s.time = 0f;
         }
     }
 
@@ -183,23 +166,17 @@ namespace UnityEngine
     {
         /// <summary>Every state passed to Play, in order (host-readable).</summary>
         public List<string> playedStates = new List<string>();
-        /// <summary>Every trigger passed to SetTrigger, in order (host-readable).</summary>
-        public List<string> triggers = new List<string>();
-        /// <summary>True after Stop, until the next Play (host-readable).</summary>
-        public bool stopped;
 
         public string lastPlayedState { get { return playedStates.Count > 0 ? playedStates[playedStates.Count - 1] : null; } }
-        public string lastTrigger { get { return triggers.Count > 0 ? triggers[triggers.Count - 1] : null; } }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName)
         {
             playedStates.Add(stateName);
-            stopped = false;
         }
 
-        public void SetTrigger(string name) { triggers.Add(name); }
+        public void SetTrigger(string name) { }
 
-        public void Stop() { stopped = true; }
+        public void Stop() { }
 
         /// <summary>Ends Unity's recorder playback mode; there is none here.</summary>
         public void StopPlayback() { }
@@ -229,7 +206,6 @@ namespace UnityEngine
         bool m_Playing;
 
         public MainModule main { get { return new MainModule(this); } }
-        public bool isPlaying { get { return m_Playing; } }
         public void Play() { m_Playing = true; }
         public void Stop() { m_Playing = false; }
     }
@@ -239,16 +215,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
         readonly Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
-
-        public Material() { }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            foreach (var kv in source.m_Floats) m_Floats[kv.Key] = kv.Value;
-            foreach (var kv in source.m_Vectors) m_Vectors[kv.Key] = kv.Value;
-            foreach (var kv in source.m_TextureScales) m_TextureScales[kv.Key] = kv.Value;
-        }
 
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float f; return m_Floats.TryGetValue(name, out f) ? f : 0f; }
@@ -294,8 +260,6 @@ namespace UnityEngine
 
         public Collider2D() { s_All.Add(this); }
 
-        public Vector2 offset { get; set; }
-
         internal static List<Collider2D> Live()
         {
             s_All.RemoveAll(c => c == null);
@@ -315,35 +279,8 @@ namespace UnityEngine
         {
             Vector3 p = transform.position;
             Vector3 s = transform.lossyScale;
-            return new Vector2((s.x != 0f ? (point.x - p.x) / s.x : float.PositiveInfinity) - offset.x,
-                               (s.y != 0f ? (point.y - p.y) / s.y : float.PositiveInfinity) - offset.y);
-        }
-    }
-
-    public sealed class BoxCollider2D : Collider2D
-    {
-        public Vector2 size { get; set; } = Vector2.one;
-
-        internal override bool Contains(Vector2 point)
-        {
-            Vector2 l = ToLocal(point);
-            return Math.Abs(l.x) <= size.x / 2f && Math.Abs(l.y) <= size.y / 2f;
-        }
-    }
-
-    public sealed class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-
-        internal override bool Contains(Vector2 point)
-        {
-            Vector3 p = transform.position;
-            Vector3 s = transform.lossyScale;
-            float scale = Math.Max(Math.Abs(s.x), Math.Abs(s.y));
-            float cx = p.x + offset.x * s.x, cy = p.y + offset.y * s.y;
-            float dx = point.x - cx, dy = point.y - cy;
-            float r = radius * scale;
-            return dx * dx + dy * dy <= r * r;
+            return new Vector2((s.x != 0f ? (point.x - p.x) / s.x : float.PositiveInfinity),
+                               (s.y != 0f ? (point.y - p.y) / s.y : float.PositiveInfinity));
         }
     }
 
@@ -389,7 +326,6 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public int fingerId { get; set; }
     }
 
     public static class Input
@@ -428,14 +364,11 @@ namespace UnityEngine
             s_MouseHeld = held;
         }
 
-        /// <summary>Host side: GetKeyDown(key) is true for the next frame.</summary>
-        public static void PressKey(KeyCode key) { s_KeyDownFrame[key] = PressFrame; }
-
         /// <summary>Host side: the current touches (none when called without positions).</summary>
         public static void SetTouches(params Vector2[] positions)
         {
             s_Touches = new Touch[positions.Length];
-            for (int i = 0; i < positions.Length; i++) s_Touches[i] = new Touch { position = positions[i], fingerId = i };
+            for (int i = 0; i < positions.Length; i++) s_Touches[i] = new Touch { position = positions[i] };
         }
 
         internal static void Reset()
