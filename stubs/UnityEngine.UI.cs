@@ -1,6 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): graphics, selectables, scroll views, layout, event system, event triggers and UnityEvents as plain state holders.
-// Host side: a button press is onClick.Invoke(); an EventTrigger fires its entries through OnPointerDown/OnPointerUp/
-// OnPointerClick(new PointerEventData(EventSystem.current)); EventSystem.current.SetSelectedGameObject(go) selects.
+// Host side: an EventTrigger fires its entries through OnPointerClick(new PointerEventData(EventSystem.current)).
 // ScrollRect calls onValueChanged at once when a normalized position is set to a new value.
 using System;
 using System.Collections.Generic;
@@ -15,8 +14,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke()
         {
@@ -29,8 +26,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Calls.Remove(call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {
@@ -45,9 +40,7 @@ namespace UnityEngine.EventSystems
     {
     }
 
-    public interface IEventSystemHandler { }
-
-    public interface IPointerClickHandler : IEventSystemHandler
+    public interface IPointerClickHandler
     {
         void OnPointerClick(PointerEventData eventData);
     }
@@ -60,7 +53,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
     }
 
     /// <summary>Unity's: EventSystem.current is the first enabled EventSystem.</summary>
@@ -75,16 +67,9 @@ namespace UnityEngine.EventSystems
                 s_Systems.RemoveAll(e => ReferenceEquals(e, null) || e == null);
                 return s_Systems.Count > 0 ? s_Systems[0] : null;
             }
-            set
-            {
-                s_Systems.Remove(value);
-                if (!ReferenceEquals(value, null)) s_Systems.Insert(0, value);
-            }
         }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public GameObject currentSelectedGameObject { get; }
 
         protected virtual void OnEnable() { if (!s_Systems.Contains(this)) s_Systems.Add(this); }
         protected virtual void OnDisable() { s_Systems.Remove(this); }
@@ -92,9 +77,7 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6,
-        Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12,
-        BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16,
+        PointerDown = 2, PointerClick = 4,
     }
 
     public class EventTrigger : MonoBehaviour, IPointerClickHandler
@@ -114,7 +97,6 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers
         {
             get { if (m_Delegates == null) m_Delegates = new List<Entry>(); return m_Delegates; }
-            set { m_Delegates = value; }
         }
 
         void Execute(EventTriggerType id, BaseEventData eventData)
@@ -126,8 +108,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
         public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
     }
 }
@@ -160,11 +140,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
 
@@ -176,7 +152,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public virtual string text { get; set; } = "";
     }
@@ -185,23 +161,15 @@ namespace UnityEngine.UI
     {
         public bool interactable { get; set; } = true;
 
-        public Graphic targetGraphic { get; set; }
-
-        /// <summary>The target graphic as an Image; when none was set, the Image beside it (as the editor sets it).</summary>
+        /// <summary>The Image beside it (as the editor sets the target graphic).</summary>
         public Image image
         {
-            get { return (targetGraphic != null ? targetGraphic : GetComponent<Graphic>()) as Image; }
-            set { targetGraphic = value; }
+            get { return GetComponent<Graphic>() as Image; }
         }
     }
 
     public class Button : Selectable
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent { }
-
-        ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
     }
 
     public class Slider : Selectable
@@ -222,10 +190,8 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         float m_Size = 0.2f;
-        float m_Value;
 
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
     }
 
     public class ScrollRect : UIBehaviour
@@ -236,7 +202,7 @@ namespace UnityEngine.UI
         public RectTransform content { get; set; }
 
         ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } }
 
         Vector2 m_Normalized;
 
@@ -255,12 +221,6 @@ namespace UnityEngine.UI
         {
             get { return m_Normalized.x; }
             set { normalizedPosition = new Vector2(value, m_Normalized.y); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return m_Normalized.y; }
-            set { normalizedPosition = new Vector2(m_Normalized.x, value); }
         }
     }
 
