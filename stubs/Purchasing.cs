@@ -20,17 +20,16 @@ namespace UnityEngine.Purchasing.Extension
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined,
-        DuplicateTransaction, Unknown,
+        ProductUnavailable, UserCancelled, PaymentDeclined,
     }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public class StandardPurchasingModule : IPurchasingModule
     {
@@ -134,7 +133,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension { }
@@ -158,11 +156,6 @@ namespace UnityEngine.Purchasing
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
         {
             return new ConfigurationBuilder();
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, null);
         }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
@@ -242,8 +235,6 @@ namespace UnityEngine.Purchasing
             }
 
             public ProductCollection products { get { return m_Products; } }
-
-            public void InitiatePurchase(string productId) { InitiatePurchase(m_Products.WithID(productId)); }
 
             public void InitiatePurchase(Product product)
             {
