@@ -1,17 +1,16 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms) and the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi): a local user who signs in, leaderboards and achievements kept in memory, UIs that only log.
 // One local user (id "local-player", name "Player") signs in when Authenticate is called. Reported scores are kept per
 // leaderboard id, the best per user; LoadScores returns them ranked (rank 1 = highest value; ties by user id), with
-// the local user's own as PlayerScore; time span and collection are not told apart. Achievements keep the highest
+// the local user's own as PlayerScore. Achievements keep the highest
 // progress reported per id. Report* while not signed in calls back false and keeps nothing. Sign-in answers on the
 // next frame; the other callbacks run at once.
 // Social.Active is null until PlayGamesPlatform.Activate() (the game activates it before any use).
 // Host side (static, like a server that outlives a launch):
 //   PlayGamesPlatform.SignInAllowed (default true)      false: Authenticate calls back false
-//   PlayGamesPlatform.Instance.SignOut()                 the local user is signed out
 //   PlayGamesPlatform.Scores[board][userId] = value      reported (or host-given) best scores
 //   PlayGamesPlatform.UserNames[userId] = name           names of other players, for LoadUsers
 //   PlayGamesPlatform.Achievements[id]                   reported progress
-//   PlayGamesPlatform.LeaderboardUIShown / AchievementsUIShown   times each UI was asked for
+//   PlayGamesPlatform.AchievementsUIShown               times the achievements UI was asked for
 //   PlayGamesPlatform.Reset()                            all of the above back to the start; Social.Active = null
 using System;
 using System.Collections.Generic;
@@ -35,7 +34,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface IScore
     {
-        string leaderboardID { get; }
         long value { get; }
         string userID { get; }
         int rank { get; }
@@ -58,8 +56,6 @@ namespace UnityEngine
     {
         public static ISocialPlatform Active { get; set; }
 
-        public static ILocalUser localUser { get { return Active.localUser; } }
-
         public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) { Active.LoadUsers(userIDs, callback); }
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
         public static void ReportScore(long score, string board, Action<bool> callback) { Active.ReportScore(score, board, callback); }
@@ -70,9 +66,9 @@ namespace UnityEngine
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum LeaderboardStart { TopScores = 1, PlayerCentered = 2 }
-    public enum LeaderboardCollection { Public = 1, Social = 2 }
-    public enum LeaderboardTimeSpan { Daily = 1, Weekly = 2, AllTime = 3 }
+    public enum LeaderboardStart { TopScores = 1 }
+    public enum LeaderboardCollection { Public = 1 }
+    public enum LeaderboardTimeSpan { AllTime = 3 }
 
     public struct PlayGamesClientConfiguration
     {
@@ -86,15 +82,13 @@ namespace GooglePlayGames.BasicApi
 
     public class LeaderboardScoreData
     {
-        internal LeaderboardScoreData(string leaderboardId, bool valid, IScore[] scores, IScore playerScore)
+        internal LeaderboardScoreData(bool valid, IScore[] scores, IScore playerScore)
         {
-            Id = leaderboardId;
             Valid = valid;
             Scores = scores;
             PlayerScore = playerScore;
         }
 
-        public string Id { get; private set; }
         public bool Valid { get; private set; }
         public IScore[] Scores { get; private set; }
         public IScore PlayerScore { get; private set; }
@@ -107,18 +101,15 @@ namespace GooglePlayGames
     {
         readonly string m_DisplayName;
         readonly string m_PlayerId;
-        readonly string m_AvatarUrl;
 
         public PlayGamesUserProfile(string displayName, string playerId, string avatarUrl)
         {
             m_DisplayName = displayName;
             m_PlayerId = playerId;
-            m_AvatarUrl = avatarUrl;
         }
 
         public string userName { get { return m_DisplayName; } }
         public string id { get { return m_PlayerId; } }
-        public string AvatarURL { get { return m_AvatarUrl; } }
     }
 
     public class PlayGamesLocalUser : PlayGamesUserProfile, ILocalUser
@@ -141,15 +132,13 @@ namespace GooglePlayGames
 
     public class PlayGamesScore : IScore
     {
-        internal PlayGamesScore(string leaderboardId, string userId, long value, int rank)
+        internal PlayGamesScore(string userId, long value, int rank)
         {
-            leaderboardID = leaderboardId;
             userID = userId;
             this.value = value;
             this.rank = rank;
         }
 
-        public string leaderboardID { get; private set; }
         public long value { get; private set; }
         public string userID { get; private set; }
         public int rank { get; private set; }
@@ -170,8 +159,7 @@ namespace GooglePlayGames
         public static readonly Dictionary<string, string> UserNames = new Dictionary<string, string>();
         /// <summary>Host side: achievement id to the highest progress reported.</summary>
         public static readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
-        /// <summary>Host side: how many times each UI was asked for.</summary>
-        public static int LeaderboardUIShown;
+        /// <summary>Host side: how many times the achievements UI was asked for.</summary>
         public static int AchievementsUIShown;
 
         public static bool DebugLogEnabled { get; set; }
@@ -201,8 +189,6 @@ namespace GooglePlayGames
         }
 
         public ILocalUser localUser { get { return m_LocalUser; } }
-
-        public void SignOut() { m_LocalUser.authenticated = false; }
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
@@ -256,7 +242,7 @@ namespace GooglePlayGames
         {
             if (!m_LocalUser.authenticated)
             {
-                callback(new LeaderboardScoreData(leaderboardId, false, new IScore[0], null));
+                callback(new LeaderboardScoreData(false, new IScore[0], null));
                 return;
             }
 
@@ -269,17 +255,15 @@ namespace GooglePlayGames
             IScore player = null;
             for (int i = 0; i < ranked.Count; i++)
             {
-                var s = new PlayGamesScore(leaderboardId, ranked[i].Key, ranked[i].Value, i + 1);
+                var s = new PlayGamesScore(ranked[i].Key, ranked[i].Value, i + 1);
                 all.Add(s);
                 if (ranked[i].Key == LocalUserId) player = s;
             }
 
             int first = 0;
-            if (start == LeaderboardStart.PlayerCentered && player != null)
-                first = Math.Max(0, Math.Min(player.rank - 1 - rowCount / 2, all.Count - rowCount));
             int count = Math.Max(0, Math.Min(rowCount, all.Count - first));
 
-            callback(new LeaderboardScoreData(leaderboardId, true, all.GetRange(first, count).ToArray(), player));
+            callback(new LeaderboardScoreData(true, all.GetRange(first, count).ToArray(), player));
         }
 
         public void ShowAchievementsUI()
@@ -290,13 +274,11 @@ namespace GooglePlayGames
 
         public void ShowLeaderboardUI()
         {
-            LeaderboardUIShown++;
             Debug.Log("PlayGames: leaderboards UI");
         }
 
         public void ShowLeaderboardUI(string leaderboardId)
         {
-            LeaderboardUIShown++;
             Debug.Log("PlayGames: leaderboard UI " + leaderboardId);
         }
 
@@ -309,7 +291,6 @@ namespace GooglePlayGames
             Scores.Clear();
             UserNames.Clear();
             Achievements.Clear();
-            LeaderboardUIShown = 0;
             AchievementsUIShown = 0;
             DebugLogEnabled = false;
         }
