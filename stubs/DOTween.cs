@@ -17,20 +17,15 @@ namespace DG.Tweening
         Unset, Linear, OutQuad, InOutQuad, OutCubic, InOutCubic, InExpo, OutExpo, InOutExpo, InBack, OutBack, OutBounce
     }
 
-    public enum LoopType { Restart, Yoyo, Incremental }
-
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
-
-    public interface IDOTweenInit { }
+    public enum LoopType { Restart, Yoyo }
 
     public static class DOTween
     {
         // Tweens and sequences updated by Step, in creation order; nested tweens belong to their sequence.
         private static readonly List<Tween> running = new List<Tween>();
 
-        public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
+        public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null)
         {
-            return null;
         }
 
         public static Sequence Sequence()
@@ -993,7 +988,6 @@ namespace DG.Tweening.Core
             if (TargetDestroyed()) return false;
             float p = CyclePosition(loop, position);
             float f = duration > 0 ? TweenMath.Evaluate(easeType, p / duration) : 1f;
-            if (loopType == LoopType.Incremental) f += loop;
             T value = f == 1f ? endValue : f == 0f ? startValue : lerp(startValue, endValue, f);
             try
             {
