@@ -203,11 +203,10 @@ namespace UnityEngine
         }
 
         internal MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
-        bool m_Playing;
 
         public MainModule main { get { return new MainModule(this); } }
-        public void Play() { m_Playing = true; }
-        public void Stop() { m_Playing = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Material : UnityEngine.Object
