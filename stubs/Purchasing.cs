@@ -135,16 +135,14 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(Product product);
     }
 
-    public interface IStoreExtension { }
-
-    public interface IAppleExtensions : IStoreExtension
+    public interface IAppleExtensions
     {
         void RestoreTransactions(Action<bool> callback);
     }
 
     public interface IExtensionProvider
     {
-        T GetExtension<T>() where T : IStoreExtension;
+        T GetExtension<T>();
     }
 
     public class ConfigurationBuilder
@@ -260,7 +258,7 @@ namespace UnityEngine.Purchasing
                 m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
 
-            public T GetExtension<T>() where T : IStoreExtension
+            public T GetExtension<T>()
             {
                 if (this is T) return (T)(object)this;
                 return default(T);
