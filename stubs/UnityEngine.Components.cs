@@ -3,10 +3,11 @@
 // - Input: SetMouse(Vector3 position, bool held) sets Input.mousePosition and whether button 0 is held; going from
 //   not held to held makes GetMouseButtonDown(0) true for the next frame the host steps (FrameLoop.Step) and, before
 //   that step, for direct calls. SetTouches(params Vector2[] positions) sets the touches (none: SetTouches()).
-//   Input.Reset() (internal) clears all; FrameLoop.Reset calls it.
+//   PressKey(KeyCode) makes GetKeyDown(key) true for that same frame. Input.Reset() (internal) clears all;
+//   FrameLoop.Reset calls it.
 // - AudioClip.length is settable: a clip with length > 0 stops playing after that many seconds
 //   of Time.time; length 0 (a placeholder) plays until Stop.
-// - Animator records what the game asked: playedStates / lastPlayedState.
+// - Animator records what the game asked: playedStates / lastPlayedState, triggers.
 // - Animation keeps an AnimationState per name asked (this[name]), created on first use; Play marks it playing.
 // - Camera.main: the first live Camera, enabled, on an active object tagged "MainCamera" (creation order).
 //   Screen to world is orthographic and unrotated: world = camera position + (screen - screen centre) *
@@ -174,7 +175,10 @@ namespace UnityEngine
             playedStates.Add(stateName);
         }
 
-        public void SetTrigger(string name) { }
+        /// <summary>Every trigger passed to SetTrigger, in order (host-readable).</summary>
+        public List<string> triggers = new List<string>();
+
+        public void SetTrigger(string name) { triggers.Add(name); }
 
         public void Stop() { }
 
@@ -362,6 +366,9 @@ namespace UnityEngine
             if (held && !s_MouseHeld) s_MouseDownFrame = PressFrame;
             s_MouseHeld = held;
         }
+
+        /// <summary>Host side: GetKeyDown(key) is true for the next frame.</summary>
+        public static void PressKey(KeyCode key) { s_KeyDownFrame[key] = PressFrame; }
 
         /// <summary>Host side: the current touches (none when called without positions).</summary>
         public static void SetTouches(params Vector2[] positions)

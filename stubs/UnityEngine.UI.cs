@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): graphics, selectables, scroll views, layout, event system, event triggers and UnityEvents as plain state holders.
-// Host side: an EventTrigger fires its entries through OnPointerClick(new PointerEventData(EventSystem.current)).
+// Host side: a button press is onClick.Invoke(); an EventTrigger fires its entries through OnPointerClick(new PointerEventData(EventSystem.current)).
 // ScrollRect calls onValueChanged at once when a normalized position is set to a new value.
 using System;
 using System.Collections.Generic;
@@ -170,6 +170,10 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
     }
 
     public class Slider : Selectable
