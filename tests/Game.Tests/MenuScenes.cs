@@ -19,7 +19,7 @@ public class MenuScenes
 
     public void Build(string scene)
     {
-        if (scene == InterfaceControllerManager.scene_StartMenu) BuildStartMenu();
+        if (scene == InterfaceControllerManager.scene_StartMenu) StartMenu = BuildStartMenu();
         else if (scene == InterfaceControllerManager.scene_CutScene1) BuildCutscene(true);
         else if (scene.StartsWith("CutsceneMission")) BuildCutscene(false);
         else if (scene == InterfaceControllerManager.scene_MainMenu) BuildMainMenu();
@@ -253,7 +253,7 @@ public class MenuScenes
         MainMenu = menu;
     }
 
-    void BuildStartMenu()
+    public static StartMenuController BuildStartMenu()
     {
         GameObject canvas = Canvas();
         GameObject root = new GameObject("StartMenuController");
@@ -269,7 +269,7 @@ public class MenuScenes
         menu.btnRush = UI("BtnRush", canvas, typeof(CanvasGroup), typeof(Button)).GetComponent<Button>();
         menu.ConfirmSound = root.AddComponent<SoundEffect>();
         root.SetActive(true);
-        StartMenu = menu;
+        return menu;
     }
 
     /// <summary>The cutscene: its controller starting on its own, the talking stage with two balloons.</summary>

@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static MenuScenes;
 
 namespace Game.Tests
 {
@@ -79,7 +80,7 @@ namespace Game.Tests
             else if (scene == InterfaceControllerManager.scene_EndNight) BuildEndNight();
             else if (scene == InterfaceControllerManager.scene_GameOver) Over = BuildGameOver();
             else if (scene == InterfaceControllerManager.scene_GameOverRush) BuildLobby();
-            else if (scene == InterfaceControllerManager.scene_StartMenu) BuildStartMenu();
+            else if (scene == InterfaceControllerManager.scene_StartMenu) StartMenu = MenuScenes.BuildStartMenu();
             else if (scene == InterfaceControllerManager.scene_MainMenu && RealMenu) Menu = BuildMenu();
             else GameController.SetUp(Canvas());
         }
@@ -592,27 +593,6 @@ namespace Game.Tests
             return bar;
         }
 
-        void BuildStartMenu()
-        {
-            GameObject canvas = Canvas();
-            canvas.SetActive(false);
-            GameObject root = new GameObject("StartMenuController");
-            root.SetActive(false);
-            StartMenuController menu = root.AddComponent<StartMenuController>();
-            menu.canvas = canvas;
-            menu.logo = UI("Logo", canvas);
-            menu.menu = UI("Menu", canvas);
-            menu.hero = UI("Hero", canvas);
-            menu.btnRushLock = UI("RushLock", canvas);
-            menu.bottom = Add<CanvasGroup>("Bottom", canvas);
-            menu.evnenix = Add<Image>("Signature", canvas);
-            menu.btnRush = Add<Button>("BtnRush", canvas, typeof(CanvasGroup));
-            menu.ConfirmSound = root.AddComponent<SoundEffect>();
-            canvas.SetActive(true);
-            root.SetActive(true);
-            StartMenu = menu;
-        }
-
         /// <summary>The rush lobby: best score, leaderboard and login.</summary>
         void BuildLobby()
         {
@@ -738,23 +718,6 @@ namespace Game.Tests
             return overlay.gameObject;
         }
 
-        /// <summary>The main menu's loading logo (handed to the loader by startNight).</summary>
-        static LogoAnimation Logo()
-        {
-            GameObject go = new GameObject("Logo");
-            go.SetActive(false);
-            go.AddComponent<RectTransform>();
-            LogoAnimation logo = go.AddComponent<LogoAnimation>();
-            logo.logo = UI("logo", go, typeof(Image));
-            logo.label = Txt("label", go);
-            logo.LoadingCanvas = Add<Canvas>("loading", go);
-            logo.LoadingBar = Add<Scrollbar>("bar", logo.LoadingCanvas.gameObject);
-            logo.particle = Add<ParticleSystem>("particle", go);
-            logo.LoadingTimeLimits = new FloatRange { Min = 2f, Max = 4f };
-            go.SetActive(true);
-            return logo;
-        }
-
         // ---- pieces -----------------------------------------------------------------------------
 
         static GameObject Canvas()
@@ -802,15 +765,6 @@ namespace Game.Tests
         {
             GameObject go = UI(name, parent, components);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
-        public static GameObject UI(string name, GameObject parent, params Type[] components)
-        {
-            GameObject go = new GameObject(name);
-            go.AddComponent<RectTransform>();
-            foreach (Type t in components) go.AddComponent(t);
-            if (parent != null) go.transform.SetParent(parent.transform, false);
-            return go;
         }
     }
 }
