@@ -56,9 +56,9 @@ namespace UnityEngine
             GameObject go = target as GameObject;
             if ((object)go == null && target is Component) go = ((Component)target).gameObject;
             if ((object)go == null) return;
-            Transform root = go.transform;
-            while ((object)root.m_parent != null) root = root.m_parent;
-            root.gameObject.m_dontDestroy = true;
+            // As Unity: only a root object is kept; another is left to its scene with a warning.
+            if ((object)go.transform.m_parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+            go.m_dontDestroy = true;
         }
     }
 
@@ -355,8 +355,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine("[Log] " + Text(message)); }
-        public static void LogWarning(object message) { Console.Out.WriteLine("[Warning] " + Text(message)); }
-        public static void LogError(object message) { Console.Out.WriteLine("[Error] " + Text(message)); }
+        public static void LogWarning(object message) { Fail("[Warning] " + Text(message)); }
+        public static void LogError(object message) { Fail("[Error] " + Text(message)); }
+        static void Fail(string line) { FrameLoop.Failures.Add(line); Console.Out.WriteLine(line); }
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
     }
 
@@ -409,6 +410,8 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         /// <summary>Exceptions thrown by game callbacks (Awake, Update, Invoke, coroutines, ...); Unity logs them and goes on.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
+        /// <summary>The [Error] and [Warning] lines logged since the launch (exceptions included), as Unity's console shows them.</summary>
+        public static readonly List<string> Failures = new List<string>();
 
         /// <summary>One frame: Time; pending scene switch; Start; Update; due Invoke; coroutines; tweens; end-of-frame destroys.</summary>
         public static void Step(float deltaTime = 0.02f)
@@ -468,6 +471,7 @@ namespace UnityEngine
             FrameCount = 0;
             QuitRequested = false;
             Exceptions.Clear();
+            Failures.Clear();
             SceneManager.ResetScenes(sceneName);
             Resources.ClearCache();
             PlayerPrefs.DropCache();

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): graphics, selectables, scroll views, layout, event system, event triggers and UnityEvents as plain state holders.
-// Host side: a button press is onClick.Invoke(); an EventTrigger fires its entries through OnPointerClick(new PointerEventData(EventSystem.current)).
+// Host side: a button press is onClick.Invoke(); an EventTrigger fires its entries through OnPointerDown and OnPointerClick(new PointerEventData(EventSystem.current)).
 // ScrollRect calls onValueChanged at once when a normalized position is set to a new value.
 using System;
 using System.Collections.Generic;
@@ -45,6 +45,11 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
+    public interface IPointerDownHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
@@ -80,7 +85,7 @@ namespace UnityEngine.EventSystems
         PointerDown = 2, PointerClick = 4,
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerClickHandler
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerClickHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
@@ -108,6 +113,7 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
         public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
     }
 }

@@ -60,7 +60,7 @@ public class AchievementsTests : IDisposable
         GameController.Instance.Achievements.CheckGamePlayAchievements();
         Assert.Equal(1, platform.Reports(AchievementsController.PizzasInNightId));
         Assert.Equal(2, player.Achievements.Count);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     // ---- pending achievements ----
@@ -95,7 +95,7 @@ public class AchievementsTests : IDisposable
         Assert.Equal(100.0, PlayGamesPlatform.Achievements[AchievementsController.ImprovementsId]);
         Assert.Empty(player.NotSentAchievements);
         Assert.Equal(new List<string> { AchievementsController.ImprovementsId }, player.Achievements);
-        Assert.True(FrameLoop.Exceptions.Count == 0, GameHost.Errors());
+        GameHost.AssertNoErrors();
     }
 
     // ---- rules of the mended gaps ----

@@ -14,7 +14,7 @@ internal static class AlertScene
     /// <summary>Runs after the GameHost of the test has started a new process.</summary>
     public static GameObject Launch()
     {
-        FrameLoop.Exceptions.Clear();
+        FrameLoop.Failures.Clear();
         Advertisement.Reset();
         Advertisement.Initialize("test");
         UnityEngine.Random.InitState(7);
@@ -87,7 +87,7 @@ public class AlertTests : IDisposable
         Assert.Empty(AlertScene.Open<notificationAlert>());
         Assert.Equal("LATER", Assert.Single(pdm.Notifications).ID);
         Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == first.Cutscene, 10f));
-        Assert.Empty(FrameLoop.Exceptions);
+        GameHost.AssertNoErrors();
     }
 
     [Fact]
@@ -112,7 +112,7 @@ public class AlertTests : IDisposable
 
         Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<notificationAlert>().Length == 0, 5f));
         Assert.Equal(0, canvas.transform.childCount);
-        Assert.Empty(FrameLoop.Exceptions);
+        GameHost.AssertNoErrors();
     }
 
     [Fact]
@@ -188,7 +188,7 @@ public class AlertTests : IDisposable
             alert.confirmForm();
             Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowAlert>().Length == 0, 2f));
         }
-        Assert.Empty(FrameLoop.Exceptions);
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>The options popup opened from play calls its opener back when it closes.</summary>

@@ -83,11 +83,11 @@ public sealed class GameHost : IDisposable
 
     static bool IsLauncherScene(string name) { return name == "StartMenu" || name == "MainMenu"; }
 
-    /// <summary>Exceptions the game's callbacks threw, as text (empty when none).</summary>
+    /// <summary>What the game and its tweens logged as [Error] or [Warning] (thrown exceptions included), as text (empty when none).</summary>
     public static string Errors()
     {
         string s = "";
-        foreach (Exception e in FrameLoop.Exceptions) s += Environment.NewLine + e;
+        foreach (string line in FrameLoop.Failures) s += Environment.NewLine + line;
         return s;
     }
 
@@ -98,10 +98,10 @@ public sealed class GameHost : IDisposable
         Xunit.Assert.True(loaded, name + " not loaded; active: " + SceneManager.GetActiveScene().name + Errors());
     }
 
-    /// <summary>Fails the test with what the game's callbacks threw, if anything.</summary>
+    /// <summary>Fails the test with what the game's callbacks threw or logged as an error or warning, if anything.</summary>
     public static void AssertNoErrors()
     {
-        Xunit.Assert.True(FrameLoop.Exceptions.Count == 0, Errors());
+        Xunit.Assert.True(FrameLoop.Failures.Count == 0, Errors());
     }
 
     /// <summary>The saved store as PlayerPrefs holds it, one key changed (null removes it), as if written so.</summary>

@@ -75,7 +75,7 @@ namespace Game.Tests
 
             screen.controller.PlayAgain();
             NightScenes.WaitFor(InterfaceControllerManager.scene_MainMenu);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Theory]
@@ -111,7 +111,7 @@ namespace Game.Tests
             Assert.Equal(nivel, player.Nivel);
             Assert.Equal(cookingPoints, player.CoockingPoints);
             Assert.Equal(LanguageManager.Get("GAME_LEVELNUM_PREFIX", nivel), scenes.Over.controller.LevelBar.lblNivel.text);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Theory]
@@ -152,7 +152,7 @@ namespace Game.Tests
                 Assert.Equal(money, player.Money);
                 Assert.Equal(owned, player.AvailablePowerUpsIds.Count(id => id == offered.ID));
             }
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Theory]
@@ -170,7 +170,7 @@ namespace Game.Tests
 
             Assert.Equal(owned, PlayerDataManager.Instance.AvailablePowerUpsIds);
             Assert.Equal(LanguageManager.Get(notification), c.canvas.GetComponentInChildren<notificationAlert>().label.text);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         /// <summary>

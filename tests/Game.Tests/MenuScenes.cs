@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -49,6 +50,13 @@ public class MenuScenes
         GameObject go = new GameObject("MainMenu");
         go.SetActive(false);
         return go.AddComponent<MainMenuController>();
+    }
+
+    /// <summary>The player presses the pizzeria's money bag: pointer down (its EventTrigger), then its button's click.</summary>
+    public static void PressMoneyBag(PizzariaController pizzaria)
+    {
+        pizzaria.MoneyBag.GetComponent<EventTrigger>().OnPointerDown(new PointerEventData(EventSystem.current));
+        pizzaria.GetMoney();
     }
 
     public static GameObject UI(string name, GameObject parent, params Type[] components)
@@ -180,7 +188,7 @@ public class MenuScenes
             pizzaria.slots.Add(slot.AddComponent<SlotController>());
         }
         pizzaria.RoofTransform = UI("Roof", root).transform;
-        pizzaria.MoneyBag = UI("MoneyBag", root, typeof(Image), typeof(Button), typeof(UnityEngine.EventSystems.EventTrigger));
+        pizzaria.MoneyBag = UI("MoneyBag", root, typeof(Image), typeof(Button), typeof(EventTrigger));
         pizzaria.MoneyTarget = UI("MoneyTarget", canvas, typeof(Image));
         pizzaria.DisableFloorMaterial = new Material();
         pizzaria.Timer = UI("ProfitTimer", root, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
@@ -215,6 +223,12 @@ public class MenuScenes
         GameObject social = UI("BtnSocial", top, typeof(Image), typeof(Button));
         social.GetComponent<Image>().sprite = new Sprite { texture = new Texture2D(512, 512), textureRect = new Rect(128, 0, 128, 64) };
 
+        // The panels start (and find their RectTransform) before the menu shows them.
+        ShowableRectTransform progress = Showable("ProgressDisplay", center);
+        ShowableRectTransform zoom = Showable("BtnZoom", canvas, typeof(CanvasGroup), typeof(Image), typeof(Button));
+        ShowableRectTransform topInterface = Showable("TopInterface", top);
+        ShowableRectTransform exit = Showable("BtnExit", top, typeof(Button));
+
         GameObject root = new GameObject("MainMenuController");
         root.SetActive(false);
         MainMenuController menu = root.AddComponent<MainMenuController>();
@@ -227,10 +241,10 @@ public class MenuScenes
         menu.lblNight = Label("Night", center);
         menu.lblNextLevel = Label("NextLevel", center);
         menu.progressToNextLevel = UI("Progress", center, typeof(Slider)).GetComponent<Slider>();
-        menu.progressDisplay = Showable("ProgressDisplay", center);
-        menu.btnZoom = Showable("BtnZoom", canvas, typeof(CanvasGroup), typeof(Image), typeof(Button));
-        menu.TopInterface = Showable("TopInterface", top);
-        menu.btnExit = Showable("BtnExit", top, typeof(Button));
+        menu.progressDisplay = progress;
+        menu.btnZoom = zoom;
+        menu.TopInterface = topInterface;
+        menu.btnExit = exit;
         menu.btnGetResources = MenuButton("BtnGetResources", center);
         menu.GetResourcesButton = menu.btnGetResources;
         menu.btnBuyItem = MenuButton("BtnBuyItem", center);

@@ -48,9 +48,7 @@ namespace Game.Tests
         /// <summary>When set, the main menu scene is built with its controller (for its overlays).</summary>
         public bool RealMenu;
 
-        static readonly StringWriter Log = new StringWriter();
-
-        /// <summary>A launch through the boot camera with these scenes; the game's log is kept for Errors.</summary>
+        /// <summary>A launch through the boot camera with these scenes.</summary>
         public static NightScenes Launch(GameHost host)
         {
             NightScenes s = new NightScenes();
@@ -60,18 +58,7 @@ namespace Game.Tests
 
         public void Relaunch(GameHost host)
         {
-            Log.GetStringBuilder().Clear();
-            Console.SetOut(Log);
             host.Launch(SystemLanguage.English, Build);
-        }
-
-        /// <summary>Exceptions thrown in the game's callbacks, with those a tween's safe mode only logged.</summary>
-        public static string Errors()
-        {
-            string text = Log.ToString();
-            int warning = text.IndexOf("[Warning]"), error = text.IndexOf("[Error]");
-            int first = warning < 0 ? error : error < 0 ? warning : Math.Min(warning, error);
-            return GameHost.Errors() + (first < 0 ? "" : Environment.NewLine + text.Substring(first));
         }
 
         void Build(string scene)
@@ -81,14 +68,19 @@ namespace Game.Tests
             else if (scene == InterfaceControllerManager.scene_GameOver) Over = BuildGameOver();
             else if (scene == InterfaceControllerManager.scene_GameOverRush) BuildLobby();
             else if (scene == InterfaceControllerManager.scene_StartMenu) StartMenu = MenuScenes.BuildStartMenu();
-            else if (scene == InterfaceControllerManager.scene_MainMenu && RealMenu) Menu = BuildMenu();
+            else if (scene == InterfaceControllerManager.scene_MainMenu && RealMenu)
+            {
+                MenuScenes menu = new MenuScenes();
+                menu.Build(scene);
+                Menu = menu.MainMenu;
+            }
             else GameController.SetUp(Canvas());
         }
 
         public static void WaitFor(string scene, float seconds = 20f)
         {
             Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && !InterfaceControllerManager.Instance.isLoading, seconds),
-                scene + " not loaded; active: " + SceneManager.GetActiveScene().name + Errors());
+                scene + " not loaded; active: " + SceneManager.GetActiveScene().name + GameHost.Errors());
         }
 
         public static void AdvanceToNight(int levelID)
@@ -131,7 +123,7 @@ namespace Game.Tests
 
         static void WaitForNight()
         {
-            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 30f), Errors());
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance != null && !InterfaceControllerManager.Instance.isLoading, 30f), GameHost.Errors());
             FrameLoop.Run(1f);
         }
 
@@ -154,13 +146,13 @@ namespace Game.Tests
         /// <summary>The stage-up banner, then the unlock box's animation, until the orders run.</summary>
         public static void UnlockIngredients(PizzaRushController rush)
         {
-            Assert.True(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 5f), "no unlock box" + Errors());
-            Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays" + Errors());
+            Assert.True(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 5f), "no unlock box" + GameHost.Errors());
+            Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays" + GameHost.Errors());
         }
 
         public void WaitForOrder()
         {
-            Assert.True(FrameLoop.RunUntil(() => Night.queue.CurrentRecipe != null && !Night.pizza.IsBusy, 10f), "no order" + Errors());
+            Assert.True(FrameLoop.RunUntil(() => Night.queue.CurrentRecipe != null && !Night.pizza.IsBusy, 10f), "no order" + GameHost.Errors());
         }
 
         /// <summary>Every order built, baked and sold; then frames until the end-night screen has shown the result.</summary>
@@ -168,7 +160,7 @@ namespace Game.Tests
         {
             while (GamePlayController.Instance.IsRunning && Night.queue.CurrentRecipe != null)
                 Serve(Night.queue.CurrentRecipe);
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), Errors());
+            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == InterfaceControllerManager.scene_EndNight, 10f), GameHost.Errors());
             FrameLoop.Run(6f);
         }
 
@@ -245,7 +237,9 @@ namespace Game.Tests
             GameObject prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
 
-            GameObject gpObj = UI("GamePlay", canvas);
+            // A root object of the scene (it is kept over the next scene), activated with the scene.
+            GameObject gpObj = UI("GamePlay", null);
+            gpObj.SetActive(false);
             n.gameOverMessage = Txt("GameOverMessage", canvas);
 
             FeedBackMessageController feedback = Add<FeedBackMessageController>("FeedBack", canvas, typeof(CanvasGroup));
@@ -341,6 +335,7 @@ namespace Game.Tests
             pizza.Chocolate = UI("Chocolate", pizzaObj, typeof(Image), typeof(Animator));
             pizza.Slots = Enumerable.Range(0, 10).Select(i => UI("Slot" + i, pizzaObj, typeof(Image), typeof(Animator))).ToList();
             pizza.WrongPizza = UI("Wrong", pizzaObj, typeof(Animator));
+            pizza.WrongPizza.SetActive(false);
             pizza.DoughAnimations = UI("DoughAnimations", pizzaObj, typeof(Animator));
             pizza.OnBurnVoices = new[] { Sound(UI("Voice0", pizzaObj)), Sound(UI("Voice1", pizzaObj)) };
             pizza.WrongPizzaSound = Sound(UI("WrongSound", pizzaObj));
@@ -510,6 +505,7 @@ namespace Game.Tests
             gp.HelpScreenPrefab = helpScreen.gameObject;
 
             canvas.SetActive(true);
+            gpObj.SetActive(true);
             return n;
         }
 
@@ -523,6 +519,7 @@ namespace Game.Tests
             EndNight = screen;
             GameObject root = screen.gameObject;
             screen.canvas = canvas;
+            screen.ShowVideoAlert = true;
             screen.lbl_money = CounterUI("Money", root);
             screen.lbl_title = Txt("TitleText", root);
             screen.title = UI("Title", root);
@@ -635,87 +632,6 @@ namespace Game.Tests
             node.nameText = Txt("Name", node.gameObject);
             node.score = Txt("Score", node.gameObject);
             return node.gameObject;
-        }
-
-        /// <summary>The main menu scene (what its start and its overlays reach).</summary>
-        MainMenuController BuildMenu()
-        {
-            GameObject canvas = Canvas();
-            canvas.SetActive(false);
-            GameObject prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-
-            GameObject root = UI("MainMenu", canvas);
-            GameObject center = UI("Center", root, typeof(CanvasGroup));
-            ShowableRectTransform zoom = Showable("Zoom", root);
-            zoom.gameObject.AddComponent<CanvasGroup>();
-            zoom.gameObject.AddComponent<Image>();
-            GameObject storeRow = UI("StoreRow", root);
-            GameObject getResources = ButtonWithIcon("GetResources", storeRow);
-            GameObject buyItem = ButtonWithIcon("BuyItem", storeRow);
-            buyItem.AddComponent<CanvasGroup>();
-
-            PizzariaController p = Add<PizzariaController>("Pizzaria", root);
-            p.slots = new List<SlotController>();
-            p.Timer = Add<CanvasGroup>("Timer", p.gameObject);
-            p.MoneyBag = UI("MoneyBag", p.gameObject, typeof(EventTrigger));
-            p.RoofTransform = UI("Roof", p.gameObject).transform;
-
-            // Its panels (ShowableRectTransform) start before it shows them: the controller comes last.
-            MainMenuController m = Add<MainMenuController>("MainMenuController", canvas);
-            m.canvas = canvas;
-            m.NewFloor = UI("NewFloor", root);
-            m.MoreCoins = UI("MoreCoins", root, typeof(Button));
-            m.Money = CounterUI("Money", root);
-            m.MoneyCenter = CounterUI("MoneyCenter", root);
-            m.lblNight = Txt("Night", root);
-            m.lblCookingPoints = Txt("CookingPoints", root);
-            m.lblNivel = Txt("Nivel", root);
-            m.lblNextLevel = Txt("NextLevel", root);
-            m.progressToNextLevel = Add<Slider>("Progress", root);
-            m.Fireworks = UI("Fireworks", root);
-            m.center = center;
-            m.btnStartContainer = Add<CanvasGroup>("Start", center);
-            m.btnExit = Showable("Exit", root);
-            m.progressDisplay = Showable("ProgressDisplay", root);
-            m.TopInterface = Showable("Top", root);
-            m.btnZoom = zoom;
-            m.TopHorizontalLayoutTransform = Add<RectTransform>("TopRow", root);
-            m.StoreHorizontalLayoutTransform = storeRow.GetComponent<RectTransform>();
-            m.GetResourcesButton = m.btnGetResources = getResources;
-            m.btnBuyItem = buyItem;
-            m.btnSlide = UI("Slide", root);
-            m.OverlayLeft = Overlay("OverlayLeft", prefabs);
-            m.OverlayRight = Overlay("OverlayRight", prefabs);
-            m.Pizzaria = p;
-
-            canvas.SetActive(true);
-            return m;
-        }
-
-        static ShowableRectTransform Showable(string name, GameObject parent)
-        {
-            ShowableRectTransform s = Add<ShowableRectTransform>(name, parent);
-            s.ToBeDisabledObjects = new GameObject[0];
-            s.Duration = 0.5f;
-            return s;
-        }
-
-        static GameObject ButtonWithIcon(string name, GameObject parent)
-        {
-            GameObject go = UI(name, parent, typeof(Image), typeof(Button));
-            UI("Label", go, typeof(Text));
-            UI("Icon", go, typeof(Image));
-            return go;
-        }
-
-        static GameObject Overlay(string name, GameObject parent)
-        {
-            OverlayTutorial overlay = Add<OverlayTutorial>(name, parent, typeof(Image), typeof(CanvasGroup));
-            overlay.textMessage = Txt("Message", overlay.gameObject);
-            // Serialized strings are empty, never null; the menu sets the key for each message.
-            overlay.textMessage.gameObject.AddComponent<TextMultilanguage>().key = string.Empty;
-            return overlay.gameObject;
         }
 
         // ---- pieces -----------------------------------------------------------------------------

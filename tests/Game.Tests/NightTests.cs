@@ -82,7 +82,7 @@ namespace Game.Tests
             Assert.Equal("Tomate", Game.pizzaStreamController.queue.CurrentRecipe.ID);
             Assert.Equal(0, Game.scoreMoney);
             Assert.Equal(money + 12, Player.Money);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -97,7 +97,7 @@ namespace Game.Tests
             Assert.Equal(money, Player.Money);
             Assert.Equal(0, Player.XP);
             Assert.Equal(0, Player.levelID);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -125,7 +125,7 @@ namespace Game.Tests
             Assert.Equal(OvenController.PizzaCheck.ValidPizza, scenes.PushToOven());
             FrameLoop.Run(3.5f);
             Assert.Equal(4, Game.scoreMoney);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -143,7 +143,7 @@ namespace Game.Tests
             Assert.Equal(OvenController.PizzaCheck.ValidPizza, scenes.PushToOven());
             FrameLoop.Run(3.5f);
             Assert.Equal(2, Game.scoreMoney);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -177,7 +177,7 @@ namespace Game.Tests
             Assert.Equal(1, Player.AvailablePowerUpsIds.Count(id => id == "SlowTime"));
             Assert.DoesNotContain("DoubleMoney", Player.AvailablePowerUpsIds);
             Assert.Equal(1, Player.PowerUpUsages["DoubleMoney"]);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace Game.Tests
             notificationAlert alert = Assert.Single(screen.canvas.GetComponentsInChildren<notificationAlert>());
             Assert.Equal(message, alert.label.text);
             Assert.True(screen.btn.GetComponent<Button>().interactable);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -226,7 +226,7 @@ namespace Game.Tests
 
             NightScenes.WaitFor(InterfaceControllerManager.scene_EndNight, 10f);
             Assert.Equal(10 * delivered + bonus, Player.XP);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -247,7 +247,7 @@ namespace Game.Tests
             while (Game.IsRunning && queue.CurrentRecipe != null) scenes.Serve(queue.CurrentRecipe);
             Assert.False(hurry.GetComponent<Image>().enabled);
             NightScenes.WaitFor(InterfaceControllerManager.scene_EndNight, 10f);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -288,7 +288,7 @@ namespace Game.Tests
             NightScenes.WaitFor(InterfaceControllerManager.scene_EndNight, 10f);
             Assert.Equal(1, Player.CockRoach);
             Assert.True(Player.XP >= 100 + 10 * delivered);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         /// <summary>Each power-up, tapped in its slot during the first order of a night, does what its description says.</summary>
@@ -364,7 +364,7 @@ namespace Game.Tests
                     Assert.True(Game.ovenController.timers.All(t => !t.IsBusy));
                     break;
             }
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -382,7 +382,7 @@ namespace Game.Tests
             Assert.Equal("500", panel.Money.text);
             ObjetiveDisplay[] objectives = screen.missions.GetComponentsInChildren<ObjetiveDisplay>();
             Assert.Equal(Player.Mission.Objectives.Select(o => o.GetLabelText(false)), objectives.Select(o => o.label.text));
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -410,7 +410,7 @@ namespace Game.Tests
             // Once it has left, the ingredient lands on the pizza.
             scenes.DropIngredient("Molho");
             Assert.Equal("Molho", Assert.Single(Game.ovenController.pizza.ListOfIngredients).Name);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -440,7 +440,7 @@ namespace Game.Tests
                 scenes.Serve(queue.CurrentRecipe);
             }
             Assert.All(queue.Slots, m => Assert.Equal(m.DefaultColor, m.GetComponent<Image>().color));
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
     }
 }

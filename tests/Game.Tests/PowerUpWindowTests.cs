@@ -65,7 +65,7 @@ public class PowerUpWindowTests : IDisposable
         // reopens the picker.
         Assert.Equal(2, PlayerDataManager.Instance.AvailablePowerUpsIds.Count);
         Assert.True(InterfaceControllerManager.Instance.isWindowPowerUpActive);
-        Assert.Empty(FrameLoop.Exceptions);
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>With every slot full a pick takes no unit; clearing a slot gives its unit back, and the night gets what is left.</summary>
@@ -119,7 +119,7 @@ public class PowerUpWindowTests : IDisposable
         Assert.Equal(2, nodes.Length);
         Assert.Equal("1", nodes[0].amount.GetComponent<Text>().text);
         Assert.All(slots, s => Assert.Null(s._powerup));
-        Assert.Empty(FrameLoop.Exceptions);
+        GameHost.AssertNoErrors();
     }
 
     PowerUpNodeSelect[] Nodes()

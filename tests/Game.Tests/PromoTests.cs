@@ -52,7 +52,27 @@ public class PromoTests : IDisposable
 
         Assert.True(FrameLoop.RunUntil(() => AlertScene.Open<windowPromo>().Length == 0, 3f));
         Assert.Equal(moneyBefore + coins, pdm.Money);
-        Assert.Empty(FrameLoop.Exceptions);
+        GameHost.AssertNoErrors();
+    }
+
+    [Fact]
+    public void AfterAWonNight_TheEndNightScreenOffersThePromo_AndItsVideoPays()
+    {
+        Game.Tests.NightScenes scenes = Game.Tests.NightScenes.Launch(host);
+        scenes.ActiveTutorial = false;
+        PlayerDataManager pdm = PlayerDataManager.Instance;
+        pdm.GetNextMission(Config);
+        Config.ChanceToCallPromoVideo = 1f;
+        scenes.OpenMainMenu();
+        scenes.StartNight();
+        scenes.PlayNight();
+
+        windowPromo promo = Assert.Single(AlertScene.Open<windowPromo>(scenes.EndNight.canvas));
+        int powerUps = pdm.AvailablePowerUpsIds.Count, money = pdm.Money;
+        promo.confirmForm();
+        Assert.Equal(1, pdm.WatchedVideos);
+        Assert.True(pdm.Money > money || pdm.AvailablePowerUpsIds.Count > powerUps);
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>A skipped video, or one the ads cannot show, pays nothing and says so.</summary>

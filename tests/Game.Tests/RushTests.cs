@@ -70,7 +70,7 @@ public class RushTests : IDisposable
         scenes.MakePizza(order);
         scenes.PushToOven();
         float clock = 0;
-        Assert.True(FrameLoop.RunUntil(() => { if (game.scoreXP > 0) return true; clock = game.nightTimer.SpriteOverlay.fillAmount; return false; }, 10f), "no score" + NightScenes.Errors());
+        Assert.True(FrameLoop.RunUntil(() => { if (game.scoreXP > 0) return true; clock = game.nightTimer.SpriteOverlay.fillAmount; return false; }, 10f), "no score" + GameHost.Errors());
         FrameLoop.Step(0.02f);
         int score = game.scoreXP;
         Assert.True(score >= order.ScoreXp * bonus, score + " < " + order.ScoreXp * bonus);
@@ -87,7 +87,7 @@ public class RushTests : IDisposable
         RankingNode first = Assert.Single(lobby.RankingContent.GetComponentsInChildren<RankingNode>());
         Assert.Equal("1. Player", first.nameText.text);
         Assert.Equal(score.ToString(), first.score.text);
-        Assert.True(NightScenes.Errors() == "", NightScenes.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>Every order of the first level served: the second level brings its ingredients, recipes and pace.</summary>
@@ -102,7 +102,7 @@ public class RushTests : IDisposable
             Assert.True(served < rush.RushConfiguration.Levels[0].TotalRecipes, "still on the first level after " + served + " orders");
             scenes.WaitForOrder();
             scenes.MakePizza(scenes.Night.queue.CurrentRecipe);
-            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance.ovenController.IsEmpty(), 10f), "oven busy" + NightScenes.Errors());
+            Assert.True(FrameLoop.RunUntil(() => GamePlayController.Instance.ovenController.IsEmpty(), 10f), "oven busy" + GameHost.Errors());
             scenes.PushToOven();
         }
 
@@ -113,14 +113,14 @@ public class RushTests : IDisposable
         Assert.Equal(new[] { "Tomate", "Bacon", "Marguerita", "Calabresa" }, rush.AvailableRecipes.Select(r => r.ID).ToArray());
 
         // The unlock box shows the three new ingredients, then the level's orders come.
-        Assert.True(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 5f), "no unlock box" + NightScenes.Errors());
+        Assert.True(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 5f), "no unlock box" + GameHost.Errors());
         PizzaConfiguration pizzas = GameController.Instance.Configuration.Pizzas;
         Assert.True(FrameLoop.RunUntil(() => second.UnlockIngredients.All(i => rush.IngredientsUnlock.GetComponentsInChildren<Image>().Any(im => im.sprite == pizzas.FindIngredient(i).MenuIcon)), 5f),
             "the new ingredients are not shown");
-        Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays" + NightScenes.Errors());
+        Assert.True(FrameLoop.RunUntil(() => !rush.IngredientsUnlock.gameObject.activeSelf, 10f), "unlock box stays" + GameHost.Errors());
         scenes.WaitForOrder();
         Assert.True(GamePlayController.Instance.IsRunning);
-        Assert.True(NightScenes.Errors() == "", NightScenes.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>A full bonus bar in a rush drops a gift: the rush waits until it is taken, then the power-up fills a free slot.</summary>
@@ -150,7 +150,7 @@ public class RushTests : IDisposable
         Assert.False(free.IsEmpty);
         Assert.Equal(rush.InitialPowerUps.Count + 1, game.levelPowers.Count);
         Assert.Contains(game.levelPowers.Last(), rush.AvailablePowerUps);
-        Assert.True(NightScenes.Errors() == "", NightScenes.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -175,7 +175,7 @@ public class RushTests : IDisposable
         Assert.Equal(login, lobby.LoginButton.gameObject.activeSelf);
         Assert.Equal(loader, lobby.Loader.activeSelf);
         Assert.Empty(lobby.RankingContent.GetComponentsInChildren<RankingNode>());
-        Assert.True(NightScenes.Errors() == "", NightScenes.Errors());
+        GameHost.AssertNoErrors();
     }
 
     /// <summary>
@@ -203,7 +203,7 @@ public class RushTests : IDisposable
         NightScenes.WaitFor("StartMenu");
         Assert.Equal(new[] { "video" }, Advertisement.Shown.ToArray());
         Assert.Equal(1, PlayerDataManager.Instance.RushFullAdsWatched);
-        Assert.True(NightScenes.Errors() == "", NightScenes.Errors());
+        GameHost.AssertNoErrors();
     }
 
     PizzaRushController StartRush()

@@ -65,7 +65,7 @@ namespace Game.Tests
             // The next pizza is made without it.
             scenes.DropIngredient("Molho");
             Assert.False(tutorial.gameObject.activeSelf);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Theory]
@@ -86,7 +86,7 @@ namespace Game.Tests
             Assert.Equal(LanguageManager.Get(speech), tutorial.Speech.text);
             Assert.Equal(state, tutorial.GetComponent<Animator>().lastPlayedState);
             Assert.True(tutorial.gameObject.activeSelf);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -108,7 +108,7 @@ namespace Game.Tests
 
             Assert.False(tutorial.gameObject.activeSelf);
             Assert.True(GamePlayController.Instance.IsRunning);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -142,7 +142,7 @@ namespace Game.Tests
             Assert.True(FrameLoop.RunUntil(() => scenes.Night.cockroaches.CockRoach != null, 25f), GameHost.Errors());
             Assert.False(scenes.Night.tutorial.overlayCockRoach.activeSelf);
             Assert.True(GamePlayController.Instance.IsRunning);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Theory]
@@ -191,7 +191,7 @@ namespace Game.Tests
             Assert.False(rush.SkipButton.gameObject.activeSelf);
             Assert.True(GamePlayController.Instance.IsRunning);
             Assert.True(timer.IsPlaying);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Theory]
@@ -210,7 +210,7 @@ namespace Game.Tests
             // Without it, the first level's new ingredients are shown, then the night goes on.
             FrameLoop.Run(5f);
             Assert.Equal(!tutorial, GamePlayController.Instance.IsRunning);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -227,7 +227,7 @@ namespace Game.Tests
             // The button sits on the canvas above the overlay, so only it can be pressed.
             Assert.Same(scenes.Menu.canvas.transform, scenes.Menu.GetResourcesButton.transform.parent);
             Assert.True(scenes.Menu.GetResourcesButton.transform.GetSiblingIndex() > overlay.transform.GetSiblingIndex());
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
 
         [Fact]
@@ -254,7 +254,28 @@ namespace Game.Tests
             scenes.Relaunch(host);
             scenes.OpenMainMenu();
             Assert.Null(scenes.Menu.canvas.GetComponentInChildren<OverlayTutorial>());
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
+        }
+
+        [Fact]
+        public void SecondMissionsSecondNight_TipOverlay_ClosedByPressingTheMoneyBag()
+        {
+            NightScenes scenes = NightScenes.Launch(host);
+            scenes.RealMenu = true;
+            PlayerDataManager player = PlayerDataManager.Instance;
+            NightScenes.AdvanceToNight(4);
+            player.GetNextMission(GameController.Instance.Configuration);
+            player.UnlockNextMission(GameController.Instance.Configuration);
+            player.ContinueToNextLevel();
+            scenes.OpenMainMenu();
+            Assert.Equal(LanguageManager.Get("TUTORIAL_TIP"), scenes.Menu.canvas.GetComponentInChildren<OverlayTutorial>().textMessage.text);
+            int money = player.Money;
+
+            MenuScenes.PressMoneyBag(scenes.Menu.Pizzaria);
+            FrameLoop.Step();
+            Assert.Null(scenes.Menu.canvas.GetComponentInChildren<OverlayTutorial>());
+            Assert.True(player.Money > money);
+            GameHost.AssertNoErrors();
         }
 
         /// <summary>The app to the background mid-night: the options with the help screen, the night paused until OK.</summary>
@@ -291,7 +312,7 @@ namespace Game.Tests
             Assert.True(game.IsRunning);
             Assert.True(game.nightTimer.SpriteOverlay.fillAmount > clock);
             Assert.Equal(4, game.scoreMoney);
-            Assert.Empty(FrameLoop.Exceptions);
+            GameHost.AssertNoErrors();
         }
     }
 }
