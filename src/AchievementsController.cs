@@ -35,7 +35,7 @@ public class AchievementsController
     // Marks: an achievement unlocks when its count reaches its mark.
     public const int PizzasInNightMark = 3;
     public const int SequenceRecipesMark = 10;
-    public const int RushLevelMark = 5;
+    public const int RushLevelMark = 2;
     public const int RushPowerUpsMark = 3;
     public const int RushScoreMark = 1000;
     public const int BakedPizzasMark = 100;

@@ -157,10 +157,10 @@ public class PizzaRushController : MonoBehaviour {
 
 		currentLevel = RushConfiguration.Levels[_currentLevelIndex];
 
-		// After the configuration is finished, ingredients and recipes stay frozen and
-		// unlockedIngredients keeps its last value.
+		// After the configuration is finished, recipes stay frozen; the replayed level's
+		// ingredients are all available already, so unlockedIngredients comes out empty.
+		AddNewIngredients(currentLevel.UnlockIngredients);
 		if (!FinishedConfiguration) {
-			AddNewIngredients(currentLevel.UnlockIngredients);
 			GetAvailableRecipes();
 		}
 

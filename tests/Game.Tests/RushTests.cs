@@ -123,6 +123,44 @@ public class RushTests : IDisposable
         GameHost.AssertNoErrors();
     }
 
+    /// <summary>
+    /// Every configured level served: reaching the last unlocks the rush-level achievement; when its
+    /// streams run out the stage is played again, with nothing new to unlock, and the rush goes on.
+    /// </summary>
+    [Fact]
+    public void PastTheLastConfiguredLevel_StageReplaysWithoutTheUnlockBox_LevelAchievementUnlocked()
+    {
+        // A player who met a cockroach before: the rush's cockroaches come without the tutorial.
+        PlayerDataManager.Instance.PlayerSawCockRoach();
+        PizzaRushController rush = StartRush();
+        GamePlayController game = GamePlayController.Instance;
+        int replays = 0;
+        bool counting = false;
+        for (int served = 0; replays == 0; served++)
+        {
+            Assert.True(served < 40, "no replay after " + served + " orders" + GameHost.Errors());
+            // What pauses the rush passes as for the player: the banner and the unlock box by
+            // themselves, a full bonus bar's gift once it pulses and is taken.
+            Assert.True(FrameLoop.RunUntil(() =>
+            {
+                Gift gift = rush.GetComponentInChildren<Gift>();
+                if (gift != null && gift.box.transform.localScale.x > 1f) gift.GetItens();
+                return game.IsRunning && scenes.Night.queue.CurrentRecipe != null && !scenes.Night.pizza.IsBusy && game.ovenController.IsEmpty();
+            }, 20f), "stuck" + GameHost.Errors());
+            if (rush.FinishedConfiguration && !counting)
+            {
+                counting = true;
+                game.pizzaStreamController.onEndStream += () => replays++;
+            }
+            scenes.MakePizza(scenes.Night.queue.CurrentRecipe);
+            scenes.PushToOven();
+        }
+        Assert.Contains(AchievementsController.RushLevelId, PlayerDataManager.Instance.Achievements);
+        Assert.False(FrameLoop.RunUntil(() => rush.IngredientsUnlock.gameObject.activeSelf, 3f));
+        Assert.True(game.IsRunning);
+        GameHost.AssertNoErrors();
+    }
+
     /// <summary>A full bonus bar in a rush drops a gift: the rush waits until it is taken, then the power-up fills a free slot.</summary>
     [Fact]
     public void FullBonusBar_GiftPausesTheRush_TakenPowerUpFillsAFreeSlot()
