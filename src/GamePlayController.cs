@@ -414,7 +414,7 @@ public class GamePlayController : MonoBehaviour
         int dellocatePower = 0;
         foreach (var power in PlayerDataManager.Instance.AllocatedPowerUps)
         {
-            if (!levelPowers.Contains(power))
+            if (!levelPowers.Remove(power))
             {
                 PlayerDataManager.Instance.spendPowerUp(power.ID);
                 dellocatePower++;
@@ -584,6 +584,7 @@ public class GamePlayController : MonoBehaviour
 	    if (isRunning)
 	    {
 		    Pause();
+		    GameController.Instance.Mixer.OnPauseGame();
 		    GameObject popup = InterfaceControllerManager.Instance.alertController.initOptionPopup(gameObject, "OnClosePopUpOptions");
 		    GameObject help = Instantiate(HelpScreenPrefab) as GameObject;
 		    help.transform.SetParent(popup.transform, false);
@@ -593,6 +594,7 @@ public class GamePlayController : MonoBehaviour
 	public void OnClosePopUpOptions()
 	{
 		Unpause();
+		GameController.Instance.Mixer.OnReloadGame();
 	}
 
     // Go to Main menu event

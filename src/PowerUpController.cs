@@ -34,8 +34,7 @@ public class PowerUpController : MonoBehaviour {
 	}
 
 	public void PlacePowerUp() {
-		// The same list as levelPowers, so AddPowerUp and EndPowerUp change GamePlayController's
-		// list too.
+		// The same list as levelPowers, so AddPowerUp changes GamePlayController's list too.
 		currentPowerUps = GamePlayController.Instance.levelPowers;
 		if (currentPowerUps != null) {
 			for (int i = 0; i < Slots.Count; i++) {
@@ -119,7 +118,6 @@ public class PowerUpController : MonoBehaviour {
 
 	public void EndPowerUp(PowerUp selectedPower) {
 		activePowerUps.Remove(selectedPower.PowerType);
-		currentPowerUps.Remove(selectedPower);
 		
 		if (selectedPower.FullScreenEffect != null) {
 			FullScreenEffectLayer.gameObject.SetActive(false);

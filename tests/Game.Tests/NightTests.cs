@@ -153,7 +153,8 @@ namespace Game.Tests
             PowerUp doubleMoney = config.PowerUps.First(p => p.ID == "DoubleMoney");
             PowerUp slowTime = config.PowerUps.First(p => p.ID == "SlowTime");
             GameController.Instance.winPowerUp(doubleMoney);
-            scenes.StartNight(doubleMoney, slowTime);
+            GameController.Instance.winPowerUp(doubleMoney);
+            scenes.StartNight(doubleMoney, doubleMoney, slowTime);
             PowerUpSlot slot = Game.powerUpController.Slots[0];
             Assert.Equal(1f, slot.GetComponent<CanvasGroup>().alpha);
             Assert.Same(doubleMoney.SpritePowerUp, slot.ImageBackground.sprite);
@@ -175,7 +176,36 @@ namespace Game.Tests
 
             Assert.Equal(8 + 4 + 4, Player.MoneyMission);
             Assert.Equal(1, Player.AvailablePowerUpsIds.Count(id => id == "SlowTime"));
-            Assert.DoesNotContain("DoubleMoney", Player.AvailablePowerUpsIds);
+            Assert.Equal(1, Player.AvailablePowerUpsIds.Count(id => id == "DoubleMoney"));
+            Assert.Equal(1, Player.PowerUpUsages["DoubleMoney"]);
+            GameHost.AssertNoErrors();
+        }
+
+        /// <summary>Both units of a power-up picked in the window; one still in use as the night ends is spent, the other kept.</summary>
+        [Fact]
+        public void TwoOfAPowerUpPicked_OneInUseAsTheNightEnds_OneSpentOneKept()
+        {
+            PowerUp doubleMoney = GameController.Instance.Configuration.PowerUps.First(p => p.ID == "DoubleMoney");
+            GameController.Instance.winPowerUp(doubleMoney);
+            GameController.Instance.winPowerUp(doubleMoney);
+            windowPowerUp window = MenuScenes.PowerUpWindow(MenuScenes.Canvas(), MenuScenes.Logo());
+            window.AnimationIn();
+            FrameLoop.Run(1f);
+            PowerUpNodeSelect node = window.container.GetComponentsInChildren<PowerUpNodeSelect>().Single(n => n.id == doubleMoney);
+            node.Select();
+            node.Select();
+            window.confirmForm();
+            GameHost.WaitForScene(InterfaceControllerManager.scene_GamePlay);
+            FrameLoop.Run(1f);
+
+            QueueController queue = Game.pizzaStreamController.queue;
+            scenes.Serve(queue.CurrentRecipe);
+            scenes.Serve(queue.CurrentRecipe);
+            Game.powerUpController.Slots[1].ActivatePowerUp();
+            scenes.PlayNight();
+
+            Assert.Equal(4 + 4 + 8, Player.MoneyMission);
+            Assert.Equal(1, Player.AvailablePowerUpsIds.Count(id => id == "DoubleMoney"));
             Assert.Equal(1, Player.PowerUpUsages["DoubleMoney"]);
             GameHost.AssertNoErrors();
         }

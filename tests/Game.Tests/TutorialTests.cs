@@ -278,7 +278,7 @@ namespace Game.Tests
             GameHost.AssertNoErrors();
         }
 
-        /// <summary>The app to the background mid-night: the options with the help screen, the night paused until OK.</summary>
+        /// <summary>The app to the background mid-night: the options with the help screen, the night and its music paused until OK.</summary>
         [Fact]
         public void AppLeftDuringANight_OptionsWithTheHelpScreen_NightPausedUntilTheyClose()
         {
@@ -287,6 +287,7 @@ namespace Game.Tests
             NightScenes.AdvanceToNight(1);
             scenes.StartNight();
             GamePlayController game = GamePlayController.Instance;
+            MusicPlayer mixer = GameController.Instance.Mixer;
             scenes.MakePizza(scenes.Night.queue.CurrentRecipe);
             scenes.PushToOven();
             float clock = game.nightTimer.SpriteOverlay.fillAmount;
@@ -295,6 +296,7 @@ namespace Game.Tests
             FrameLoop.Step();
 
             Assert.False(game.IsRunning);
+            Assert.Same(mixer.PausedMixer, mixer.MasterMixer.currentSnapshot);
             popupOptions options = Assert.Single(game.canvas.GetComponentsInChildren<popupOptions>());
             HelpScreenController help = options.GetComponentInChildren<HelpScreenController>();
             Assert.All(help.Fades, f => Assert.Equal(0f, f.CanvasGroup.alpha));
@@ -310,6 +312,7 @@ namespace Game.Tests
             FrameLoop.Run(3.5f);
             Assert.True(options == null);
             Assert.True(game.IsRunning);
+            Assert.Same(mixer.UnpausedMixer, mixer.MasterMixer.currentSnapshot);
             Assert.True(game.nightTimer.SpriteOverlay.fillAmount > clock);
             Assert.Equal(4, game.scoreMoney);
             GameHost.AssertNoErrors();
