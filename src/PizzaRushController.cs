@@ -95,6 +95,7 @@ public class PizzaRushController : MonoBehaviour {
 
 		if (GameController.Instance.ForceTutorial) {
 			ForceTutorial = true;
+			GameController.Instance.ForceTutorial = false;
 		}
 
 		// The tutorial path starts no night timer here; CallBackTutorialRush starts it when the

@@ -246,6 +246,7 @@ public class TutorialController : MonoBehaviour
 
 	public void ClickOverlay()
 	{
+		CancelInvoke("DelayPause");
 		gameplay.Unpause();
 		overlay.SetActive(false);
 		overlayCockRoach.SetActive(false);
@@ -344,6 +345,7 @@ public class TutorialController : MonoBehaviour
 		gameplay.OnEarnMoneyRecipe += OnEarnMoney;
 		ingredients = new List<string>();
 		
+		CancelInvoke("DelayPause");
 		gameplay.Unpause();
 
 		Speech.text = LanguageManager.Get("TUTORIAL_STEP_01");
@@ -405,6 +407,7 @@ public class TutorialController : MonoBehaviour
 		_state = 0;
 		ingredients = new List<string>();
 		GetComponent<Animator>().Play(FirstStepsStates[_state]);
+		Speech.text = LanguageManager.Get("TUTORIAL_STEP_01");
 	}
 
 	void OnPizzaBurn()

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
@@ -56,6 +57,9 @@ public class windowPowerUp : MonoBehaviour {
             }
             GameObject node = Instantiate(prefabNode);
             node.GetComponent<PowerUpNodeSelect>().buildNode(powerUp, count, this, container);
+            // The third night (level index 2) teaches the clear-queue power-up: it takes the first slot.
+            if (pdm.levelID == 2 && powerUp.PowerType == PowerUp.PowerTypeCategory.ClearQueue)
+                StartCoroutine(selectTutorialPowerUp(node.GetComponent<PowerUpNodeSelect>()));
         }
 
         _image.DOFade(0F, 0.3F).From();
@@ -108,6 +112,12 @@ public class windowPowerUp : MonoBehaviour {
     void AnimationOut () {
         InterfaceControllerManager.Instance.isWindowPowerUpActive = false;
         window.transform.DOScale(Vector3.zero, 0.3F).OnComplete(Hide);
+    }
+
+    IEnumerator selectTutorialPowerUp (PowerUpNodeSelect node) {
+        // A frame later, as the slots' Start empties them on the window's first activation.
+        yield return null;
+        node.Select();
     }
 
     void Hide () {

@@ -72,6 +72,7 @@ namespace Game.Tests
         [InlineData("Tomate,Molho,Queijo", "TUTORIAL_STEP_04", "Forno")]
         [InlineData("Queijo,Molho", "TUTORIAL_STEP_03", "Tomate")]
         [InlineData("Molho,Tomate", "TUTORIAL_STEP_02", "Queijo")]
+        [InlineData("Molho,Queijo,Forno", "TUTORIAL_STEP_01", "Molho")]
         public void FirstNightSteps_OutOfOrder_TheHandPointsAtWhatIsStillMissing(string drops, string speech, string state)
         {
             NightScenes scenes = NightScenes.Launch(host);
@@ -80,8 +81,12 @@ namespace Game.Tests
             tutorial.CallBackFirstStepsInfo();
             FrameLoop.Run(1f);
 
+            // "Forno": the pizza pushed to the oven; a wrong one is thrown away.
             foreach (string ingredient in drops.Split(','))
-                scenes.DropIngredient(ingredient);
+            {
+                if (ingredient == "Forno") scenes.PushToOven();
+                else scenes.DropIngredient(ingredient);
+            }
 
             Assert.Equal(LanguageManager.Get(speech), tutorial.Speech.text);
             Assert.Equal(state, tutorial.GetComponent<Animator>().lastPlayedState);
@@ -93,9 +98,16 @@ namespace Game.Tests
         public void ThirdNight_ThreeOrdersQueued_PowerUpHint_ClearingTheQueueResumes()
         {
             NightScenes scenes = NightScenes.Launch(host);
+            scenes.RealMenu = true;
             NightScenes.AdvanceToNight(2);
-            PowerUp clear = GameController.Instance.Configuration.PowerUps.Single(p => p.PowerType == PowerUp.PowerTypeCategory.ClearQueue);
-            scenes.StartNight(clear);
+            scenes.OpenMainMenu();
+            // The power-up window: the player picks its first power-up (not the clear-queue one) and starts.
+            windowPowerUp window = scenes.Menu.powerUpWindow;
+            scenes.Menu.startNight();
+            FrameLoop.Run(1f);
+            window.container.GetComponentsInChildren<PowerUpNodeSelect>()[0].Select();
+            window.confirmForm();
+            NightScenes.WaitFor(InterfaceControllerManager.scene_GamePlay, 30f);
             TutorialController tutorial = scenes.Night.tutorial;
 
             Assert.True(FrameLoop.RunUntil(() => tutorial.hand.activeSelf, 25f));
@@ -173,7 +185,8 @@ namespace Game.Tests
                 // In the rush, the resource slides come between the intro and the hand.
                 tutorial.CallBackFirstStepsInfo();
                 Assert.True(night.resources.gameObject.activeSelf);
-                FrameLoop.Run(1f);
+                // Closed within half a second of opening.
+                FrameLoop.Run(0.2f);
                 night.resources.NextSlide();
                 tutorial.CallBackResourceInfo();
                 Assert.True(tutorial.hand.activeSelf);
@@ -191,6 +204,14 @@ namespace Game.Tests
             Assert.False(rush.SkipButton.gameObject.activeSelf);
             Assert.True(GamePlayController.Instance.IsRunning);
             Assert.True(timer.IsPlaying);
+
+            // Back to the start menu: its rush button gives this player no tutorial.
+            GamePlayController.Instance.ExitGame();
+            NightScenes.WaitFor(InterfaceControllerManager.scene_GameOverRush);
+            scenes.Lobby.Cancel();
+            NightScenes.WaitFor(InterfaceControllerManager.scene_StartMenu);
+            scenes.StartRush();
+            Assert.False(scenes.Night.firstSteps.gameObject.activeSelf);
             GameHost.AssertNoErrors();
         }
 
