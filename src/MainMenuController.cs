@@ -208,6 +208,8 @@ public class MainMenuController : MonoBehaviour
 		{
 			startNight();
 		}
+		if(pdm.StateOfMission == PlayerDataManager.MissionState.PlayingCutscene)
+			NotificationController.Instance.AddNotification("NOTIFICATION_UNLOCKMISSION_" + pdm.Mission.ID, pdm.Mission.ID, Notification.TypeOf.missionCompleted);
 		NotificationController.Instance.RequestAllQueueNotification();
 
 		if(!string.IsNullOrEmpty(pdm.UpdateMessage)){

@@ -1225,10 +1225,10 @@ public class PlayerDataManager
         int aux = 0;
         foreach (Improvement imp in configuration.Improvements)
         {
-            if (imp.Type == Improvement.TypeOf.Oven && DisplayImprovements.Contains(imp.ID))
+            if (imp.Type == Improvement.TypeOf.Oven && DisplayImprovements.Contains(imp.ID) && !configuration.InitialImprovements.Contains(imp.ID))
                 aux++;
         }
-            // Any displayed oven completes it; Amount and CustomIDRequest are not used.
+            // Any bought oven on display completes it; Amount and CustomIDRequest are not used.
             return (aux > 0);
     }
 

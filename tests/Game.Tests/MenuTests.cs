@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 2, 3 and 4: the start menu, the cutscenes and the main menu.</summary>
+/// <summary>Jobs 2, 3, 4 and 8: the start menu, the cutscenes, the main menu and its missions.</summary>
 public class MenuTests : IDisposable
 {
     readonly GameHost host = new GameHost();
@@ -325,6 +325,53 @@ public class MenuTests : IDisposable
         GameHost.WaitForScene("CutsceneMission1");
         Assert.Empty(LanguageManager.NotFoundedKeys);
         GameHost.AssertNoErrors();
+    }
+
+    // Job 8: missions.
+
+    /// <summary>
+    /// NEW_OVEN with all but its oven met: the default oven does not meet "Buy a new oven", a
+    /// bought one does. Its window, left by the back key, is offered again on the next visit, and
+    /// closing it plays the cutscene.
+    /// </summary>
+    [Fact]
+    public void Missions_NewOvenMetByABoughtOven_WindowLeftByTheBackKeyComesBack_ThenItsCutscene()
+    {
+        host.Launch(SystemLanguage.English, scenes.Build);
+        GameConfiguration conf = GameController.Instance.Configuration;
+        PlayerDataManager player = PlayerDataManager.Instance;
+        player.GetNextMission(conf);
+        player.UnlockNextMission(conf);
+        player.EnableImprovement(conf.Improvements.Find(i => i.ID == "lvl1_display_1"), conf);
+        for (int i = 0; i < 5; i++) player.CountIngredientUsage("Bacon");
+        player.spendPowerUp(player.AvailablePowerUpsIds[0]);
+        player.KillCockRoach(3);
+        player.EarnMoney(1500);
+        ToMainMenu();
+        Assert.Equal(Objective.TypeOfObjective.NewOvenRequest, Assert.Single(player.ObjectivesTodo).Type);
+
+        scenes.MainMenu.buyImproviments();
+        GameHost.WaitForScene("ImprovementsMenu");
+        scenes.ImprovementsShop.OpenOvensAba();
+        scenes.ImprovementsShop.scrollPanelContent.GetComponentsInChildren<ImprovementNode>()[0].callBackAlert(true);
+        FrameLoop.Run(2f);
+        scenes.ImprovementsShop.goBack();
+        GameHost.WaitForScene("MainMenu");
+        Assert.True(FrameLoop.RunUntil(() => Windows().Length == 1, 15f), GameHost.Errors());
+
+        Input.PressKey(KeyCode.Escape);
+        GameHost.WaitForScene("StartMenu");
+        scenes.StartMenu.startGame();
+        GameHost.WaitForScene("MainMenu");
+        Assert.True(FrameLoop.RunUntil(() => Windows().Length == 1, 15f), GameHost.Errors());
+        Windows()[0].confirmForm();
+        GameHost.WaitForScene("CutsceneMission2");
+        GameHost.AssertNoErrors();
+    }
+
+    static windowMission[] Windows()
+    {
+        return InterfaceControllerManager.Instance.currentCanvas.GetComponentsInChildren<windowMission>();
     }
 
     /// <summary>
