@@ -371,7 +371,7 @@ public class MenuTests : IDisposable
 
     static windowMission[] Windows()
     {
-        return InterfaceControllerManager.Instance.currentCanvas.GetComponentsInChildren<windowMission>();
+        return AlertScene.Open<windowMission>(InterfaceControllerManager.Instance.currentCanvas);
     }
 
     /// <summary>
