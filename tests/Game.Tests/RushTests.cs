@@ -136,23 +136,29 @@ public class RushTests : IDisposable
         GamePlayController game = GamePlayController.Instance;
         int replays = 0;
         bool counting = false;
+        // What pauses the rush passes as for the player, before every touch of an order: the banner
+        // and the unlock box by themselves, a full bonus bar's gift once it pulses and is taken.
+        Action waitForPlay = () => Assert.True(FrameLoop.RunUntil(() =>
+        {
+            Gift gift = rush.GetComponentInChildren<Gift>();
+            if (gift != null && gift.box.transform.localScale.x > 1f) gift.GetItens();
+            return game.IsRunning && scenes.Night.queue.CurrentRecipe != null && !scenes.Night.pizza.IsBusy && game.ovenController.IsEmpty();
+        }, 20f), "stuck" + GameHost.Errors());
         for (int served = 0; replays == 0; served++)
         {
             Assert.True(served < 40, "no replay after " + served + " orders" + GameHost.Errors());
-            // What pauses the rush passes as for the player: the banner and the unlock box by
-            // themselves, a full bonus bar's gift once it pulses and is taken.
-            Assert.True(FrameLoop.RunUntil(() =>
-            {
-                Gift gift = rush.GetComponentInChildren<Gift>();
-                if (gift != null && gift.box.transform.localScale.x > 1f) gift.GetItens();
-                return game.IsRunning && scenes.Night.queue.CurrentRecipe != null && !scenes.Night.pizza.IsBusy && game.ovenController.IsEmpty();
-            }, 20f), "stuck" + GameHost.Errors());
+            waitForPlay();
             if (rush.FinishedConfiguration && !counting)
             {
                 counting = true;
                 game.pizzaStreamController.onEndStream += () => replays++;
             }
-            scenes.MakePizza(scenes.Night.queue.CurrentRecipe);
+            foreach (string name in scenes.Night.queue.CurrentRecipe.IngredientsName)
+            {
+                waitForPlay();
+                scenes.DropIngredient(name);
+            }
+            waitForPlay();
             scenes.PushToOven();
         }
         Assert.Contains(AchievementsController.RushLevelId, PlayerDataManager.Instance.Achievements);
