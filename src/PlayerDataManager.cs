@@ -972,6 +972,7 @@ public class PlayerDataManager
         Nivel = SaveManager.GetInt(prefix + "_NIVEL");
         levelInMission = SaveManager.GetInt(prefix + "_LEVELINMISSION");
         missionID = SaveManager.GetInt(prefix + "_MISSIONID");
+        StateOfMission = (MissionState)SaveManager.GetInt(prefix + "_STATEOFMISSION");
         CockRoach = SaveManager.GetInt(prefix + "_COCKROACH");
         CockRoachInMission = SaveManager.GetInt(prefix + "_COCKROACHINMISSION");
         SawCockRoach = SaveManager.GetBool(prefix + "_SAWCOCKROACH");
@@ -1012,10 +1013,8 @@ public class PlayerDataManager
         IngredientStageUsage = SaveManager.LoadADictionary<string, int>(prefix + "_INGREDIENTSTAGEUSAGES", ":");
 
 
-        // SetConfigurations must run after the id lists and counters are restored, because it
-        // builds ingredients, recipes, improvements and the current mission from them, and after
-        // StateOfMission is known only in part; StateOfMission is read later, so
-        // LoadCurrentMission sees the value left by Reset or the previous session.
+        // SetConfigurations must run after the id lists, counters and StateOfMission are restored,
+        // because it builds ingredients, recipes, improvements and the current mission from them.
         SetConfigurations(configuration, true);
 
         // CompletedObjectives is read after SetConfigurations because LoadCurrentMission clears
@@ -1028,8 +1027,6 @@ public class PlayerDataManager
         WatchedVideos = SaveManager.GetInt(prefix + "_WATCHEDVIDEOS");
         BakedPizzas = SaveManager.GetInt(prefix + "_BAKEDPIZZAS");
         NoErrorsStage = SaveManager.GetInt(prefix + "_NOERRORSTAGES");
-
-        StateOfMission = (MissionState)SaveManager.GetInt(prefix + "_STATEOFMISSION");
 
         //Remove todos os objectivos completados
         Objective completedObjective = null;

@@ -167,6 +167,8 @@ public class SaveTests : IDisposable
 
         Launch();
         PlayerDataManager p = PlayerDataManager.Instance;
+        // Until then the mission held is the one done, as before the quit.
+        Assert.Equal(Conf.Missions[0].ID, p.Mission.ID);
         GameController.Instance.Save();
         Assert.Equal(0, p.Timer.GetRemainTimeMission());
 
