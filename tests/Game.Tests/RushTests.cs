@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Evnenix.Common.Social;
 using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -233,7 +234,10 @@ public class RushTests : IDisposable
         PlayGamesPlatform.Scores[Board] = new Dictionary<string, long> { { "local-player", 500 }, { "rival", 900 } };
         PlayGamesPlatform.UserNames["rival"] = "Ana";
         StartRush();
+        int loads = 0;
+        SocialManager.Instance.OnLoadLeaderboard += l => loads++;
         WaitForGameOver();
+        Assert.Equal(1, loads);
 
         GameOverRushController lobby = scenes.Lobby;
         Assert.Equal("0", lobby.lbl_Score.text);
@@ -247,6 +251,26 @@ public class RushTests : IDisposable
         NightScenes.WaitFor("StartMenu");
         Assert.Equal(new[] { "video" }, Advertisement.Shown.ToArray());
         Assert.Equal(1, PlayerDataManager.Instance.RushFullAdsWatched);
+        GameHost.AssertNoErrors();
+    }
+
+    /// <summary>Asked while the sign-in runs, the ranking's screen and then the lobby's leaderboard: both go out once it answers.</summary>
+    [Fact]
+    public void DuringSignIn_RankingScreenThenLeaderboardAsked_TheLeaderboardStillLoads()
+    {
+        PlayGamesPlatform.SignInAllowed = false;
+        PlayGamesPlatform.Scores[Board] = new Dictionary<string, long> { { "local-player", 42 } };
+        scenes.StartMenu.startPizzaRush();
+        NightScenes.WaitFor(InterfaceControllerManager.scene_GameOverRush);
+        FrameLoop.Run(3f);
+        GameOverRushController lobby = scenes.Lobby;
+        PlayGamesPlatform.SignInAllowed = true;
+        SocialManager.Instance.ForceLogin();
+        lobby.OpenRanking();
+        SocialManager.Instance.LoadLeaderboard(lobby, Board);
+        FrameLoop.Run(2f);
+
+        Assert.Equal("1. Player", Assert.Single(lobby.RankingContent.GetComponentsInChildren<RankingNode>()).nameText.text);
         GameHost.AssertNoErrors();
     }
 

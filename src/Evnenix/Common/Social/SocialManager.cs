@@ -409,7 +409,7 @@ namespace Evnenix.Common.Social
 					
 					ServerResult = tmpServerResult;
 					
-					EndLoadLeaderboard();
+					IsBusy = false;
 					
 				});
 		}
@@ -477,7 +477,7 @@ namespace Evnenix.Common.Social
 		// Helper methods
 		void GetNextFutureOperation ()
 		{
-			if (futureOperations.Count > 0)
+			while (futureOperations.Count > 0 && !IsBusy)
 			{
 					
 				FutureOperation fo = futureOperations[0];
