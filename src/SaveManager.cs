@@ -258,7 +258,7 @@ public class SaveManager
         for (int pos = 0; pos < dictionaryCount; pos++) {
             var line = SaveManager.GetString (prefix + "_" + pos); 
             var sepLine = line.Split (divChar.ToCharArray());
-            // Duplicate keys throw here, and bool is true only for the exact text "true".
+            // Duplicate keys throw here, and bool is true only for the text "true" in any casing.
             dictionary.Add (GetValue<K>(sepLine [0]), GetValue<V>(sepLine[1]));
         }
         return dictionary;
@@ -274,8 +274,8 @@ public class SaveManager
         } else if (type == typeof(float)) {
             return (T)(object)float.Parse (val);
         } else if (type == typeof(bool)) {
-            // bool.ToString gives "True", so only the literal lower-case "true" reads as true.
-            return (T)(object)(val=="true");
+            // bool.ToString gives "True"; any casing of "true" reads as true.
+            return (T)(object)val.Equals("true", StringComparison.OrdinalIgnoreCase);
         }
 
         throw new FormatException ("Value: " + val + "cannot be casted to " + type.ToString ());

@@ -152,6 +152,15 @@ public class SaveTests : IDisposable
         GameHost.AssertNoErrors();
     }
 
+    /// <summary>A dictionary of flags saved reads back with its true values true.</summary>
+    [Fact]
+    public void SavedDictionaryOfFlags_ReadsBackTheSame()
+    {
+        var flags = new Dictionary<string, bool> { { "a", true }, { "b", false } };
+        SaveManager.SaveADictionary(flags, "FLAGS");
+        Assert.Equal(flags, SaveManager.LoadADictionary<string, bool>("FLAGS"));
+    }
+
     /// <summary>
     /// The next mission's timer ran out while the game was closed: the main menu saves as it opens,
     /// and the mission panel's ask for the time left unlocks the next mission.
