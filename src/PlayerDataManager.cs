@@ -493,6 +493,7 @@ public class PlayerDataManager
         {
             AvailableIngredientsName.Add(ingr.Name);
             AvailableIngredients.Add(ingr);
+            ingr.IsAvaiable = true;
             var totalNewRecipes = UpdateAvailableRecipes(configuration).Count;
             // More than one new recipe uses the plural message with the count; exactly one uses
             // the message without a count; zero adds no notification.

@@ -31,8 +31,8 @@ public class SaveManager
     #region add
     public static void SetFloat(string key, float value)
     {
-        // Values are written in the current culture's format and parsed back the same way.
-        SetString(key, value.ToString());
+        // Values are written in the invariant culture's format and parsed back the same way.
+        SetString(key, value.ToString(CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ public class SaveManager
     {
         try
         {
-            return float.Parse(data[key]);
+            return float.Parse(data[key], CultureInfo.InvariantCulture);
         }catch(FormatException)
         {
             return 0;
@@ -229,7 +229,7 @@ public class SaveManager
             foreach (var obj in dictionary) {
                 // Entries become "key:value"; a divider inside a key or value splits wrong on
                 // load.
-                SaveManager.SetString (prefix + "_" + pos, obj.Key.ToString () + divChar + obj.Value.ToString ());
+                SaveManager.SetString (prefix + "_" + pos, Convert.ToString (obj.Key, CultureInfo.InvariantCulture) + divChar + Convert.ToString (obj.Value, CultureInfo.InvariantCulture));
                 pos++;
             }
         } else {
@@ -272,7 +272,7 @@ public class SaveManager
         } else if (type == typeof(int) || type == typeof(System.Int32)) {
             return (T)(object)Int32.Parse (val);
         } else if (type == typeof(float)) {
-            return (T)(object)float.Parse (val);
+            return (T)(object)float.Parse (val, CultureInfo.InvariantCulture);
         } else if (type == typeof(bool)) {
             // bool.ToString gives "True"; any casing of "true" reads as true.
             return (T)(object)val.Equals("true", StringComparison.OrdinalIgnoreCase);

@@ -247,6 +247,7 @@ namespace Evnenix.Common.Social
             if (!IsUserAuthenticated())
 			{
 				ForceLogin();
+				OnAuthenticate -= CallAchievements;
 				OnAuthenticate += CallAchievements;
 			}
             else
@@ -465,6 +466,8 @@ namespace Evnenix.Common.Social
 		    {
 		        notSentHigherScoreValue = lastScore;
 		    }
+		    else if (success)
+		        notSentHigherScoreValue = 0;
 		    
 		    IsBusy = false;
 		    if (OnScoreReported != null)
