@@ -89,6 +89,10 @@ public class PizzaController : MonoBehaviour {
 
     // Use this for initialization
     void Start() {
+        // Slot 0's starting rect is the baseline every slot is restored to in ClearPizza, so Slots
+        // must not be empty; it is taken before ResetDough clears the slots to it.
+        InitialSlotAnchoredPosition = Slots[0].GetComponent<RectTransform>().anchoredPosition;
+        InitialSlotSizeDelta = Slots[0].GetComponent<RectTransform>().sizeDelta;
         ResetDough(false, false, true);
         GamePlayController.Instance.onGameEndQueue += OnEndQueue;
         GamePlayController.Instance.onGameEnd += OnEndQueue;
@@ -106,10 +110,6 @@ public class PizzaController : MonoBehaviour {
 
         IsBusy = false;
 
-        // Slot 0's starting rect is the baseline every slot is restored to in ClearPizza, so Slots
-        // must not be empty.
-        InitialSlotAnchoredPosition = Slots[0].GetComponent<RectTransform>().anchoredPosition;
-        InitialSlotSizeDelta = Slots[0].GetComponent<RectTransform>().sizeDelta;
         canvasPlaneDistance = InterfaceControllerManager.Instance.currentCanvas.GetComponent<Canvas>().planeDistance;
     }
 

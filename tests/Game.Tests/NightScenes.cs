@@ -334,6 +334,7 @@ namespace Game.Tests
             pizza.Queijo = UI("Queijo", pizzaObj, typeof(Image), typeof(Animator));
             pizza.Chocolate = UI("Chocolate", pizzaObj, typeof(Image), typeof(Animator));
             pizza.Slots = Enumerable.Range(0, 10).Select(i => UI("Slot" + i, pizzaObj, typeof(Image), typeof(Animator))).ToList();
+            pizza.Slots.ForEach(s => s.GetComponent<RectTransform>().sizeDelta = new Vector2(120, 120));
             pizza.WrongPizza = UI("Wrong", pizzaObj, typeof(Animator));
             pizza.WrongPizza.SetActive(false);
             pizza.DoughAnimations = UI("DoughAnimations", pizzaObj, typeof(Animator));

@@ -37,6 +37,8 @@ namespace Game.Tests
             QueueController queue = Game.pizzaStreamController.queue;
             Assert.Equal("Tomate", queue.CurrentRecipe.ID);
             Assert.Equal("4", Game.recipeController.PizzaProfit.text);
+            // The pizza's ingredient slots keep their size from the scene.
+            Assert.All(Game.ovenController.pizza.Slots, s => Assert.Equal(new Vector2(120, 120), s.GetComponent<RectTransform>().sizeDelta));
             Assert.Equal(new[] { "Molho", "Queijo", "Tomate" },
                 Game.recipeController.Slots.Where(s => s.activeSelf).Select(s => s.GetComponent<SlotRecipeController>().CurrentIngredient.Name).ToArray());
 
