@@ -68,12 +68,11 @@ public class ItemControl : MonoBehaviour {
 	private void Release(){
 
 		// Zero elapsed time means no drag happened, and dividing by it would give an infinite
-		// speed.
-		if (this.deltaTime <= 0f){
-			return;
+		// speed; such a release counts as a slow drop.
+		speed = 0f;
+		if (this.deltaTime > 0f){
+			speed = Vector3.Distance(transform.position, this.initialPosition)/this.deltaTime;
 		}
-
-		speed = Vector3.Distance(transform.position, this.initialPosition)/this.deltaTime;
 		Debug.Log("Speed:" + speed);
 		// A flick of at least 50 world units per second counts as a drop regardless of where it
 		// ends; 0.5 units in 0.01 s is exactly 50.

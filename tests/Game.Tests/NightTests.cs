@@ -446,6 +446,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void IngredientTouchedOnThePizza_ForOneFrame_LandsOnIt()
+        {
+            scenes.StartNightFromMenu();
+            Game.ingredientController.Sauce.SelectIngredient();
+            Input.SetTouches(new Vector2(540, 960));
+            FrameLoop.Step();
+            Input.SetTouches();
+            FrameLoop.Run(0.1f);
+            Assert.Equal("Molho", Assert.Single(Game.ovenController.pizza.ListOfIngredients).Name);
+            GameHost.AssertNoErrors();
+        }
+
+        [Fact]
         public void SevenOrdersWaiting_QueueHurriesUp_MarkersBlink_UntilFewerWait()
         {
             UnityEngine.Random.InitState(3);
