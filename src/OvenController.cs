@@ -70,10 +70,11 @@ public class OvenController : MonoBehaviour {
         PizzasSimultaneously = ovenConfig.PizzasSimultaneously;
         DurationToCook = ovenConfig.DurationToCook;
 
+        // An oven holds no more pizzas than it has timers.
         if (timers.Count < PizzasSimultaneously) {
-        } else {
-            pizzasInsideOven = new List<Recipe>(PizzasSimultaneously);
+            PizzasSimultaneously = timers.Count;
         }
+        pizzasInsideOven = new List<Recipe>(PizzasSimultaneously);
 
         // Timers beyond capacity are hidden, so only the first PizzasSimultaneously slots show.
         int i = 0;

@@ -43,7 +43,7 @@ namespace Game.Tests
         public StartMenuController StartMenu;
         public GameOverRushController Lobby;
         public MainMenuController Menu;
-        public int QueueSlots = 8;
+        public int QueueSlots = 8, OvenTimers = 3;
         public bool ActiveTutorial = true;
         /// <summary>When set, the main menu scene is built with its controller (for its overlays).</summary>
         public bool RealMenu;
@@ -353,7 +353,7 @@ namespace Game.Tests
             oven.OvenContainer = UI("Container", oven.gameObject);
             oven.TimersParent = UI("Timers", oven.gameObject);
             oven.Coin = UI("Coin", oven.gameObject);
-            oven.timers = Enumerable.Range(0, 3).Select(i =>
+            oven.timers = Enumerable.Range(0, OvenTimers).Select(i =>
             {
                 OvenTimer t = Add<OvenTimer>("Timer" + i, oven.TimersParent, typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
                 t.SpriteOverlay = Add<Image>("Overlay", t.gameObject);

@@ -446,6 +446,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TurboOvenOverTwoTimers_BakesTwoPizzasAtOnce()
+        {
+            GameConfiguration config = GameController.Instance.Configuration;
+            Player.SetImprovementDisplay(config.Improvements.First(i => i.ID == "TurboOven"), config);
+            scenes.OvenTimers = 2;
+            scenes.StartNightFromMenu();
+            QueueController queue = Game.pizzaStreamController.queue;
+            for (int i = 0; i < 3; i++)
+            {
+                scenes.WaitForOrder();
+                scenes.MakePizza(queue.CurrentRecipe);
+                Assert.Equal(i < 2 ? OvenController.PizzaCheck.ValidPizza : OvenController.PizzaCheck.FullOven, scenes.PushToOven());
+            }
+            GameHost.AssertNoErrors();
+        }
+
+        [Fact]
         public void IngredientTouchedOnThePizza_ForOneFrame_LandsOnIt()
         {
             scenes.StartNightFromMenu();
