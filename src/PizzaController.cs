@@ -178,6 +178,7 @@ public class PizzaController : MonoBehaviour {
 
     void BeginDrag(float y) {
         initialTouchY = y;
+        diff = 0;
         IsDraging = true;
     }
 

@@ -394,6 +394,14 @@ namespace Game.Tests
                     Assert.Equal(OvenController.PizzaCheck.ValidPizza, scenes.PushToOven());
                     Assert.Equal(4, Game.scoreMoney);
                     Assert.True(Game.ovenController.timers.All(t => !t.IsBusy));
+                    // A tap on the next pizza, released a frame later, does not burn it.
+                    scenes.WaitForOrder();
+                    scenes.MakePizza(queue.CurrentRecipe);
+                    Input.SetMouse(new Vector3(540, 960, 0), true);
+                    FrameLoop.Step();
+                    Input.SetMouse(new Vector3(540, 960, 0), false);
+                    FrameLoop.Run(1f);
+                    Assert.Equal(3, pizza.ListOfIngredients.Count);
                     break;
             }
             GameHost.AssertNoErrors();
