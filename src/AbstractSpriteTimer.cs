@@ -96,7 +96,7 @@ public abstract class AbstractSpriteTimer : MonoBehaviour
             IsPlaying = false;
             OnTimerStop();
         }
-        else if (isReporting && (1 - currentValue) * Duration <= timeLeft)
+        else if (isReporting && (fillIn ? 1 - currentValue : currentValue) * SpeedFactor * Duration <= timeLeft)
         {
             if (OnReport != null)
             {
