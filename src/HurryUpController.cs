@@ -29,10 +29,10 @@ public class HurryUpController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A timer stop ends the alert even while the queue still wants it, and timeCall is never
-	/// cleared here.
+	/// A timer stop ends the alert even while the queue still wants it.
 	/// </summary>
 	public void NotifyStopByTimer() {
+		timeCall = false;
 		Stop ();
 	}
 
