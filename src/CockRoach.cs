@@ -80,6 +80,12 @@ public class CockRoach : MonoBehaviour {
         GamePlayController.Instance.onGameResume += SelfActivate;
     }
 
+    void OnDestroy()
+    {
+        GamePlayController.Instance.onGamePause -= SelfDeactivate;
+        GamePlayController.Instance.onGameResume -= SelfActivate;
+    }
+
     void SelfDeactivate()
     {
         IsActive = false;

@@ -32,13 +32,13 @@ public class CounterPanelController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (t > 1) {
-			// The panel shows the value before decrementing, so StartWith stays visible for the
+			// The panel shows the value after decrementing, so StartWith stays visible for the
 			// first second.
-			UpdatePanel();
 			this.currentNumber--;
 			if (this.currentNumber < 0){
 				this.currentNumber = 99;
 			}
+			UpdatePanel();
 			t = 0;
 		}
 		t += Time.deltaTime*SpeedFactor;

@@ -116,6 +116,7 @@ public class GamePlayController : MonoBehaviour
         else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         GameController.SetUp(canvas);
 

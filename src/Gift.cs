@@ -76,6 +76,9 @@ public class Gift: MonoBehaviour
 
     private void AnimateBox()
     {
+        // A tap during the drop-in has opened the box already: it pulses no more.
+        if (isEmpty)
+            return;
         tween = box.transform.DOScale(new Vector3(1.1f, 1.1f),
             0.5f).SetLoops(-1, LoopType.Yoyo);
     }

@@ -104,6 +104,7 @@ public class IngredientsUnlock : MonoBehaviour
 				seq.Append(ingr.GetComponent<CanvasGroup>().DOFade(0, 0.2f).From());
 				seq.Append(ingr.transform.DOScale(new Vector3(2, 2), 0.5f));
 				seq.Join(ingr.GetComponent<CanvasGroup>().DOFade(0, 0.2f).SetDelay(0.3f));
+				seq.OnComplete(() => Destroy(ingr));
 				// Icons are staggered by half a second each: the third waits 1.0s.
 				seq.PrependInterval(i * 0.5f);
 				// Only the last list entry chains AnimateOut; if that name has no ingredient, the

@@ -21,6 +21,7 @@ public class LevelPerformanceController : MonoBehaviour
 
     public Counter TextScorePoints;
     private Vector3 initialMoneyBonusScale = new Vector3(0.3f, 0.3f, 1f);
+    private Tween moneyBonusMove;
 
     private void Start()
     {
@@ -76,7 +77,9 @@ public class LevelPerformanceController : MonoBehaviour
         MoneyBonus.transform.localScale = initialMoneyBonusScale;
         MoneyBonus.GetComponent<CanvasGroup>().DOFade(1, 0.1f);
         MoneyBonus.transform.DOScale(Vector3.one, 0.3f);
-        MoneyBonus.transform.DOLocalMove(new Vector3(-500, 320), 0.8f).SetEase(Ease.OutQuad).OnComplete(HideBonusMoney);
+        if (moneyBonusMove != null)
+            moneyBonusMove.Kill();
+        moneyBonusMove = MoneyBonus.transform.DOLocalMove(new Vector3(-500, 320), 0.8f).SetEase(Ease.OutQuad).OnComplete(HideBonusMoney);
 
     }
 

@@ -22,8 +22,8 @@ public class NightGenerator : MonoBehaviour {
 		for (int i = 0; i < numberOfPizzas; i++) {
 
 			// The integer overload excludes the upper bound, so a stream draws 1 to
-			// maxPizzaOnAStream - 1 pizzas before being capped at the remainder.
-			int NumberOfPizzasInThisStream = Random.Range(1, maxPizzaOnAStream);
+			// maxPizzaOnAStream pizzas before being capped at the remainder.
+			int NumberOfPizzasInThisStream = Random.Range(1, maxPizzaOnAStream + 1);
 
 			if (RemainingPizzas == 0) {
 				break;

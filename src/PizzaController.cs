@@ -232,7 +232,7 @@ public class PizzaController : MonoBehaviour {
                     case OvenController.PizzaCheck.FullOven:
                         break;
                     case OvenController.PizzaCheck.WrongPizza:
-                        ResetDough(true, true, false);
+                        ResetDough(false, true, false);
                         break;
                     case OvenController.PizzaCheck.EmptyPizza:
                         break;
