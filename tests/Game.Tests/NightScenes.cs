@@ -43,7 +43,7 @@ namespace Game.Tests
         public StartMenuController StartMenu;
         public GameOverRushController Lobby;
         public MainMenuController Menu;
-        public int QueueSlots = 8;
+        public int QueueSlots = 8, OvenTimers = 3;
         public bool ActiveTutorial = true;
         /// <summary>When set, the main menu scene is built with its controller (for its overlays).</summary>
         public bool RealMenu;
@@ -334,6 +334,7 @@ namespace Game.Tests
             pizza.Queijo = UI("Queijo", pizzaObj, typeof(Image), typeof(Animator));
             pizza.Chocolate = UI("Chocolate", pizzaObj, typeof(Image), typeof(Animator));
             pizza.Slots = Enumerable.Range(0, 10).Select(i => UI("Slot" + i, pizzaObj, typeof(Image), typeof(Animator))).ToList();
+            pizza.Slots.ForEach(s => s.GetComponent<RectTransform>().sizeDelta = new Vector2(120, 120));
             pizza.WrongPizza = UI("Wrong", pizzaObj, typeof(Animator));
             pizza.WrongPizza.SetActive(false);
             pizza.DoughAnimations = UI("DoughAnimations", pizzaObj, typeof(Animator));
@@ -352,7 +353,7 @@ namespace Game.Tests
             oven.OvenContainer = UI("Container", oven.gameObject);
             oven.TimersParent = UI("Timers", oven.gameObject);
             oven.Coin = UI("Coin", oven.gameObject);
-            oven.timers = Enumerable.Range(0, 3).Select(i =>
+            oven.timers = Enumerable.Range(0, OvenTimers).Select(i =>
             {
                 OvenTimer t = Add<OvenTimer>("Timer" + i, oven.TimersParent, typeof(Image), typeof(CanvasGroup), typeof(AudioSource));
                 t.SpriteOverlay = Add<Image>("Overlay", t.gameObject);

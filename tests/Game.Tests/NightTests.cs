@@ -37,6 +37,8 @@ namespace Game.Tests
             QueueController queue = Game.pizzaStreamController.queue;
             Assert.Equal("Tomate", queue.CurrentRecipe.ID);
             Assert.Equal("4", Game.recipeController.PizzaProfit.text);
+            // The pizza's ingredient slots keep their size from the scene.
+            Assert.All(Game.ovenController.pizza.Slots, s => Assert.Equal(new Vector2(120, 120), s.GetComponent<RectTransform>().sizeDelta));
             Assert.Equal(new[] { "Molho", "Queijo", "Tomate" },
                 Game.recipeController.Slots.Where(s => s.activeSelf).Select(s => s.GetComponent<SlotRecipeController>().CurrentIngredient.Name).ToArray());
 
@@ -392,6 +394,14 @@ namespace Game.Tests
                     Assert.Equal(OvenController.PizzaCheck.ValidPizza, scenes.PushToOven());
                     Assert.Equal(4, Game.scoreMoney);
                     Assert.True(Game.ovenController.timers.All(t => !t.IsBusy));
+                    // A tap on the next pizza, released a frame later, does not burn it.
+                    scenes.WaitForOrder();
+                    scenes.MakePizza(queue.CurrentRecipe);
+                    Input.SetMouse(new Vector3(540, 960, 0), true);
+                    FrameLoop.Step();
+                    Input.SetMouse(new Vector3(540, 960, 0), false);
+                    FrameLoop.Run(1f);
+                    Assert.Equal(3, pizza.ListOfIngredients.Count);
                     break;
             }
             GameHost.AssertNoErrors();
@@ -439,6 +449,36 @@ namespace Game.Tests
 
             // Once it has left, the ingredient lands on the pizza.
             scenes.DropIngredient("Molho");
+            Assert.Equal("Molho", Assert.Single(Game.ovenController.pizza.ListOfIngredients).Name);
+            GameHost.AssertNoErrors();
+        }
+
+        [Fact]
+        public void TurboOvenOverTwoTimers_BakesTwoPizzasAtOnce()
+        {
+            GameConfiguration config = GameController.Instance.Configuration;
+            Player.SetImprovementDisplay(config.Improvements.First(i => i.ID == "TurboOven"), config);
+            scenes.OvenTimers = 2;
+            scenes.StartNightFromMenu();
+            QueueController queue = Game.pizzaStreamController.queue;
+            for (int i = 0; i < 3; i++)
+            {
+                scenes.WaitForOrder();
+                scenes.MakePizza(queue.CurrentRecipe);
+                Assert.Equal(i < 2 ? OvenController.PizzaCheck.ValidPizza : OvenController.PizzaCheck.FullOven, scenes.PushToOven());
+            }
+            GameHost.AssertNoErrors();
+        }
+
+        [Fact]
+        public void IngredientTouchedOnThePizza_ForOneFrame_LandsOnIt()
+        {
+            scenes.StartNightFromMenu();
+            Game.ingredientController.Sauce.SelectIngredient();
+            Input.SetTouches(new Vector2(540, 960));
+            FrameLoop.Step();
+            Input.SetTouches();
+            FrameLoop.Run(0.1f);
             Assert.Equal("Molho", Assert.Single(Game.ovenController.pizza.ListOfIngredients).Name);
             GameHost.AssertNoErrors();
         }
