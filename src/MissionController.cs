@@ -26,6 +26,8 @@ public class MissionController: MonoBehaviour {
         // countdown to the next one and hides the reward and header.
         if( PlayerDataManager.Instance.StateOfMission == PlayerDataManager.MissionState.OnMission){
             noMission.SetActive(false);
+            Money.gameObject.SetActive(true);
+            MissionHeader.SetActive(true);
             
             //Fetch a mission
             _mission = PlayerDataManager.Instance.Mission;
@@ -74,6 +76,7 @@ public class MissionController: MonoBehaviour {
         if (PlayerDataManager.Instance.StateOfMission == PlayerDataManager.MissionState.OnMission)
         {
             showMission(true);
+            _canvas.DOFade(1f, .5f);
             CancelInvoke("GetMission");
         }
         else 
@@ -159,10 +162,10 @@ public class MissionController: MonoBehaviour {
             //When the app is tab we get the current DateTime and check if the time was passed while the app was in pause 
 
             System.DateTime cT = System.DateTime.Now;
-            // Only the seconds that passed are compared here; remainTime itself is not reduced, so
-            // a resume that leaves time on the clock continues from the value held before the
-            // pause.
+            // The seconds that passed are taken off remainTime, so the countdown goes on from the
+            // time actually left.
             int timeDelta = (int)this.remainTime - (int)(cT - TimePause).TotalSeconds;
+            this.remainTime = timeDelta;
 
             if (timeDelta <= 0)
             {

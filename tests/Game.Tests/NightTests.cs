@@ -416,6 +416,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EndNightMissionPanel_CountdownGoesOnThroughAPause_ThenShowsTheNewMissionAndItsReward()
+        {
+            Player.ContinueToNextLevel();
+            Player.ContinueToNextLevel();
+            scenes.StartNight();
+            Player.GetNextMission(GameController.Instance.Configuration);
+            scenes.PlayNight();
+
+            MissionController panel = scenes.EndNight.missions.GetComponent<MissionController>();
+            Assert.False(panel.Money.gameObject.activeSelf);
+            int shown = int.Parse(panel.time.text.Split(' ')[0]);
+            FrameLoop.Pause(true);
+            System.Threading.Thread.Sleep(2100);
+            FrameLoop.Pause(false);
+            FrameLoop.Run(1f);
+            Assert.Equal(LanguageManager.Get("MENU_MISSIONTIME_SECONDS", shown - 3), panel.time.text);
+
+            Assert.True(FrameLoop.RunUntil(() => panel.GetComponentsInChildren<ObjetiveDisplay>().Length > 0, 70f));
+            FrameLoop.Run(1f);
+            Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);
+            Assert.True(panel.Money.gameObject.activeSelf && panel.MissionHeader.activeSelf);
+            Assert.Equal(Player.Mission.Money.ToString(), panel.Money.text);
+            GameHost.AssertNoErrors();
+        }
+
+        [Fact]
         public void CockroachOnTheCounter_StealsTheDroppedIngredient_AndRunsOff()
         {
             UnityEngine.Random.InitState(6);
