@@ -255,8 +255,10 @@ public class MainMenuController : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// Unsubscribing stops the player-data event from calling into this destroyed menu.
+		// Unsubscribing stops the player-data and sign-in events from calling into this destroyed
+		// menu.
 		PlayerDataManager.Instance.OnChangeStatus -= this.UpdateLabels;
+		SocialManager.Instance.OnAuthenticate -= AutenticationResponse;
 
 		if(postSocialTween != null)
 		{
@@ -624,8 +626,11 @@ public class MainMenuController : MonoBehaviour
 		{
 			clickBusy = true;
 			postSocialTween.Kill();
+			SocialManager.Instance.OnAuthenticate -= AutenticationResponse;
+			SocialManager.Instance.OnAuthenticate += AutenticationResponse;
 			SocialManager.Instance.ForceLogin();
 		}else if(postSocialTween != null){
+			postSocialTween.Kill();
 			UpdatePostText();
 		}
 	}

@@ -376,7 +376,8 @@ public class MenuTests : IDisposable
 
     /// <summary>
     /// Not signed in, the social button asks to log in with a shine on its own copy of the
-    /// material (the sprite's part of its atlas); a press signs in and greets the player.
+    /// material (the sprite's part of its atlas); a refused press leaves it asking, the next one
+    /// signs in and greets the player.
     /// </summary>
     [Fact]
     public void MainMenu_SocialButton_LogIn_ThenGreetsThePlayer()
@@ -396,6 +397,9 @@ public class MenuTests : IDisposable
         Assert.NotSame(GameController.Instance.GameResources.SpriteLightMaterial, shine);
         Assert.Equal(new Vector4(0.25f, 0f, 0.5f, 0.125f), shine.GetVector("_Rect"));
 
+        scenes.MainMenu.HandlePostClick();
+        FrameLoop.Step();
+        Assert.Equal(LanguageManager.Get("LOGIN"), post.text);
         GooglePlayGames.PlayGamesPlatform.SignInAllowed = true;
         scenes.MainMenu.HandlePostClick();
         FrameLoop.Step();
