@@ -141,6 +141,7 @@ public class GameOverRushController : MonoBehaviour {
 
         social.OnScoreReported -= OnReportScoreCallLeaderboard;
         social.OnLoadLeaderboard -= OnLoadRankingData;
+        social.OnAuthenticate -= AutenticationResponse;
     }
 
     void OnLoadRankingData(List<LeaderboardData> leaderboard) {

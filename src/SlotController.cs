@@ -23,6 +23,8 @@ public class SlotController : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
+        Prefabs.Clear();
+        Improvements.Clear();
 
         GameObject pizzariaExpansion = Instantiate(mission.PizzariaExpansion);
         GameObject roof = null;
