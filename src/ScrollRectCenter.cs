@@ -13,16 +13,15 @@ public class ScrollRectCenter : MonoBehaviour {
 	}
 	
 	public void CenterToItem(RectTransform obj) {
-        // The sibling index over the child count adds the item's share of the list; dividing by
-        // 300 then scales to the normalized range.
-        var value = scrollTransform.anchorMin.y - obj.anchoredPosition.y;
+        // The item's centre, measured from the content's left edge as a horizontal layout places
+        // it, less half the view's width is how far the content must scroll to centre the item.
+        var value = obj.anchoredPosition.x - scrollTransform.rect.width / 2;
 
-        value = value + ((float)(obj.transform.GetSiblingIndex()) / (float)(scroll.content.transform.childCount));
+        // Divided by how far the content can scroll, to the normalized range.
+        value = (value / (scroll.content.rect.width - scrollTransform.rect.width));
 
-        value = (value / 300);
-
-        // Inverted and clamped to [0,1] to fit horizontalNormalizedPosition.
-        value = Mathf.Clamp01(1.0f - value);
+        // Clamped to [0,1] to fit horizontalNormalizedPosition: items near either end stop at it.
+        value = Mathf.Clamp01(value);
 
         scroll.horizontalNormalizedPosition  = value;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -39,6 +40,28 @@ public class IngredientsShopTests : IDisposable
     static T Window<T>() where T : Component
     {
         return InterfaceControllerManager.Instance.currentCanvas.GetComponentsInChildren<T>().SingleOrDefault();
+    }
+
+    /// <summary>The tutorial's scroll to an ingredient puts it in the middle of the list's view, as far as the list goes.</summary>
+    [Fact]
+    public void ScrollToAnIngredient_CentresItInTheView()
+    {
+        GameObject list = MenuScenes.UI("Ingredients", null, typeof(ScrollRect));
+        list.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 400);
+        ScrollRect scroll = list.GetComponent<ScrollRect>();
+        scroll.content = MenuScenes.UI("Content", list).GetComponent<RectTransform>();
+        scroll.content.sizeDelta = new Vector2(1500, 400);
+        ScrollRectCenter center = list.AddComponent<ScrollRectCenter>();
+        // Five nodes 300 wide, placed from the content's left edge as a horizontal layout does.
+        for (int i = 0; i < 5; i++)
+            MenuScenes.UI("Node", scroll.content.gameObject).GetComponent<RectTransform>().anchoredPosition = new Vector2(150 + 300 * i, -200);
+
+        float[] expected = { 0f, 1f / 6, 0.5f, 5f / 6, 1f };
+        for (int i = 0; i < 5; i++)
+        {
+            center.CenterToItem((RectTransform)scroll.content.GetChild(i));
+            Assert.Equal(expected[i], scroll.horizontalNormalizedPosition, 3);
+        }
     }
 
     [Fact]
