@@ -49,6 +49,10 @@ public class Baloon : MonoBehaviour
     {
         gameObject.SetActive(false);
         CancelInvoke("CallBack");
+        if (mySequence != null)
+        {
+            mySequence.Kill();
+        }
 
         if (AfterBallonSound != null && AfterBallonSound.isPlaying)
         {

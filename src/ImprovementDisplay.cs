@@ -168,9 +168,10 @@ public class ImprovementDisplay : MonoBehaviour
         {
             // resume
             DateTime TimeResume = DateTime.Now;
-            // The resumed value only decides whether to stop; RemainTime itself is not reduced by
-            // the paused time.
+            // The paused time is taken off RemainTime, so the countdown goes on from the time
+            // actually left.
             int timecountSecond = (int)RemainTime - (int)(TimeResume - TimePause).TotalSeconds;
+            RemainTime = timecountSecond;
 
             if (timecountSecond <= 0)
             {

@@ -146,6 +146,8 @@ public class ImprovementsController : MonoBehaviour {
         // Kept so that OpenOvensAba can stop the pulse and restore the scale.
         if (GameController.Instance.HasRecommendedImprovementThatPlayerCanBuy(true, Improvement.TypeOf.Oven))
         {
+            if (btnOvensTween != null)
+                btnOvensTween.Kill();
             btnOvensTween = btnOvens.transform.DOScale(Vector3.one * 1.1F, 0.5F).From().SetLoops(-1, LoopType.Yoyo);
         }
     }
@@ -443,9 +445,9 @@ public class ImprovementsController : MonoBehaviour {
             overlay = null;
         }
 
-        // SwitchAbaType toggles rather than sets, so this lands on the oven tab only when the
-        // building tab was showing.
-        SwitchAbaType();
+        // SwitchAbaType toggles rather than sets, so it runs only when the building tab is showing.
+        if (!isOvenAba)
+            SwitchAbaType();
 
         overlay = Instantiate(OverlayOven02).GetComponent<OverlayTutorial>();
         overlay.transform.SetParent(InterfaceControllerManager.Instance.currentCanvas.transform, false);

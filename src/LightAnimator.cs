@@ -29,7 +29,7 @@ public class LightAnimator : MonoBehaviour {
 			onLow = false;
 		} else {
 			image.color = RandomLowColor;
-			onLow = true;
+			onLow = false;
 		}
 			// diff is first computed inside ChangeColor, so the colour picked just above uses diff
 			// 0.

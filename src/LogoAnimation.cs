@@ -65,6 +65,6 @@ public class LogoAnimation : MonoBehaviour {
     public void AnimateOut(TweenCallback action)
     {
         this.logo.transform.DOLocalMove(ExitPosition, MoveDurationOut).SetEase(Ease.OutCubic).OnComplete(action);
-        this.logo.GetComponent<Image>().DOFade(1, 0.01F).SetDelay(MoveDurationOut);
+        this.logo.GetComponent<Image>().DOFade(0, 0.01F).SetDelay(MoveDurationOut);
     }
 }

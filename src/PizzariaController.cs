@@ -117,13 +117,14 @@ public class PizzariaController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The bag stays hidden for mission 0 and for the first level of mission 1.
+	/// With hideMoneyBagOnInitialLevels set, the bag stays hidden for mission 0 and for the first
+	/// level of mission 1.
 	/// </summary>
 	private bool IsToShowMoneyBag() {		
-		if ( PlayerDataManager.Instance.missionID == 0 ) {
+		if ( hideMoneyBagOnInitialLevels && PlayerDataManager.Instance.missionID == 0 ) {
 			return false;
 		}
-		if ( PlayerDataManager.Instance.missionID == 1 && PlayerDataManager.Instance.levelInMission == 0 ) {
+		if ( hideMoneyBagOnInitialLevels && PlayerDataManager.Instance.missionID == 1 && PlayerDataManager.Instance.levelInMission == 0 ) {
 			return false;
 		}
 		return true;

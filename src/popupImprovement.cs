@@ -87,7 +87,7 @@ public class popupImprovement : MonoBehaviour {
     string GetTime(){
         int seconds = id.TurnsToProfit * GameController.Instance.Configuration.TimeToFixedProfit;
         float minute = Mathf.CeilToInt(seconds / 60);
-        float hour = Mathf.CeilToInt(minute / 60);
+        float hour = Mathf.FloorToInt(minute / 60);
         string time;
         // Hours are used only above 60 minutes, so an interval of exactly 60 minutes is shown as
         // 60 minutes.

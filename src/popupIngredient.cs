@@ -28,6 +28,7 @@ public class popupIngredient : MonoBehaviour {
 
     bool response;
     Image _image;
+    Tween btnTween;
 
     #region LifeCycle ########################################################
     void Awake()
@@ -63,10 +64,10 @@ public class popupIngredient : MonoBehaviour {
             Desc.text = LanguageManager.Get("POPUP_INGREDIENT_DESC",id.RequestNivel);
         }
 
-        // The buy button pulses forever only when the player can afford the ingredient and has the
-        // level for it.
+        // The buy button pulses until the pop-up closes, only when the player can afford the
+        // ingredient and has the level for it.
         if (PlayerDataManager.Instance.CoockingPoints >= id.Price && PlayerDataManager.Instance.Nivel >= id.RequestNivel) {
-            Btn.transform.DOScale(Vector3.one*1.1F, 0.5F).SetLoops(-1, LoopType.Yoyo);
+            btnTween = Btn.transform.DOScale(Vector3.one*1.1F, 0.5F).SetLoops(-1, LoopType.Yoyo);
         }
 
         // This runs after the other checks and overrides their description and button state for
@@ -139,6 +140,9 @@ public class popupIngredient : MonoBehaviour {
     #region Private Methods ##################################################
     void DestroyAlert()
     {
+        if (btnTween != null)
+            btnTween.Kill();
+
         if (currentTarget)
             currentTarget.SendMessage(currentCallBack, response);
 
