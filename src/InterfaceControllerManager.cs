@@ -63,29 +63,29 @@ public class InterfaceControllerManager
     {
         this.currentCanvas = canvas;
 
-        GameObject obj = GameObject.FindGameObjectWithTag("AlertController");
-        if (obj == null)
+        GameObject alertObject = GameObject.FindGameObjectWithTag("AlertController");
+        if (alertObject == null)
         {
-            obj = new GameObject("AlertController");
-            this.alertController = obj.AddComponent<AlertController>();
-            obj.tag = "AlertController";
+            alertObject = new GameObject("AlertController");
+            this.alertController = alertObject.AddComponent<AlertController>();
+            alertObject.tag = "AlertController";
         }
         else
         {
-            this.alertController = obj.GetComponent<AlertController>();
+            this.alertController = alertObject.GetComponent<AlertController>();
         }
 
 
-        GameObject obj2 = GameObject.FindGameObjectWithTag("Loader");
-        if (obj2 == null)
+        GameObject loaderObject = GameObject.FindGameObjectWithTag("Loader");
+        if (loaderObject == null)
         {
-            obj2 = new GameObject("Loader");
-            this.loader = obj2.AddComponent<LevelLoader>();
-            obj2.tag = "Loader";
+            loaderObject = new GameObject("Loader");
+            this.loader = loaderObject.AddComponent<LevelLoader>();
+            loaderObject.tag = "Loader";
         }
         else
         {
-            this.loader = obj2.GetComponent<LevelLoader>();
+            this.loader = loaderObject.GetComponent<LevelLoader>();
         }
     }
 
