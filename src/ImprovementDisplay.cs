@@ -170,10 +170,10 @@ public class ImprovementDisplay : MonoBehaviour
             DateTime TimeResume = DateTime.Now;
             // The paused time is taken off RemainTime, so the countdown goes on from the time
             // actually left.
-            int timecountSecond = (int)RemainTime - (int)(TimeResume - TimePause).TotalSeconds;
-            RemainTime = timecountSecond;
+            int secondsLeft = (int)RemainTime - (int)(TimeResume - TimePause).TotalSeconds;
+            RemainTime = secondsLeft;
 
-            if (timecountSecond <= 0)
+            if (secondsLeft <= 0)
             {
                 StopTimer();
             }

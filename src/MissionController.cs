@@ -161,13 +161,13 @@ public class MissionController: MonoBehaviour {
         {
             //When the app is tab we get the current DateTime and check if the time was passed while the app was in pause 
 
-            System.DateTime cT = System.DateTime.Now;
+            System.DateTime now = System.DateTime.Now;
             // The seconds that passed are taken off remainTime, so the countdown goes on from the
             // time actually left.
-            int timeDelta = (int)this.remainTime - (int)(cT - TimePause).TotalSeconds;
-            this.remainTime = timeDelta;
+            int secondsLeft = (int)this.remainTime - (int)(now - TimePause).TotalSeconds;
+            this.remainTime = secondsLeft;
 
-            if (timeDelta <= 0)
+            if (secondsLeft <= 0)
             {
                 StopCount();
             }

@@ -101,15 +101,15 @@ public class TimerProfit : MonoBehaviour {
             var difference = now - TimePause;
 			// Subtracts the wall-clock time spent paused, since InvokeRepeating does not advance
 			// while paused. Example: 300s left and 120s away gives 180s.
-			int currentTimer = (int) remainTime - (int)difference.TotalSeconds;
+			int secondsLeft = (int) remainTime - (int)difference.TotalSeconds;
 
-            if (currentTimer <= 0)
+            if (secondsLeft <= 0)
             {
                 this.StopCount();
             }
             else
             {
-                remainTime = currentTimer;
+                remainTime = secondsLeft;
                 DisplayTime();
             }
         }
