@@ -28,8 +28,8 @@ public class IngredientsNode : MonoBehaviour {
 		if (id.IsAvaiable) {
 			locked.SetActive(false);
 			price.gameObject.SetActive(false);
-			Vector2 rectPos = title.rectTransform.sizeDelta;
-			title.rectTransform.sizeDelta = new Vector2(rectPos.x,93);
+			Vector2 titleSize = title.rectTransform.sizeDelta;
+			title.rectTransform.sizeDelta = new Vector2(titleSize.x,93);
 		} else {
 			icon.gameObject.AddComponent<BlackAndWhiteFilter>();
 			

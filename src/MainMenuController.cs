@@ -276,17 +276,17 @@ public class MainMenuController : MonoBehaviour
 
 	void CheckButtonsAnimation()
 	{
-		var configuration = GameController.Instance;
+		var gameController = GameController.Instance;
 
-		if (configuration.HasIngredientThatPlayerCanBuy())
+		if (gameController.HasIngredientThatPlayerCanBuy())
 		{
 			GetResourcesButton.transform.GetChild(1).DOScale(Vector3.one * 1.1f, .5f).SetLoops(-1, LoopType.Yoyo);
 		}
-		if (configuration.HasRecommendedImprovementThatPlayerCanBuy())
+		if (gameController.HasRecommendedImprovementThatPlayerCanBuy())
 		{
 			btnBuyItem.transform.GetChild(1).DOScale(Vector3.one * 1.1f, .5f).SetLoops(-1, LoopType.Yoyo);
 		}
-		if (configuration.HasImprovementOnHigherFloors())
+		if (gameController.HasImprovementOnHigherFloors())
 		{
 			bntZoomTween = btnZoom.transform.DOScale(Vector3.one * 1.1f, .5f).SetLoops(-1, LoopType.Yoyo);
 		}

@@ -29,10 +29,10 @@ public class SlotController : MonoBehaviour
         GameObject pizzariaExpansion = Instantiate(mission.PizzariaExpansion);
         GameObject roof = null;
         pizzariaExpansion.transform.SetParent(gameObject.transform, false);
-        var roofOff = pizzariaExpansion.transform.FindChild("Roof");
+        var roofTransform = pizzariaExpansion.transform.FindChild("Roof");
         if (forceShow || index <= currentMission)
         {
-            if (roofOff != null)
+            if (roofTransform != null)
             {
                 roof = pizzariaExpansion.transform.FindChild("Roof").gameObject;
                 // The roof is shown only on the current mission's floor, or on floor index 9 when
