@@ -15,14 +15,14 @@ public class RecipeNode : MonoBehaviour {
         id = reference;
 
         title.text = LanguageManager.Get("RECIPE_" + id.ID);
-        RectTransform rtrans = reference.CreateIcon();
+        RectTransform recipeIcon = reference.CreateIcon();
         // The icon is parented and then stretched to fill the icon holder.
-        rtrans.SetParent(icon.transform);
-        UIUtils.AutoStretch(rtrans);
+        recipeIcon.SetParent(icon.transform);
+        UIUtils.AutoStretch(recipeIcon);
 
         xp.text = LanguageManager.Get("GAME_WINSKILLPOINTS_PREFIX", id.ScoreXp);
-        int val =  id.GetProfit(GameController.Instance.Configuration);
-        money.text = LanguageManager.Get("GAME_WINCOINS_PREFIX", val);
+        int profit =  id.GetProfit(GameController.Instance.Configuration);
+        money.text = LanguageManager.Get("GAME_WINCOINS_PREFIX", profit);
         
 
         // The lock overlay only hides for available recipes; it is never turned back on here, so a

@@ -37,34 +37,34 @@ public class popupRecipe : MonoBehaviour {
         gameObject.SetActive(true);
         GetComponent<AudioSource>().Play();
         // The recipe icon is built at runtime and stretched to fill the Icon slot.
-        RectTransform ingredient_icon = reference.CreateIcon();
-        ingredient_icon.SetParent(Icon.transform);
-        UIUtils.AutoStretch(ingredient_icon);
+        RectTransform recipeIcon = reference.CreateIcon();
+        recipeIcon.SetParent(Icon.transform);
+        UIUtils.AutoStretch(recipeIcon);
         this.Name.text = LanguageManager.Get("RECIPE_" + this.id.ID);
         
 
-        string des = string.Empty;
-        string desmiss = string.Empty;
+        string ingredientsText = string.Empty;
+        string missingIngredientsText = string.Empty;
         foreach (string item in id.IngredientsName)
         {
-            des += LanguageManager.Get("INGREDIENT_" + item) + ", ";
+            ingredientsText += LanguageManager.Get("INGREDIENT_" + item) + ", ";
             if (!PlayerDataManager.Instance.AvailableIngredientsName.Contains(item))
             {
-                desmiss += LanguageManager.Get("INGREDIENT_" + item) + ", ";
+                missingIngredientsText += LanguageManager.Get("INGREDIENT_" + item) + ", ";
             }
         }
         // This strips the trailing ", "; an empty list keeps the string empty.
-        if (des.Length > 2)
-            des = des.Remove(des.Length - 2);
+        if (ingredientsText.Length > 2)
+            ingredientsText = ingredientsText.Remove(ingredientsText.Length - 2);
         // When no ingredient is missing, the "you need" section is hidden.
-        if(desmiss.Length > 2){
-            desmiss = desmiss.Remove(desmiss.Length - 2);
+        if(missingIngredientsText.Length > 2){
+            missingIngredientsText = missingIngredientsText.Remove(missingIngredientsText.Length - 2);
         }else{
             YouNeed.SetActive(false);
         }
 
-        this.Ingredients.text = des;
-        this.MissIngredients.text = desmiss;
+        this.Ingredients.text = ingredientsText;
+        this.MissIngredients.text = missingIngredientsText;
         this.currentTarget = target;
         this.currentCallBack = callBack;
         
