@@ -50,8 +50,8 @@ public class IngredientsNode : MonoBehaviour {
         InterfaceControllerManager.Instance.updateScene(true);
     }
 
-    public void callBackAlert(bool b) {
-        if (b) {
+    public void callBackAlert(bool isBuying) {
+        if (isBuying) {
             // The scene reloads only when the unlock succeeds.
             if(GameController.Instance.unlockIngredient(id))
 				reload();

@@ -139,9 +139,9 @@ public class popupImprovement : MonoBehaviour {
         }
 	}
 
-    public void callBackAlert(bool b)
+    public void callBackAlert(bool isBuying)
     {
-        response = b;
+        response = isBuying;
         AnimationOut();
     }
 
