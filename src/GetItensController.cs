@@ -74,31 +74,31 @@ public class GetItensController : MonoBehaviour {
 	/// </summary>
 	private void InitTutorialGetIngredient(IngredientsNode curIngr){
 
-		GameObject pref = Instantiate (Overlay);
+		GameObject overlay = Instantiate (Overlay);
 
-        OverlayTutorial ovTutorial = pref.GetComponent<OverlayTutorial>();
+        OverlayTutorial ovTutorial = overlay.GetComponent<OverlayTutorial>();
 
         // Parented with worldPositionStays false so the overlay takes the canvas layout instead of
         // keeping its own world transform.
-        pref.transform.SetParent (InterfaceControllerManager.Instance.currentCanvas.transform,false);
+        overlay.transform.SetParent (InterfaceControllerManager.Instance.currentCanvas.transform,false);
 
 		// faz o scroll se mover ate o ingrediente certo
 		IngredientsScrollContainer.CenterToItem(curIngr.GetComponent<RectTransform>());
 		// instancia o prefab do ingrediente igual a da lista de ingredientes
 
 
-		GameObject preFab = Instantiate(preFabIngredientsTutorial);
-		IngredientsNode prefIng = preFab.GetComponent<IngredientsNode>();
-		prefIng.transform.SetParent(InterfaceControllerManager.Instance.currentCanvas.transform,false);
+		GameObject tutorialNodeObject = Instantiate(preFabIngredientsTutorial);
+		IngredientsNode tutorialNode = tutorialNodeObject.GetComponent<IngredientsNode>();
+		tutorialNode.transform.SetParent(InterfaceControllerManager.Instance.currentCanvas.transform,false);
 		// seta a posição do Ingrediente pra igual ao da lista de ingrediente
-		prefIng.gameObject.transform.position = curIngr.gameObject.transform.position;
+		tutorialNode.gameObject.transform.position = curIngr.gameObject.transform.position;
 
 		// The copy is built after its position is set so it matches the list node at the same
 		// spot.
-		prefIng.buildNode(curIngr.id);
+		tutorialNode.buildNode(curIngr.id);
 
 		// faz brilhar o ingrediente
-		prefIng.GetComponent<CanvasGroup>().DOFade(0, 1).From().SetDelay(1);
+		tutorialNode.GetComponent<CanvasGroup>().DOFade(0, 1).From().SetDelay(1);
 
 
 	}
@@ -178,13 +178,13 @@ public class GetItensController : MonoBehaviour {
 	 */
 	private int checkAmountPowerUp(PowerUp powerup) {
 		// Counts duplicates, since the list holds one entry per owned copy of a power-up.
-		int ret = 0;
-		foreach(string s in PlayerDataManager.Instance.AvailablePowerUpsIds) {
-			if(s == powerup.ID) {
-				ret++;
+		int amount = 0;
+		foreach(string id in PlayerDataManager.Instance.AvailablePowerUpsIds) {
+			if(id == powerup.ID) {
+				amount++;
 			}
 		}
-		return ret;
+		return amount;
 	}
 
 	private bool isAvaiableIngredient(Ingredient ingredient){
