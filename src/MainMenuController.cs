@@ -239,13 +239,13 @@ public class MainMenuController : MonoBehaviour
 			// tween is killed.
 			postSocialTween = mat.DOFloat(0.1f, "_ShineWidth", initialDelay).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear);
 
-			Sprite s = bgBtnSocial.sprite;
+			Sprite sprite = bgBtnSocial.sprite;
 			// Converts the sprite's atlas rect to 0–1 UVs. For example, a sprite spanning x 128 to
 			// 256 in a 512-wide texture gives 0.25 to 0.5.
-			var xMin = s.textureRect.min.x / s.texture.width;
-			var yMin = s.textureRect.min.y / s.texture.height;
-			var xMax = s.textureRect.max.x / s.texture.width;
-			var yMax = s.textureRect.max.y / s.texture.height;
+			var xMin = sprite.textureRect.min.x / sprite.texture.width;
+			var yMin = sprite.textureRect.min.y / sprite.texture.height;
+			var xMax = sprite.textureRect.max.x / sprite.texture.width;
+			var yMax = sprite.textureRect.max.y / sprite.texture.height;
 			var rect = new Vector4(xMin, yMin, xMax, yMax);
 			mat.SetVector("_Rect", rect);
 

@@ -193,16 +193,16 @@ public class PizzariaController : MonoBehaviour {
 	/// empty.
 	/// </summary>
 	public GameObject GetAnimateBagInstance() {
-		GameObject go;
+		GameObject bag;
 		if ( animateBagInstances.Count == 0 ) {
-			go = Instantiate(AnimateBagPrefab);
+			bag = Instantiate(AnimateBagPrefab);
 		} else {
-			go = animateBagInstances[animateBagInstances.Count - 1];
+			bag = animateBagInstances[animateBagInstances.Count - 1];
 			animateBagInstances.RemoveAt(animateBagInstances.Count - 1);
-			go.transform.localScale = Vector3.one;
-			go.SetActive(true);
+			bag.transform.localScale = Vector3.one;
+			bag.SetActive(true);
 		}
 
-		return go;
+		return bag;
 	}
 }

@@ -12,10 +12,10 @@ public class ScrollRectCenter : MonoBehaviour {
 	    
 	}
 	
-	public void CenterToItem(RectTransform obj) {
+	public void CenterToItem(RectTransform item) {
         // The item's centre, measured from the content's left edge as a horizontal layout places
         // it, less half the view's width is how far the content must scroll to centre the item.
-        var value = obj.anchoredPosition.x - scrollTransform.rect.width / 2;
+        var value = item.anchoredPosition.x - scrollTransform.rect.width / 2;
 
         // Divided by how far the content can scroll, to the normalized range.
         value = (value / (scroll.content.rect.width - scrollTransform.rect.width));

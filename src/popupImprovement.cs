@@ -44,8 +44,8 @@ public class popupImprovement : MonoBehaviour {
         this.Icon.sprite = this.id.Icon;
         this.Name.text = LanguageManager.Get("IMPROVEMENT_"+this.id.ID);
 		if(id.Type == Improvement.TypeOf.Oven){
-			OvenConfiguration o = this.id.Prefab.GetComponent<OvenConfiguration>();
-			this.About.text = LanguageManager.Get("IMPROVEMENT_ABOUT_"+this.id.ID) + LanguageManager.Get("IMPROVEMENT_OVEN_DEFINITION",o.PizzasSimultaneously,o.DurationToCook);
+			OvenConfiguration oven = this.id.Prefab.GetComponent<OvenConfiguration>();
+			this.About.text = LanguageManager.Get("IMPROVEMENT_ABOUT_"+this.id.ID) + LanguageManager.Get("IMPROVEMENT_OVEN_DEFINITION",oven.PizzasSimultaneously,oven.DurationToCook);
 		}else{
 			this.About.text = LanguageManager.Get("IMPROVEMENT_ABOUT_"+this.id.ID);
 		}

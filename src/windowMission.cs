@@ -57,7 +57,7 @@ public class windowMission : MonoBehaviour {
         // Objectives fade in one after another, starting after a 1 s delay.
         var AnimationObjs = DOTween.Sequence();
         AnimationObjs.AppendInterval(1F);
-        List<string> list = PlayerDataManager.Instance.CompletedObjectives;
+        List<string> completedObjectives = PlayerDataManager.Instance.CompletedObjectives;
 
         foreach (Objective item in mission.Objectives)
         {
@@ -66,7 +66,7 @@ public class windowMission : MonoBehaviour {
             AnimationObjs.Append(instance.GetComponent<CanvasGroup>().DOFade(0, 0.2F).From());
             // An objective counts as completed when its string form is in the player's
             // CompletedObjectives.
-            instance.GetComponent<ObjetiveDisplay>().loadObjective(item,list.Contains(item.ToString()), true);
+            instance.GetComponent<ObjetiveDisplay>().loadObjective(item,completedObjectives.Contains(item.ToString()), true);
         }
     }
 
