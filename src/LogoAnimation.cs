@@ -46,9 +46,7 @@ public class LogoAnimation : MonoBehaviour {
 
         // Display time scales with text length, then is clamped. For example, 30 letters × 0.14
         // gives 4.2 s.
-        float time = LoadingTimeLimits.Clamp(this.loadingText.Length * SecondsPerLetter);
-
-        return time;
+        return LoadingTimeLimits.Clamp(this.loadingText.Length * SecondsPerLetter);
     }
 
     public void AnimateIn(TweenCallback action)
