@@ -136,34 +136,34 @@ public class TimerData : MonoBehaviour
             NotificationController.Instance.AddMobileNotification(LanguageManager.Get("NOTIFICATION_TITLE"), LanguageManager.Get("NOTIFICATION_NEWMISSION"), TimestampReleaseNewMission, false);
 
         // Adicionar Notificações
-        System.DateTime id1 = System.DateTime.Now.AddMinutes(15);
-        System.DateTime id2 = System.DateTime.Now.AddHours(1);
-        System.DateTime id3 = System.DateTime.Now.AddHours(23).AddMinutes(30);
-        System.DateTime id4 = System.DateTime.Now.AddDays(2);
-        System.DateTime id5 = System.DateTime.Now.AddDays(7);
+        System.DateTime in15Minutes = System.DateTime.Now.AddMinutes(15);
+        System.DateTime in1Hour = System.DateTime.Now.AddHours(1);
+        System.DateTime in23Hours30Minutes = System.DateTime.Now.AddHours(23).AddMinutes(30);
+        System.DateTime in2Days = System.DateTime.Now.AddDays(2);
+        System.DateTime in7Days = System.DateTime.Now.AddDays(7);
 
         NotificationController NC = NotificationController.Instance;
 
         string title = LanguageManager.Get("NOTIFICATION_TITLE");
 
         // Only when the one-hour mark falls between 07:00 and 21:59 (Hour 7 to 21).
-        if (id2.Hour < 22 && id2.Hour > 6)
+        if (in1Hour.Hour < 22 && in1Hour.Hour > 6)
         {
             //pipoca, 15 min ou 60 min de backup
             if (UnityEngine.Random.value < 0.4f)
-                NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_1HOUR", PlayerDataManager.Instance.PredictProfifImprovements(GameController.Instance.Configuration, 4)), id2, false);
+                NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_1HOUR", PlayerDataManager.Instance.PredictProfifImprovements(GameController.Instance.Configuration, 4)), in1Hour, false);
             else if (UnityEngine.Random.value > 0.8f)
-                NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_1HOUR", PlayerDataManager.Instance.PredictProfifImprovements(GameController.Instance.Configuration, 1)), id1, false);
+                NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_1HOUR", PlayerDataManager.Instance.PredictProfifImprovements(GameController.Instance.Configuration, 1)), in15Minutes, false);
         }
 
         if (UnityEngine.Random.value < 0.8f)
         {
             // The int Range excludes its upper bound, so the key suffix is 0, 1 or 2.
-            NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_1DAY_" + UnityEngine.Random.Range(0, 3)), id3, false);
+            NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_1DAY_" + UnityEngine.Random.Range(0, 3)), in23Hours30Minutes, false);
         }
 
-        NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_2DAY_" + UnityEngine.Random.Range(0, 3)), id4, false);
-        NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_WEEK_" + UnityEngine.Random.Range(0, 3)), id5, true);
+        NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_2DAY_" + UnityEngine.Random.Range(0, 3)), in2Days, false);
+        NC.AddMobileNotification(title, LanguageManager.Get("NOTIFICATION_WEEK_" + UnityEngine.Random.Range(0, 3)), in7Days, true);
     }
 
     void OnApplicationPause(bool pause)
