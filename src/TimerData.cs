@@ -53,7 +53,7 @@ public class TimerData : MonoBehaviour
         // Zero or less means no unlock is pending, so nothing is scheduled.
         if (NextMissionTime > 0)
         {
-            ScheduleMissionUnlock((long)NextMissionTime);
+            ScheduleMissionUnlock(NextMissionTime);
         }
     }
 
@@ -190,7 +190,7 @@ public class TimerData : MonoBehaviour
         {
             // A stored FileTime resumes the old deadline. Without one, a full interval starts from
             // now.
-            ReScheduleNextProfit((long)NextProfitTime); NextProfitTime = 0;
+            ReScheduleNextProfit(NextProfitTime);
         }
         else
             ScheduleNextProfit(configuration.TimeToFixedProfit);
