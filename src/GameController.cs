@@ -93,7 +93,7 @@ public class GameController : MonoBehaviour
             // again. Setting it afterwards would build a second controller.
             isBuilt = true;
             GameObject prefab = (Resources.Load("GameController", typeof(GameObject)) as GameObject);
-            GameObject gameObject = (Instantiate(prefab) as GameObject);
+            GameObject gameObject = Instantiate(prefab);
             instance = gameObject.GetComponent<GameController> ();
             
             // DontDestroyOnLoad is only allowed in play mode, so it is skipped when this runs from
@@ -124,8 +124,7 @@ public class GameController : MonoBehaviour
 	    // Play time carried over from earlier sessions plus seconds since this launch. Time.time
 	    // restarts at zero on each launch, so the saved value is what makes the total grow.
 	    // Example: 300 saved plus Time.time 45 gives 345.
-	    float t = LastTimeFromPlayer + Time.time;
-	    return t;
+	    return LastTimeFromPlayer + Time.time;
     }
 
     // show - hide app events
@@ -154,10 +153,9 @@ public class GameController : MonoBehaviour
     public void RequestVideo(windowPromo.WindowPromoType type = windowPromo.WindowPromoType.Random)
     {
         long tempo;
-        DateTime local = DateTime.Now;
         // ToFileTime gives ticks of 100 ns, the same unit that NextPromoVideoTime is stored in, so
         // the two can be compared directly.
-        tempo = local.ToFileTime();
+        tempo = DateTime.Now.ToFileTime();
 
         // A promo needs three things: the configured mission is reached, the cooldown has passed,
         // and a random roll succeeds. ChanceToCallPromoVideo is a probability from 0 to 1.
