@@ -347,11 +347,11 @@ public class GameController : MonoBehaviour
         // do not care for type, just return if any can be bought
         if (improvementType == Improvement.TypeOf.Oven || improvementType == Improvement.TypeOf.None)
         {
-            foreach (string improvHelper in Configuration.BestBuyOvenImprovements)
+            foreach (string bestBuyId in Configuration.BestBuyOvenImprovements)
             {
                 foreach (Improvement improv in Configuration.Improvements)
                 {
-                    if (improv.ID == improvHelper && improv.Type == Improvement.TypeOf.Oven)
+                    if (improv.ID == bestBuyId && improv.Type == Improvement.TypeOf.Oven)
                     {
                         if (improv.CanPlayerBuyIt(money, missionID))
                         {
@@ -366,11 +366,11 @@ public class GameController : MonoBehaviour
         // it's not useType; it returns the first 'best buy' that the player can afford
         // it's useType; it returns the first 'best buy' in the list IN THE SPECIFIED TYPE that the player can afford
         // so, it will only iterate fully if it's using type and it can't afford any 'best buy' in the specified type
-        foreach (string improvHelper in Configuration.BestBuyPizzeriaImprovements)
+        foreach (string bestBuyId in Configuration.BestBuyPizzeriaImprovements)
         {
             foreach (Improvement improv in Configuration.Improvements)
             {
-                if (improv.ID == improvHelper)
+                if (improv.ID == bestBuyId)
                 {
                     // if there's a parameter that indicates it's not important which type it is, or if it is, the types match
                     // if there's no parameter, it will go straight to the next if
