@@ -80,9 +80,9 @@ public class Recipe
         {
             ingredients = new List<Ingredient>(IngredientsName.Count);
             Ingredient ingredient;
-            foreach (var m in IngredientsName)
+            foreach (var ingredientName in IngredientsName)
             {
-                ingredient = gameConfiguration.Pizzas.FindIngredient(m);
+                ingredient = gameConfiguration.Pizzas.FindIngredient(ingredientName);
                 ingredients.Add(ingredient);
                 price += ingredient.CostPerUse;
             }
@@ -151,15 +151,15 @@ public class Recipe
         var go = new GameObject(ID + "thumb");
         RectTransform thumb = go.AddComponent<RectTransform>();
 
-        GameObject goingCanvas;
-        UnityEngine.UI.Image imageing;
+        GameObject ingredientObject;
+        UnityEngine.UI.Image ingredientImage;
         foreach (Ingredient ing in Ingredients(GameController.Instance.Configuration))
         {
-            goingCanvas = new GameObject(ing.Name);
-            imageing = goingCanvas.AddComponent<UnityEngine.UI.Image>();
-            imageing.sprite = ing.PizzaImageThumbnail;
-            imageing.rectTransform.SetParent(thumb, false);
-            UIUtils.AutoStretch(imageing.rectTransform);
+            ingredientObject = new GameObject(ing.Name);
+            ingredientImage = ingredientObject.AddComponent<UnityEngine.UI.Image>();
+            ingredientImage.sprite = ing.PizzaImageThumbnail;
+            ingredientImage.rectTransform.SetParent(thumb, false);
+            UIUtils.AutoStretch(ingredientImage.rectTransform);
         }
 
         return thumb;
