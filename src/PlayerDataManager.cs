@@ -267,12 +267,12 @@ public class PlayerDataManager
 
     public bool CheckUpgradeNivel(GameConfiguration configuration)
     {
-        bool aux = false;
-        bool auxComplete;
-        Nivel nivel = configuration.GetNivel(Nivel,out auxComplete);
+        bool leveledUp = false;
+        bool isFinalLevel;
+        Nivel nivel = configuration.GetNivel(Nivel,out isFinalLevel);
         // Loops so that a large XP gain can raise several levels at once; it stops when the table
         // reports completion or returns no next level.
-        while (XP >= nivel.XPRequest && !auxComplete)
+        while (XP >= nivel.XPRequest && !isFinalLevel)
         {
             //Se o jogador ainda não termnou o line up dos ingredients, mais cooquingpoints são dados
             if (!(HasAllCookingPointsItNeeds(configuration)))
@@ -287,12 +287,12 @@ public class PlayerDataManager
                 EarnMoney(nivel.CookingPointsReward*configuration.AmountOfCoinsLevelUp);
             }
             Nivel++;
-            aux = true;
-            nivel = configuration.GetNivel(Nivel,out auxComplete);
+            leveledUp = true;
+            nivel = configuration.GetNivel(Nivel,out isFinalLevel);
             if (nivel == null)
                 break;
         }
-        return aux;
+        return leveledUp;
     }
     #endregion
     #region Leveis
@@ -328,23 +328,23 @@ public class PlayerDataManager
 
     private void CountProfitImprovements(GameConfiguration configuration, int turns)
     {
-        foreach (Improvement ils in configuration.Improvements)
-            if (ils.Type != Improvement.TypeOf.Oven && ils.IsActive && ils.Display)
-                ils.CountProfit(turns);
+        foreach (Improvement improvement in configuration.Improvements)
+            if (improvement.Type != Improvement.TypeOf.Oven && improvement.IsActive && improvement.Display)
+                improvement.CountProfit(turns);
     }
     public int PredictProfifImprovements(GameConfiguration configuration, int turns)
     {
         // Zero or negative turns predict nothing, not even the fixed profit.
         if (turns <= 0)
             return 0;
-        int aux, total = 0, totalMulti = 0 , auxMV;
-        foreach (Improvement ils in configuration.Improvements)
-            if (ils.Type != Improvement.TypeOf.Oven && ils.IsActive && ils.Display)
+        int currentTurn, total = 0, totalMulti = 0 , profit;
+        foreach (Improvement improvement in configuration.Improvements)
+            if (improvement.Type != Improvement.TypeOf.Oven && improvement.IsActive && improvement.Display)
             {
-                ils.PredictProfit(turns, out  aux, out auxMV);
-                totalMulti += auxMV;
+                improvement.PredictProfit(turns, out  currentTurn, out profit);
+                totalMulti += profit;
             }
-        // Only the aux MV output is summed; the first output of PredictProfit is discarded.
+        // Only the profit output is summed; the first output of PredictProfit is discarded.
         return totalMulti+ configuration.FixedProfit;
     }
     #endregion
@@ -373,14 +373,14 @@ public class PlayerDataManager
     {
         AvailablePowerUps = new List<PowerUp>(AvailablePowerUpsIds.Count);
 
-        PowerUp aux;
+        PowerUp powerUp;
         foreach (string IDName in AvailablePowerUpsIds)
         {
-            aux = findPowerUpWithId(gameConfiguration, IDName);
-            if (aux == null)
+            powerUp = findPowerUpWithId(gameConfiguration, IDName);
+            if (powerUp == null)
                 Debug.LogError("PowerUp not found in Game Configuration");
             else
-                AvailablePowerUps.Add(aux);
+                AvailablePowerUps.Add(powerUp);
         }
     }
 
@@ -449,16 +449,16 @@ public class PlayerDataManager
     {
         AvailableIngredients = new List<Ingredient>(AvailableIngredientsName.Count);
 
-        Ingredient aux;
+        Ingredient ingredient;
         foreach (string name in AvailableIngredientsName)
         {
-            aux = gameConfiguration.Pizzas.FindIngredient(name);
-            if (aux == null)
+            ingredient = gameConfiguration.Pizzas.FindIngredient(name);
+            if (ingredient == null)
                 Debug.LogError("Ingredient not found in Game Configuration");
             else
             {
-                AvailableIngredients.Add(aux);
-                aux.IsAvaiable = true;
+                AvailableIngredients.Add(ingredient);
+                ingredient.IsAvaiable = true;
             }
         }
     }
@@ -466,20 +466,20 @@ public class PlayerDataManager
     private void InitializeAvailableRecipesFor(List<Ingredient> ingredients, GameConfiguration gameConfiguration)
     {
         AvailableRecipes = new List<Recipe>();
-        bool flag;
+        bool lacksIngredient;
         List<Ingredient> recipeIngredients;
         foreach (var recipe in gameConfiguration.Pizzas.Recipes)
         {
-            flag = false;
+            lacksIngredient = false;
             recipeIngredients = recipe.Ingredients(gameConfiguration);
             foreach (Ingredient ig in recipeIngredients)
             {
                 if (!ingredients.Contains(ig))
                 {
-                    flag = true;
+                    lacksIngredient = true;
                 }
             }
-            if (flag)
+            if (lacksIngredient)
                 continue;
             AvailableRecipes.Add(recipe);
         }
@@ -523,23 +523,23 @@ public class PlayerDataManager
     /// </summary>
     private void InitializeAvaiableImprovements(GameConfiguration gameConfiguration)
     {
-        foreach (Improvement ils in gameConfiguration.Improvements)
+        foreach (Improvement improvement in gameConfiguration.Improvements)
         {
-            if (AvailableImprovements.Contains(ils.ID))
+            if (AvailableImprovements.Contains(improvement.ID))
             {
-                ils.IsActive = true;
-                if (DisplayImprovements.Contains(ils.ID))
-                    ils.Display = true;
+                improvement.IsActive = true;
+                if (DisplayImprovements.Contains(improvement.ID))
+                    improvement.Display = true;
                 else
                 {
-                    ils.Display = false;
-                    ils.SetProfit(0, 0);
+                    improvement.Display = false;
+                    improvement.SetProfit(0, 0);
                 }
             }
             else
             {
-                ils.IsActive = false;
-                ils.Display = false;
+                improvement.IsActive = false;
+                improvement.Display = false;
             }
         }
     }
@@ -549,14 +549,14 @@ public class PlayerDataManager
 
         if (!DisplayImprovements.Contains(improvement.ID))
         {
-            foreach (Improvement dea in configuration.Improvements)
+            foreach (Improvement other in configuration.Improvements)
             {
                 // Only one improvement per Type and StageRequired is displayed; the others in that
                 // slot are hidden first. TypeOf.None improvements are never hidden this way.
-                if (DisplayImprovements.Contains(dea.ID) && dea.Type != Improvement.TypeOf.None && dea.StageRequired == improvement.StageRequired && dea.Type == improvement.Type)
+                if (DisplayImprovements.Contains(other.ID) && other.Type != Improvement.TypeOf.None && other.StageRequired == improvement.StageRequired && other.Type == improvement.Type)
                 {
-                    dea.Display = false;
-                    DisplayImprovements.Remove(dea.ID);
+                    other.Display = false;
+                    DisplayImprovements.Remove(other.ID);
                 }
             }
             DisplayImprovements.Add(improvement.ID);
@@ -602,24 +602,24 @@ public class PlayerDataManager
     public List<Recipe> UpdateAvailableRecipes(GameConfiguration configuration)
     {
         List<Recipe> recipesJustAdded = new List<Recipe>();
-        List<Recipe> recipesAux = new List<Recipe>();
-        bool flag;
+        List<Recipe> availableNow = new List<Recipe>();
+        bool lacksIngredient;
         List<Ingredient> recipeIngredients;
         foreach (var recipe in configuration.Pizzas.Recipes)
         {
-            flag = false;
+            lacksIngredient = false;
             recipeIngredients = recipe.Ingredients(configuration);
             foreach (Ingredient ig in recipeIngredients)
             {
                 if (!AvailableIngredients.Contains(ig))
                 {
-                    flag = true;
+                    lacksIngredient = true;
                 }
             }
-            if (flag)
+            if (lacksIngredient)
                 continue;
 
-            recipesAux.Add(recipe);
+            availableNow.Add(recipe);
             // Comparison against the old list identifies recipes unlocked by this update; the old
             // list is replaced afterwards.
             if (!AvailableRecipes.Contains(recipe))
@@ -627,7 +627,7 @@ public class PlayerDataManager
                 recipesJustAdded.Add(recipe);
             }
         }
-        AvailableRecipes = recipesAux;
+        AvailableRecipes = availableNow;
         return recipesJustAdded;
     }
 
@@ -1220,14 +1220,14 @@ public class PlayerDataManager
 
     private bool CheckObjectiveNewOven(Objective obj, GameConfiguration configuration)
     {
-        int aux = 0;
+        int boughtOvens = 0;
         foreach (Improvement imp in configuration.Improvements)
         {
             if (imp.Type == Improvement.TypeOf.Oven && DisplayImprovements.Contains(imp.ID) && !configuration.InitialImprovements.Contains(imp.ID))
-                aux++;
+                boughtOvens++;
         }
             // Any bought oven on display completes it; Amount and CustomIDRequest are not used.
-            return (aux > 0);
+            return (boughtOvens > 0);
     }
 
     private bool CheckObjectiveIngredientsRequest(Objective obj)
