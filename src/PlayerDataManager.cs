@@ -337,7 +337,7 @@ public class PlayerDataManager
         // Zero or negative turns predict nothing, not even the fixed profit.
         if (turns <= 0)
             return 0;
-        int currentTurn, total = 0, totalMulti = 0 , profit;
+        int currentTurn, totalMulti = 0 , profit;
         foreach (Improvement improvement in configuration.Improvements)
             if (improvement.Type != Improvement.TypeOf.Oven && improvement.IsActive && improvement.Display)
             {
