@@ -190,25 +190,25 @@ public class SaveManager
     /// </summary>
     private static byte[] GetBinaryData()
     {
-        var m = new MemoryStream();
+        var stream = new MemoryStream();
         var separator = new byte[]{1};
         foreach(var kv in data)
         {
-            m.Append(Encoding.ASCII.GetBytes(kv.Key));
-            m.Append(separator);
-            m.Append(Encoding.ASCII.GetBytes(kv.Value));
-            m.Append(separator);
+            stream.Append(Encoding.ASCII.GetBytes(kv.Key));
+            stream.Append(separator);
+            stream.Append(Encoding.ASCII.GetBytes(kv.Value));
+            stream.Append(separator);
         }
 
-        return m.ToArray();
+        return stream.ToArray();
     }
 
     public static string GetBase64String()
     {
         var jsonString = GetJSONFromDictionary();
-        var abcBytes = Encoding.UTF8.GetBytes(jsonString);
+        var jsonBytes = Encoding.UTF8.GetBytes(jsonString);
 
-        return Convert.ToBase64String(abcBytes);
+        return Convert.ToBase64String(jsonBytes);
     }
 
     /// <summary>
@@ -226,10 +226,10 @@ public class SaveManager
         if (dictionary != null) {
             SaveManager.SetInt (prefix + "_Count", dictionary.Count);
             int pos = 0;
-            foreach (var obj in dictionary) {
+            foreach (var entry in dictionary) {
                 // Entries become "key:value"; a divider inside a key or value splits wrong on
                 // load.
-                SaveManager.SetString (prefix + "_" + pos, Convert.ToString (obj.Key, CultureInfo.InvariantCulture) + divChar + Convert.ToString (obj.Value, CultureInfo.InvariantCulture));
+                SaveManager.SetString (prefix + "_" + pos, Convert.ToString (entry.Key, CultureInfo.InvariantCulture) + divChar + Convert.ToString (entry.Value, CultureInfo.InvariantCulture));
                 pos++;
             }
         } else {
