@@ -44,7 +44,7 @@ public class NotificationController {
         // objective notification.
         if (Type == Notification.TypeOf.missionCompleted) {
             if (!SearchForNotificationID(notification.ID)) {
-                PlayerDataManager.Instance.Notifications.RemoveAll(notification1 => notification1.type == Notification.TypeOf.objectiveCompleted);
+                PlayerDataManager.Instance.Notifications.RemoveAll(queued => queued.type == Notification.TypeOf.objectiveCompleted);
                 PlayerDataManager.Instance.Notifications.Add(notification);
             }
         } else
@@ -57,8 +57,8 @@ public class NotificationController {
     }
 
     bool SearchForNotificationID(string ID) {
-        foreach (Notification not in PlayerDataManager.Instance.Notifications) {
-            if (not.ID == ID)
+        foreach (Notification queued in PlayerDataManager.Instance.Notifications) {
+            if (queued.ID == ID)
                 return true;
         }
         return false;
