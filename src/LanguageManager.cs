@@ -50,8 +50,8 @@ public class LanguageManager
             return;
         }
 
-        var obj = new JSONObject(fileContent);
-        Instance.content = obj.ToDictionary();
+        var json = new JSONObject(fileContent);
+        Instance.content = json.ToDictionary();
         Instance.IsInitialized = true;
         Culture = culture;
     }
