@@ -255,9 +255,9 @@ namespace GooglePlayGames
             IScore player = null;
             for (int i = 0; i < ranked.Count; i++)
             {
-                var s = new PlayGamesScore(ranked[i].Key, ranked[i].Value, i + 1);
-                all.Add(s);
-                if (ranked[i].Key == LocalUserId) player = s;
+                var score = new PlayGamesScore(ranked[i].Key, ranked[i].Value, i + 1);
+                all.Add(score);
+                if (ranked[i].Key == LocalUserId) player = score;
             }
 
             int first = 0;
