@@ -260,10 +260,9 @@ namespace GooglePlayGames
                 if (ranked[i].Key == LocalUserId) player = score;
             }
 
-            int first = 0;
-            int count = Math.Max(0, Math.Min(rowCount, all.Count - first));
+            int count = Math.Max(0, Math.Min(rowCount, all.Count));
 
-            callback(new LeaderboardScoreData(true, all.GetRange(first, count).ToArray(), player));
+            callback(new LeaderboardScoreData(true, all.GetRange(0, count).ToArray(), player));
         }
 
         public void ShowAchievementsUI()
