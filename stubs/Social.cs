@@ -255,15 +255,14 @@ namespace GooglePlayGames
             IScore player = null;
             for (int i = 0; i < ranked.Count; i++)
             {
-                var s = new PlayGamesScore(ranked[i].Key, ranked[i].Value, i + 1);
-                all.Add(s);
-                if (ranked[i].Key == LocalUserId) player = s;
+                var score = new PlayGamesScore(ranked[i].Key, ranked[i].Value, i + 1);
+                all.Add(score);
+                if (ranked[i].Key == LocalUserId) player = score;
             }
 
-            int first = 0;
-            int count = Math.Max(0, Math.Min(rowCount, all.Count - first));
+            int count = Math.Max(0, Math.Min(rowCount, all.Count));
 
-            callback(new LeaderboardScoreData(true, all.GetRange(first, count).ToArray(), player));
+            callback(new LeaderboardScoreData(true, all.GetRange(0, count).ToArray(), player));
         }
 
         public void ShowAchievementsUI()
