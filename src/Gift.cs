@@ -33,7 +33,7 @@ public class Gift: MonoBehaviour
 
     public void Init(PizzaRushController main)
     {
-        // Gameplay stays paused until DestroyCockRoach runs Unpause, so the whole out-animation
+        // Gameplay stays paused until DestroyGift runs Unpause, so the whole out-animation
         // must reach its OnComplete.
         GamePlayController.Instance.Pause();
         MainRect = main.GetComponent<RectTransform>();
@@ -57,20 +57,20 @@ public class Gift: MonoBehaviour
 
     private void GetSomeGift()
     {
-        var r = 0;
+        var index = 0;
         if (GamePlayController.Instance.isPizzaRush)
         {
-            // Random.Range with ints excludes the max, so r always indexes inside the list.
-            r = Random.Range(0,
+            // Random.Range with ints excludes the max, so index always falls inside the list.
+            index = Random.Range(0,
                 PizzaRushController.Instance.AvailablePowerUps.Count);
             gift =
-                PizzaRushController.Instance.AvailablePowerUps[r];
+                PizzaRushController.Instance.AvailablePowerUps[index];
         }
         else
         {
             var gifts = GameController.Instance.Configuration.PowerUps;
-            r = Random.Range(0, gifts.Count);
-            gift = gifts[r];
+            index = Random.Range(0, gifts.Count);
+            gift = gifts[index];
         }
     }
 
@@ -109,7 +109,7 @@ public class Gift: MonoBehaviour
                 new Vector2(MainRect.rect.width / 2 - 200, 0),
                 0.5f)
             .SetDelay(1.7f).SetEase(Ease.OutExpo).OnComplete(
-                DestroyCockRoach);
+                DestroyGift);
         // Fade starts at 1.5s and lasts 0.4s, ending just before the move's 1.7s delay.
         icon.DOFade(0, .4f).SetDelay(1.5f);
     }
@@ -122,7 +122,7 @@ public class Gift: MonoBehaviour
         soundEffect.PlaySound();
     }
 
-    private void DestroyCockRoach()
+    private void DestroyGift()
     {
         // Callback comes before Destroy so the parent receives the gift while this object still
         // exists.
