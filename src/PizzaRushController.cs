@@ -258,18 +258,18 @@ public class PizzaRushController : MonoBehaviour {
 		List<Recipe> prevAvailableRecipes = new List<Recipe>(AvailableRecipes);
 		AvailableRecipes = new List<Recipe>();
 		NewRecipes = new List<Recipe>();
-		bool ok;
+		bool hasMissingIngredient;
 		List<Ingredient> pizzaIngredients;
 
 		foreach (Recipe recipe in configuration.Pizzas.Recipes) {
-			ok = false;
+			hasMissingIngredient = false;
 			pizzaIngredients = recipe.Ingredients(configuration);
 			foreach (Ingredient ingredient in pizzaIngredients) {
 				if (!AvailableIngredientsName.Contains(ingredient.Name)) {
-					ok = true;
+					hasMissingIngredient = true;
 				}
 			}
-			if (ok) {
+			if (hasMissingIngredient) {
 				continue;
 			}
 
@@ -283,11 +283,11 @@ public class PizzaRushController : MonoBehaviour {
 	public void InitializeAvaiablePowerUps() {
 		List<string> ids = RushConfiguration.AvailablePowerUpsIds;
 		AvailablePowerUps = new List<PowerUp>(ids.Count);
-		PowerUp p;
+		PowerUp powerUp;
 		foreach (string id in ids) {
-			p = findPowerUpWithId(configuration, id);
-			if (p != null) {
-				AvailablePowerUps.Add(p);
+			powerUp = findPowerUpWithId(configuration, id);
+			if (powerUp != null) {
+				AvailablePowerUps.Add(powerUp);
 			}
 		}
 
@@ -300,9 +300,9 @@ public class PizzaRushController : MonoBehaviour {
 			List<string> initialIds = RushConfiguration.InitialPowerUpsIds;
 			InitialPowerUps = new List<PowerUp>(initialIds.Count);
 			foreach (string id in initialIds) {
-				p = findPowerUpWithId(configuration, id);
-				if (p != null) {
-					InitialPowerUps.Add(p);
+				powerUp = findPowerUpWithId(configuration, id);
+				if (powerUp != null) {
+					InitialPowerUps.Add(powerUp);
 				}
 			}
 		}
@@ -354,9 +354,9 @@ public class PizzaRushController : MonoBehaviour {
 	}
 
 	private PowerUp findPowerUpWithId(GameConfiguration gameConfiguration, string id) {
-		foreach (PowerUp p in gameConfiguration.PowerUps) {
-			if (p.ID == id) {
-				return p;
+		foreach (PowerUp powerUp in gameConfiguration.PowerUps) {
+			if (powerUp.ID == id) {
+				return powerUp;
 			}
 		}
 		return null;
