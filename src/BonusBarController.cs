@@ -201,15 +201,15 @@ public class BonusBarController : MonoBehaviour {
 			value = Mathf.Min(value+IncreasePerIngredient, conf.BonusMaxValue);
 			// A new shake starts only after the previous one has finished, so fast taps do not
 			// stack tweens.
-			bool isSwingActive = shakeTween == null || !shakeTween.IsActive();
+			bool startsNewSwing = shakeTween == null || !shakeTween.IsActive();
 
-			if (isSwingActive) {
+			if (startsNewSwing) {
 				shakeTween = transform.DOShakeScale (0.35f, 0.5f, 10, 90, true).SetAutoKill ();
 			}
 
 			
 			if (oldValue < Value) {
-				if (isSwingActive) {
+				if (startsNewSwing) {
 					BonusValueText.transform.DOShakeScale (1f, 0.5f, 8, 90, true);
 				}
 
