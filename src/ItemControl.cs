@@ -18,8 +18,8 @@ public class ItemControl : MonoBehaviour {
 	private bool isActive;
 	private bool isInitialPositionSet = false;
 	private Vector3 initialPosition;
-	private float deltaTime = 0f;
-	private Vector2 v;
+	private float dragTime = 0f;
+	private Vector2 touchWorldPosition;
 	private Collider2D touchCollider2D;
 
 	private float speed;
@@ -53,14 +53,14 @@ public class ItemControl : MonoBehaviour {
 			ray = Camera.main.ScreenPointToRay(this.touchPosition);
 			transform.position = ray.GetPoint(this.distanceFromTheCamera);
 
-			this.deltaTime += Time.deltaTime;
+			this.dragTime += Time.deltaTime;
 
 			// The first touched frame records the start point and resets the clock, so speed
 			// covers only the drag itself.
 			if (!this.isInitialPositionSet){
 				this.isInitialPositionSet = true;
 				this.initialPosition = transform.position;
-				this.deltaTime = 0f;
+				this.dragTime = 0f;
 			}
 		}
 	}
@@ -70,8 +70,8 @@ public class ItemControl : MonoBehaviour {
 		// Zero elapsed time means no drag happened, and dividing by it would give an infinite
 		// speed; such a release counts as a slow drop.
 		speed = 0f;
-		if (this.deltaTime > 0f){
-			speed = Vector3.Distance(transform.position, this.initialPosition)/this.deltaTime;
+		if (this.dragTime > 0f){
+			speed = Vector3.Distance(transform.position, this.initialPosition)/this.dragTime;
 		}
 		Debug.Log("Speed:" + speed);
 		// A flick of at least 50 world units per second counts as a drop regardless of where it
@@ -81,8 +81,8 @@ public class ItemControl : MonoBehaviour {
 		}
 		else {
 			this.touchPosition.z = distanceFromTheCamera + 10f;
-			this.v = Camera.main.ScreenToWorldPoint(touchPosition);
-			touchCollider2D = Physics2D.OverlapPoint(this.v);
+			this.touchWorldPosition = Camera.main.ScreenToWorldPoint(touchPosition);
+			touchCollider2D = Physics2D.OverlapPoint(this.touchWorldPosition);
 			if (touchCollider2D != null) {
 				// Only a collider tagged "Pizza" under the release point accepts a slow drop.
 				if (touchCollider2D.tag == "Pizza"){
