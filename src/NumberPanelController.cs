@@ -33,12 +33,12 @@ public class NumberPanelController : MonoBehaviour {
 
     public void UpdateLights()
     {
-        int[] tab = findLighting(number);
+        int[] lamps = findLighting(number);
         // Expects at least 48 Image children; fewer throws an index error here.
         for (int i = 0; i < 48; i++)
         {
 
-            childrenImages[i].sprite = (tab[i] == 1) ? LightOn : LightOff;
+            childrenImages[i].sprite = (lamps[i] == 1) ? LightOn : LightOff;
         }
     }
 
@@ -52,7 +52,7 @@ public class NumberPanelController : MonoBehaviour {
 
     int[] findLighting(int n)
     {
-        int[] a = new int[48];
+        int[] lamps = new int[48];
         // For a value outside 0-9 the array stays all zeros, so every lamp is off.
         if (n >= 0 && n <= 9)
         {
@@ -108,12 +108,12 @@ public class NumberPanelController : MonoBehaviour {
 
             };
 
-            a = pattern;
+            lamps = pattern;
         }
 
 
        
-        return a;
+        return lamps;
     }
 
    
