@@ -146,7 +146,7 @@ public class PizzaController : MonoBehaviour {
     }
 
     float canvasPlaneDistance;
-    Ray r;
+    Ray ray;
     Vector3 pos;
     Collider2D touchCollider2D;
 
@@ -155,8 +155,8 @@ public class PizzaController : MonoBehaviour {
         // A drag starts only with no UI element selected and any 2D collider under the pointer at
         // the canvas plane.
         if (Input.GetMouseButtonDown(0) && EventSystem.current.currentSelectedGameObject == null) {
-            r = Camera.main.ScreenPointToRay(Input.mousePosition);
-            pos = r.GetPoint(canvasPlaneDistance);
+            ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+            pos = ray.GetPoint(canvasPlaneDistance);
 
 
             touchCollider2D = Physics2D.OverlapPoint(pos);
@@ -184,8 +184,8 @@ public class PizzaController : MonoBehaviour {
 
     void Drag() {
         if (IsActive && !IsBusy) {
-            Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
-            Vector3 pos = r.GetPoint(canvasPlaneDistance); //debe ser a distancia do Plane do che caso seja a camera ortografica o metodo retorna um ponto em 0,0,0
+            Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+            Vector3 pos = ray.GetPoint(canvasPlaneDistance); //debe ser a distancia do Plane do che caso seja a camera ortografica o metodo retorna um ponto em 0,0,0
             // Upward drag as a fraction of swipePizzaMaxDiff, clamped to 0..1, so dragging down
             // gives 0. For example, 0.0625 up out of 0.125 gives 0.5.
             diff = Mathf.Clamp01((pos.y - initialTouchY) / swipePizzaMaxDiff);
@@ -401,11 +401,11 @@ public class PizzaController : MonoBehaviour {
         slotIndex++;
     }
 
-    void activateIngredient(GameObject cont, Ingredient ingredient) {
-        cont.SetActive(true);
+    void activateIngredient(GameObject ingredientObject, Ingredient ingredient) {
+        ingredientObject.SetActive(true);
 
-        Image ingredientImage = cont.GetComponent<Image>();
-        Animator ingredientAnimator = cont.GetComponent<Animator>();
+        Image ingredientImage = ingredientObject.GetComponent<Image>();
+        Animator ingredientAnimator = ingredientObject.GetComponent<Animator>();
 
         if (ingredient.isAnimated) {
             ingredientAnimator.enabled = true;
@@ -440,12 +440,12 @@ public class PizzaController : MonoBehaviour {
         Queijo.SetActive(false);
         Chocolate.SetActive(false);
         RectTransform rect;
-        foreach (GameObject ingredient in Slots) {
-            rect = ingredient.GetComponent<RectTransform>();
+        foreach (GameObject slot in Slots) {
+            rect = slot.GetComponent<RectTransform>();
             rect.anchoredPosition = InitialSlotAnchoredPosition;
             rect.sizeDelta = InitialSlotSizeDelta;
 
-            ingredient.SetActive(false);
+            slot.SetActive(false);
         }
         slotIndex = 0;
 
