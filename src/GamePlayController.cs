@@ -356,13 +356,13 @@ public class GamePlayController : MonoBehaviour
         if (isRunning)
         {
             int money = recipe.GetProfitFor(cost, conf);
-            int moneyWithloss = FactorMoney * money;
-            int factorMoney = moneyWithloss - money;
-            levelPerformance.RegisterScore(moneyWithloss, recipe.ScoreXp * bonusBar.Value, factorMoney);
+            int moneyWithFactor = FactorMoney * money;
+            int moneyExtraProfit = moneyWithFactor - money;
+            levelPerformance.RegisterScore(moneyWithFactor, recipe.ScoreXp * bonusBar.Value, moneyExtraProfit);
             var playerData = PlayerDataManager.Instance;
-            foreach(string ing in recipe.IngredientsName)
+            foreach(string ingredientName in recipe.IngredientsName)
             {
-                playerData.CountIngredientUsage(ing);
+                playerData.CountIngredientUsage(ingredientName);
             }
 
             if ( isQueueEmpty && ovenController.IsEmpty() && !isPizzaRush)
@@ -403,9 +403,9 @@ public class GamePlayController : MonoBehaviour
         if (ovenLinesOverlayTween != null && ovenLinesOverlayTween.IsPlaying())
         {
             ovenLinesOverlayTween.Pause();
-            var ovenLayer = OvenLinesOverlay.color;
-            ovenLayer.a = 0;
-            OvenLinesOverlay.color = ovenLayer;
+            var overlayColor = OvenLinesOverlay.color;
+            overlayColor.a = 0;
+            OvenLinesOverlay.color = overlayColor;
         }
     }
 
