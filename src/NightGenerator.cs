@@ -15,7 +15,7 @@ public class NightGenerator : MonoBehaviour {
 
 	public List<PizzaStream> GenerateRandomPizzaStreamsOfAvaiableRecipes(int numberOfPizzas, int maxPizzaOnAStream) {
 		int RemainingPizzas = numberOfPizzas;
-		List<PizzaStream> TempPizzaStreams = new List<PizzaStream>();
+		List<PizzaStream> pizzaStreams = new List<PizzaStream>();
 
 		// Each stream takes at least one pizza, so numberOfPizzas iterations are always enough to
 		// use up the total.
@@ -34,15 +34,15 @@ public class NightGenerator : MonoBehaviour {
 			RemainingPizzas -= NumberOfPizzasInThisStream;
 
 			PizzaStream stream = new PizzaStream(NumberOfPizzasInThisStream);
-			for (int n2 = 0; n2 < NumberOfPizzasInThisStream; n2++) {
+			for (int n = 0; n < NumberOfPizzasInThisStream; n++) {
 				stream.Add(PlayerDataManager.Instance.GetRandomAvailableRecipe());
 			}
 
 			stream.Duration = stream.GetDifficulty(GameController.Instance.Configuration) * 2;
 
-			TempPizzaStreams.Add(stream);
+			pizzaStreams.Add(stream);
 		}
 
-		return TempPizzaStreams;
+		return pizzaStreams;
 	}
 }
