@@ -73,25 +73,25 @@ public class Level : ScriptableObject
 	/// </summary>
 	public int GetDifficultyTotal(GameConfiguration gameConfiguration)
 	{
-		int d = 0;
+		int totalDifficulty = 0;
 		foreach (PizzaStreamConfiguration conf in StreamConfiguration)
 		{
-			d += conf.GetTotalDifficulty(gameConfiguration);
+			totalDifficulty += conf.GetTotalDifficulty(gameConfiguration);
 		}
 
-		return d;
+		return totalDifficulty;
 	}
 
 	public float GetAveragePressure(GameConfiguration gameConfiguration)
 	{
-		float f = 0;
+		float totalPressure = 0;
 		foreach (PizzaStreamConfiguration conf in StreamConfiguration)
 		{
-			f += conf.GetPressure(gameConfiguration);
+			totalPressure += conf.GetPressure(gameConfiguration);
 		}
 
 		// With an empty list this is 0f / 0, which is NaN.
-		return f / StreamConfiguration.Count;
+		return totalPressure / StreamConfiguration.Count;
 	}
 
     public int GetDifficulty(GameConfiguration gameConfiguration)
