@@ -51,11 +51,11 @@ public abstract class AbstractSpriteTimer : MonoBehaviour
         Reset();
     }
 
-    public System.Action ReportOnTimeLeft(float timeLeft, System.Action d)
+    public System.Action ReportOnTimeLeft(float timeLeft, System.Action callback)
     {
         this.timeLeft = timeLeft;
         isReporting = true;
-        OnReport = d;
+        OnReport = callback;
         return OnReport;
     }
 
