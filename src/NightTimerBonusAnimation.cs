@@ -112,16 +112,16 @@ public class NightTimerBonusAnimation : MonoBehaviour {
         audiosource.clip = DoneSound;
         audiosource.Play();
         canvas.DOFade(0f, .2f);
-        GameObject goL = Instantiate(combo);
-        goL.GetComponent<Text>().text = LanguageManager.Get("GAME_BONUSTIME", bonus);
-        goL.transform.SetParent(InterfaceControllerManager.Instance.currentCanvas.transform, false);
-        goL.transform.position = Hit.transform.position;
+        GameObject bonusLabel = Instantiate(combo);
+        bonusLabel.GetComponent<Text>().text = LanguageManager.Get("GAME_BONUSTIME", bonus);
+        bonusLabel.transform.SetParent(InterfaceControllerManager.Instance.currentCanvas.transform, false);
+        bonusLabel.transform.position = Hit.transform.position;
 
-        goL.transform.localScale = new Vector3(.8f, .8f);
-        goL.transform.DOScale(Vector3.zero, 1f).SetEase(Ease.InExpo);
+        bonusLabel.transform.localScale = new Vector3(.8f, .8f);
+        bonusLabel.transform.DOScale(Vector3.zero, 1f).SetEase(Ease.InExpo);
         // The bonus is applied only once the label reaches the coin, after both sound and fade
         // have started.
-        goL.transform.DOMove(Coin.transform.position, 1f).SetEase(Ease.InExpo).OnComplete(SetBonnusXp);
+        bonusLabel.transform.DOMove(Coin.transform.position, 1f).SetEase(Ease.InExpo).OnComplete(SetBonnusXp);
     }
 
     void SetBonnusXp()
