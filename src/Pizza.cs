@@ -123,21 +123,21 @@ public class PizzaStreamConfiguration
         int percent = UnityEngine.Random.Range(0, 10);
 
         PizzaStream pizzaStream = new PizzaStream(amount);
-        List<Recipe> rc;
+        List<Recipe> recipePool;
 
         if (percent <= 3 && newRecipes.Count > 0)
         {
-            rc = newRecipes;
+            recipePool = newRecipes;
         }
         else
         {
-            rc = avaiableRecipes;
+            recipePool = avaiableRecipes;
         }
 
-        // Recipes may repeat. rc must not be empty, since Range(0, 0) returns 0 and indexing an
+        // Recipes may repeat. recipePool must not be empty, since Range(0, 0) returns 0 and indexing an
         // empty list throws.
         for (var idx = 0; idx < amount; ++idx)
-            pizzaStream.Add(rc[UnityEngine.Random.Range(0, rc.Count)]);
+            pizzaStream.Add(recipePool[UnityEngine.Random.Range(0, recipePool.Count)]);
 
         // The duration is drawn from Duration/1.5 to Duration×2, e.g. Duration 6 gives 4 to 12 s.
         pizzaStream.Duration = UnityEngine.Random.Range(Duration / 1.5f, Duration * 2);
