@@ -69,11 +69,11 @@ public class LevelRush
     }
 
 
-    void GenerateTutorialStream(string recipe, GameConfiguration configuration)
+    void GenerateTutorialStream(string recipeName, GameConfiguration configuration)
     {
         PizzaStream stream = new PizzaStream(1);
-        var r = configuration.Pizzas.FindRecipe(recipe);
-        stream.Add(r);
+        var recipe = configuration.Pizzas.FindRecipe(recipeName);
+        stream.Add(recipe);
         stream.Duration = 15;
         Streams.Add(stream);
     }
