@@ -199,7 +199,7 @@ public class GameOverController : MonoBehaviour {
         tweenPowerUpVideo.Kill(false);
 		PowerUpVideo.SetActive(false);
         
-        var name = LanguageManager.Get("POWERUP_" + powerUp.ID);
+        var powerUpName = LanguageManager.Get("POWERUP_" + powerUp.ID);
         
         ShowOptions options = new ShowOptions();
         // Only a finished video grants the power-up; failed and skipped views just notify the
@@ -211,7 +211,7 @@ public class GameOverController : MonoBehaviour {
                     NotificationController.Instance.AddNotification("NOTIFICATION_FAIL_VIDEO", LanguageManager.Get("NOTIFICATION_FAIL_VIDEO"),  Notification.TypeOf.videoReward, true);
                     break;
                 case ShowResult.Finished:
-                    NotificationController.Instance.AddNotification("NOTIFICATION_UNLOCKPOWERUP_VIDEO", LanguageManager.Get("NOTIFICATION_RECEIVEPOWERUP", name),  Notification.TypeOf.videoReward, true);
+                    NotificationController.Instance.AddNotification("NOTIFICATION_UNLOCKPOWERUP_VIDEO", LanguageManager.Get("NOTIFICATION_RECEIVEPOWERUP", powerUpName),  Notification.TypeOf.videoReward, true);
                     GameController.Instance.winPowerUp(powerUp);
                     break;
                 case ShowResult.Skipped:
