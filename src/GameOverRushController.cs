@@ -290,19 +290,19 @@ public class GameOverRushController : MonoBehaviour {
         }
     }
     
-    private void ResetPizzaRush(ShowResult r) {
+    private void ResetPizzaRush(ShowResult result) {
     	InterfaceControllerManager.Instance.isPizzaRush = true; 
         InterfaceControllerManager.Instance.loadScene("main", true );
-        CheckAdVisualization(r);
+        CheckAdVisualization(result);
     }
     
-    private void CallStartMenu(ShowResult r) {
+    private void CallStartMenu(ShowResult result) {
         InterfaceControllerManager.Instance.loadScene("StartMenu", true );
-        CheckAdVisualization(r);
+        CheckAdVisualization(result);
     }
     
-    void CheckAdVisualization(ShowResult r) {
-        if( r == ShowResult.Finished ) {
+    void CheckAdVisualization(ShowResult result) {
+        if( result == ShowResult.Finished ) {
             PlayerDataManager.Instance.RushFullAdsWatched++;
             // Compared with ==, the achievement is added only once, on the fifth finished ad.
             if( PlayerDataManager.Instance.RushFullAdsWatched == 5) {
