@@ -10,9 +10,9 @@ public class ActionButton: MonoBehaviour {
 	public GameObject target;
     
 
-	public void SetAction(GameObject obj, string method) {
+	public void SetAction(GameObject targetObject, string method) {
 		
-		target = obj;
+		target = targetObject;
 		methodCall = method;
 		
 	}
