@@ -587,7 +587,7 @@ public class GamePlayController : MonoBehaviour
 		    Pause();
 		    GameController.Instance.Mixer.OnPauseGame();
 		    GameObject popup = InterfaceControllerManager.Instance.alertController.initOptionPopup(gameObject, "OnClosePopUpOptions");
-		    GameObject help = Instantiate(HelpScreenPrefab) as GameObject;
+		    GameObject help = Instantiate(HelpScreenPrefab);
 		    help.transform.SetParent(popup.transform, false);
 	    }
     }
