@@ -67,11 +67,6 @@ public class QueueController : MonoBehaviour {
 		if (Slots.Count <= queue.Count) {
 			return false;
 		}
-		int index = queue.Count;
-
-		if ( index > 0 ) {
-			index--;
-		}
 
 		// Burnt markers come back only through CallBackClearQueue, so markers can run out before
 		// the queue is full.
