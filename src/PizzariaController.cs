@@ -121,10 +121,13 @@ public class PizzariaController : MonoBehaviour {
 	/// level of mission 1.
 	/// </summary>
 	private bool IsToShowMoneyBag() {		
-		if ( hideMoneyBagOnInitialLevels && PlayerDataManager.Instance.missionID == 0 ) {
+		if ( !hideMoneyBagOnInitialLevels ) {
+			return true;
+		}
+		if ( PlayerDataManager.Instance.missionID == 0 ) {
 			return false;
 		}
-		if ( hideMoneyBagOnInitialLevels && PlayerDataManager.Instance.missionID == 1 && PlayerDataManager.Instance.levelInMission == 0 ) {
+		if ( PlayerDataManager.Instance.missionID == 1 && PlayerDataManager.Instance.levelInMission == 0 ) {
 			return false;
 		}
 		return true;
